@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Reflection.Emit;
 
 namespace Dalravik.Framework.Service {
-    public delegate object CallMethodHandler(MethodInfo methodInfo, params object[] args);
 
     public class InterceptorBase {
 

@@ -76,7 +76,7 @@ namespace Dalravik.DB.Entity
             AreaName = SafeDBValue.GetSafeValue<string>(reader, "AreaName");
             AreaLevel = SafeDBValue.GetSafeValue<byte>(reader, "AreaLevel");
             ParentID = SafeDBValue.GetSafeValue<int>(reader, "ParentID");
-            AreaDetail = SafeDBValue.GetSafeValue<string>(reader, "AreaDetail", null);
+            AreaDetail = SafeDBValue.GetSafeValue<string>(reader, "AreaDetail", (string)null);
         }
         #endregion
     }

@@ -72,8 +72,8 @@ namespace Dalravik.DB.Entity
             OrderID = SafeDBValue.GetSafeValue<short>(reader, "OrderID",0);
             IndexShow = SafeDBValue.GetSafeValue<bool>(reader, "IndexShow",false);
             HasPic = SafeDBValue.GetSafeValue<bool>(reader, "HasPic",false);
-            Description = SafeDBValue.GetSafeValue<string>(reader, "Description",null);
-            Letter = SafeDBValue.GetSafeValue<string>(reader, "Letter",null);
+            Description = SafeDBValue.GetSafeValue<string>(reader, "Description",(string)null);
+            Letter = SafeDBValue.GetSafeValue<string>(reader, "Letter",(string)null);
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Dalravik.DB.Entity
             this.UserID = SafeDBValue.GetSafeValue<int>(reader, "UserID");
             // SourceUserID is read with null as the fallback. SourceURL and SourceIP are read
             // without an explicit fallback.
-            this.SourceUserID = SafeDBValue.GetSafeValue<string>(reader, "SourceUserID", null);
+            this.SourceUserID = SafeDBValue.GetSafeValue<string>(reader, "SourceUserID", (string)null);
             this.SourceURL = SafeDBValue.GetSafeValue<string>(reader, "SourceURL");
             this.SourceIP = SafeDBValue.GetSafeValue<string>(reader, "SourceIP");
             // Type is read as byte, so its column must map to tinyint.

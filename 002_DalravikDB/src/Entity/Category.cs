@@ -65,10 +65,10 @@ namespace Dalravik.DB.Entity
             CategoryID = SafeDBValue.GetSafeValue<int>(reader, "CategoryID");
             ParentID = SafeDBValue.GetSafeValue<int>(reader, "ParentID");
             CategoryName = SafeDBValue.GetSafeValue<string>(reader, "CategoryName");
-            CategoryEName = SafeDBValue.GetSafeValue<string>(reader, "CategoryEName", null);
+            CategoryEName = SafeDBValue.GetSafeValue<string>(reader, "CategoryEName", (string)null);
             CategoryLevel = SafeDBValue.GetSafeValue<byte>(reader, "CategoryLevel");
-            Navigation = SafeDBValue.GetSafeValue<string>(reader, "Navigation", null);
-            Keyword = SafeDBValue.GetSafeValue<string>(reader, "Keyword", null);
+            Navigation = SafeDBValue.GetSafeValue<string>(reader, "Navigation", (string)null);
+            Keyword = SafeDBValue.GetSafeValue<string>(reader, "Keyword", (string)null);
             // A NULL OrderID becomes 0 rather than null, even though the property is nullable.
             OrderID = SafeDBValue.GetSafeValue<short>(reader, "OrderID", 0);
             ScoreRule = SafeDBValue.GetSafeValue<byte>(reader, "ScoreRule");

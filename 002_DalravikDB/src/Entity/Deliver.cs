@@ -53,7 +53,7 @@ namespace Dalravik.DB.Entity
             // The DeliverID column must be tinyint so it matches the byte type used here.
             this.DeliverID = SafeDBValue.GetSafeValue<byte>(reader, "DeliverID");
             this.DeliverName = SafeDBValue.GetSafeValue<string>(reader, "DeliverName");
-            this.DeliverDesc = SafeDBValue.GetSafeValue<string>(reader, "DeliverDesc", null);
+            this.DeliverDesc = SafeDBValue.GetSafeValue<string>(reader, "DeliverDesc", (string)null);
         }
     }
 }

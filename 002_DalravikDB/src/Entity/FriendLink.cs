@@ -75,7 +75,7 @@ namespace Dalravik.DB.Entity
             this.OrderID = SafeDBValue.GetSafeValue<short>(reader, "OrderID");
             // Logo may be null in the database; in that case it becomes null here instead of an
             // empty value.
-            this.Logo = SafeDBValue.GetSafeValue<string>(reader, "Logo", null);
+            this.Logo = SafeDBValue.GetSafeValue<string>(reader, "Logo", (string)null);
             this.LinkDate = SafeDBValue.GetSafeValue<DateTime>(reader, "LinkDate");
         }
     }

@@ -182,7 +182,7 @@ namespace Dalravik.DB.Entity
             Age = SafeDBValue.GetSafeValue<byte>(reader, "Age");
             Education = SafeDBValue.GetSafeValue<string>(reader, "Education");
             Occupation = SafeDBValue.GetSafeValue<string>(reader, "Occupation");
-            Nation = SafeDBValue.GetSafeValue<string>(reader, "Nation", null);
+            Nation = SafeDBValue.GetSafeValue<string>(reader, "Nation", (string)null);
             City = SafeDBValue.GetSafeValue<string>(reader, "City");
             Constellation = SafeDBValue.GetSafeValue<string>(reader, "Constellation");
             Hobby = SafeDBValue.GetSafeValue<string>(reader, "Hobby");
@@ -191,13 +191,13 @@ namespace Dalravik.DB.Entity
             RealName = SafeDBValue.GetSafeValue<string>(reader, "RealName");
             BirthDate = SafeDBValue.GetSafeValue<DateTime>(reader, "BirthDate");
             IDCard = SafeDBValue.GetSafeValue<string>(reader, "IDCard");
-            Birthplace = SafeDBValue.GetSafeValue<string>(reader, "Birthplace", null);
-            Company = SafeDBValue.GetSafeValue<string>(reader, "Company", null);
+            Birthplace = SafeDBValue.GetSafeValue<string>(reader, "Birthplace", (string)null);
+            Company = SafeDBValue.GetSafeValue<string>(reader, "Company", (string)null);
             HomeAddress = SafeDBValue.GetSafeValue<string>(reader, "HomeAddress");
-            Mobile = SafeDBValue.GetSafeValue<string>(reader, "Mobile", null);
+            Mobile = SafeDBValue.GetSafeValue<string>(reader, "Mobile", (string)null);
             Telephone = SafeDBValue.GetSafeValue<string>(reader, "Telephone");
             EMail = SafeDBValue.GetSafeValue<string>(reader, "EMail");
-            QQ = SafeDBValue.GetSafeValue<string>(reader, "QQ", null);
+            QQ = SafeDBValue.GetSafeValue<string>(reader, "QQ", (string)null);
             // VoteNum, OrderID and CurrRank are read as stored; nothing here recomputes rank from
             // votes.
             VoteNum = SafeDBValue.GetSafeValue<int>(reader, "VoteNum");

@@ -182,7 +182,7 @@ namespace Dalravik.DB.Entity
             // RequestTime is read without an explicit fallback, unlike RequestContent, which
             // passes null so an empty value stays null.
             RequestTime = SafeDBValue.GetSafeValue<string>(reader, "RequestTime");
-            RequestContent = SafeDBValue.GetSafeValue<string>(reader, "RequestContent", null);
+            RequestContent = SafeDBValue.GetSafeValue<string>(reader, "RequestContent", (string)null);
             OrderSocre = SafeDBValue.GetSafeValue<int>(reader, "OrderSocre");
             ShowPrice = SafeDBValue.GetSafeValue<bool>(reader, "ShowPrice");
             // OrderType is read after the other fields; the column order in the query does not
@@ -191,6 +191,25 @@ namespace Dalravik.DB.Entity
             // WareHouse is a short and defaults to 0 when the column is null.
             WareHouse = SafeDBValue.GetSafeValue<short>(reader, "WareHouse");
         }
+    }
+
+    /// <summary>
+    /// 订单状态
+    /// </summary>
+    public enum OrderStatusCode : byte
+    {
+        /// <summary>
+        /// 待确认
+        /// </summary>
+        WaitConfirm = 1,
+        /// <summary>
+        /// 完成
+        /// </summary>
+        Finish = 5,
+        /// <summary>
+        /// 取消
+        /// </summary>
+        Cancel = 10
     }
 
     /// <summary>

@@ -71,9 +71,9 @@ namespace Dalravik.DB.Entity
             // after mapping.
             this.OrderPaymentGroup = SafeDBValue.GetSafeValue<byte>(reader, "OrderPaymentGroup", (byte)0);
             // The gateway code and picture stay null when the column is NULL.
-            this.Bankcode = SafeDBValue.GetSafeValue<string>(reader, "Bankcode", null);
+            this.Bankcode = SafeDBValue.GetSafeValue<string>(reader, "Bankcode", (string)null);
             this.Disable = SafeDBValue.GetSafeValue<bool>(reader, "Disable");
-            this.OrderPaymentPic = SafeDBValue.GetSafeValue<string>(reader, "OrderPaymentPic", null);
+            this.OrderPaymentPic = SafeDBValue.GetSafeValue<string>(reader, "OrderPaymentPic", (string)null);
             this.ListOrderID= SafeDBValue.GetSafeValue<byte>(reader,"ListOrderID", (byte)0);
         }
     }

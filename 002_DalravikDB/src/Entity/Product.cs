@@ -106,10 +106,10 @@ namespace Dalravik.DB.Entity
             ProductName = SafeDBValue.GetSafeValue<String>(reader, "ProductName");
             // Optional text columns pass null as the fallback. Required ones like ProductName pass
             // none.
-            ProductEName = SafeDBValue.GetSafeValue<String>(reader, "ProductEName", null);
-            ProductDesc = SafeDBValue.GetSafeValue<String>(reader, "ProductDesc", null);
-            ProductSpec = SafeDBValue.GetSafeValue<String>(reader, "ProductSpec", null);
-            KeyWord = SafeDBValue.GetSafeValue<String>(reader, "KeyWord",null);
+            ProductEName = SafeDBValue.GetSafeValue<String>(reader, "ProductEName", (string)null);
+            ProductDesc = SafeDBValue.GetSafeValue<String>(reader, "ProductDesc", (string)null);
+            ProductSpec = SafeDBValue.GetSafeValue<String>(reader, "ProductSpec", (string)null);
+            KeyWord = SafeDBValue.GetSafeValue<String>(reader, "KeyWord",(string)null);
             BrandID = SafeDBValue.GetSafeValue<Int32>(reader, "BrandID");
             CategoryID = SafeDBValue.GetSafeValue<Int32>(reader, "CategoryID");
             ListOrderID = SafeDBValue.GetSafeValue<Int16>(reader, "ListOrderID");
@@ -119,13 +119,13 @@ namespace Dalravik.DB.Entity
             // The dimension and weight reads give 0 as the fallback while their properties are
             // nullable. Code that needs "unknown" cannot rely on HasValue after this method.
             NetWeight = SafeDBValue.GetSafeValue<Decimal>(reader, "NetWeight",0);
-            UnitDesc = SafeDBValue.GetSafeValue<String>(reader, "UnitDesc", null);
+            UnitDesc = SafeDBValue.GetSafeValue<String>(reader, "UnitDesc", (string)null);
             AllowSale = SafeDBValue.GetSafeValue<Boolean>(reader, "AllowSale");
             AllowPO = SafeDBValue.GetSafeValue<Boolean>(reader, "AllowPO");
             MarketPrice = SafeDBValue.GetSafeValue<Decimal>(reader, "MarketPrice");
-            ProductColor = SafeDBValue.GetSafeValue<String>(reader, "ProductColor", null);
-            ProductStyle = SafeDBValue.GetSafeValue<String>(reader, "ProductStyle", null);
-            ProductSeason = SafeDBValue.GetSafeValue<String>(reader, "ProductSeason", null);
+            ProductColor = SafeDBValue.GetSafeValue<String>(reader, "ProductColor", (string)null);
+            ProductStyle = SafeDBValue.GetSafeValue<String>(reader, "ProductStyle", (string)null);
+            ProductSeason = SafeDBValue.GetSafeValue<String>(reader, "ProductSeason", (string)null);
             ProductLength = SafeDBValue.GetSafeValue<Decimal>(reader, "ProductLength",0);
             ProductWidth = SafeDBValue.GetSafeValue<Decimal>(reader, "ProductWidth", 0);
             ProductHeight = SafeDBValue.GetSafeValue<Decimal>(reader, "ProductHeight", 0);
@@ -135,15 +135,15 @@ namespace Dalravik.DB.Entity
             BoxLength = SafeDBValue.GetSafeValue<Decimal>(reader, "BoxLength", 0);
             BoxWidth = SafeDBValue.GetSafeValue<Decimal>(reader, "BoxWidth", 0);
             BoxHeight = SafeDBValue.GetSafeValue<Decimal>(reader, "BoxHeight", 0);
-            ProductionAreas = SafeDBValue.GetSafeValue<String>(reader, "ProductionAreas", null);
-            BoxType = SafeDBValue.GetSafeValue<String>(reader, "BoxType", null );
+            ProductionAreas = SafeDBValue.GetSafeValue<String>(reader, "ProductionAreas", (string)null);
+            BoxType = SafeDBValue.GetSafeValue<String>(reader, "BoxType", (string)null );
             ShelfLifeType = SafeDBValue.GetSafeValue<Byte>(reader, "ShelfLifeType");
             ShelfLife = SafeDBValue.GetSafeValue<Int16>(reader, "ShelfLife", 0);
-            TextDesc = SafeDBValue.GetSafeValue<String>(reader, "TextDesc", null);
+            TextDesc = SafeDBValue.GetSafeValue<String>(reader, "TextDesc", (string)null);
             ReturnsDays = SafeDBValue.GetSafeValue<Int16>(reader, "ReturnsDays", 0);
             ReplacementDays = SafeDBValue.GetSafeValue<Int16>(reader, "ReplacementDays", 0);
             RepairDays = SafeDBValue.GetSafeValue<Int16>(reader, "RepairDays", 0);
-            StorageTemperature = SafeDBValue.GetSafeValue<String>(reader, "StorageTemperature", null);
+            StorageTemperature = SafeDBValue.GetSafeValue<String>(reader, "StorageTemperature", (string)null);
             PrepareDays = SafeDBValue.GetSafeValue<Byte>(reader, "PrepareDays", 0);
             ExtendDays = SafeDBValue.GetSafeValue<Byte>(reader, "ExtendDays");
             IsFragile = SafeDBValue.GetSafeValue<Boolean>(reader, "IsFragile");
@@ -151,7 +151,7 @@ namespace Dalravik.DB.Entity
             IsPrecious = SafeDBValue.GetSafeValue<Boolean>(reader, "IsPrecious");
             IsLiquid = SafeDBValue.GetSafeValue<Boolean>(reader, "IsLiquid");
             IsPollution = SafeDBValue.GetSafeValue<Boolean>(reader, "IsPollution");
-            ProviderType = SafeDBValue.GetSafeValue<String>(reader, "ProviderType", null);
+            ProviderType = SafeDBValue.GetSafeValue<String>(reader, "ProviderType", (string)null);
             TaxRate = SafeDBValue.GetSafeValue<Decimal>(reader, "TaxRate");
             // ConsignmentType and ConsignmentCommission both fall back to 0, so a product that is
             // not consigned reads as type 0 with commission 0.

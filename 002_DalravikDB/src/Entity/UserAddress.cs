@@ -47,13 +47,13 @@ namespace Dalravik.DB.Entity
         {
             this.UserAddressID = SafeDBValue.GetSafeValue<int>(reader, "UserAddressID");
             this.UserID = SafeDBValue.GetSafeValue<int>(reader, "UserID");
-            this.AddressTitle = SafeDBValue.GetSafeValue<string>(reader, "AddressTitle", null);
+            this.AddressTitle = SafeDBValue.GetSafeValue<string>(reader, "AddressTitle", (string)null);
             this.RealName = SafeDBValue.GetSafeValue<string>(reader, "RealName");
             this.AreaID = SafeDBValue.GetSafeValue<int>(reader, "AreaID");
             this.Address = SafeDBValue.GetSafeValue<string>(reader, "Address");
-            this.Email = SafeDBValue.GetSafeValue<string>(reader, "Email", null);
-            this.Telephone = SafeDBValue.GetSafeValue<string>(reader, "Telephone", null);
-            this.Cellphone = SafeDBValue.GetSafeValue<string>(reader, "Cellphone", null);
+            this.Email = SafeDBValue.GetSafeValue<string>(reader, "Email", (string)null);
+            this.Telephone = SafeDBValue.GetSafeValue<string>(reader, "Telephone", (string)null);
+            this.Cellphone = SafeDBValue.GetSafeValue<string>(reader, "Cellphone", (string)null);
             this.ZipCode = SafeDBValue.GetSafeValue<string>(reader, "ZipCode");
             this.IsDefault = SafeDBValue.GetSafeValue<bool>(reader, "IsDefault");
 

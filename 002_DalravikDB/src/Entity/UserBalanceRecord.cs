@@ -93,7 +93,7 @@ namespace Dalravik.DB.Entity
             this.AfterAmount = SafeDBValue.GetSafeValue<decimal>(reader, "AfterAmount");
             // A NULL OrderID becomes 0, not null, so a record with no order has the value 0.
             this.OrderID = SafeDBValue.GetSafeValue<int>(reader, "OrderID",0);
-            this.CashCardID = SafeDBValue.GetSafeValue<string>(reader, "CashCardID", null);
+            this.CashCardID = SafeDBValue.GetSafeValue<string>(reader, "CashCardID", (string)null);
             // A NULL CurrSocer also becomes 0, so the nullable property is never null after
             // mapping.
             this.CurrSocer = SafeDBValue.GetSafeValue<decimal>(reader, "CurrSocer", 0);

@@ -78,7 +78,7 @@ namespace Dalravik.DB.Entity
             this.RecordTime = SafeDBValue.GetSafeValue<DateTime>(reader, "RecordTime");
             this.OrderID = SafeDBValue.GetSafeValue<int>(reader, "OrderID", 0);
             // TypeName is read with null as the fallback.
-            this.TypeName = SafeDBValue.GetSafeValue<string>(reader, "TypeName", null);
+            this.TypeName = SafeDBValue.GetSafeValue<string>(reader, "TypeName", (string)null);
         }
     }
 }
