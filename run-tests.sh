@@ -3,6 +3,9 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# One run at a time on a machine: the tests start the stand-in on a fixed port.
+exec 9>/tmp/dalravik-tests.lock
+flock 9
 dotnet build stubs/SqlServer -c Release -nologo -v q
 dotnet build tests/Dalravik.Tests -nologo -v q
 runner=$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe)
