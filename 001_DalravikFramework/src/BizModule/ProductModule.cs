@@ -218,9 +218,9 @@ namespace Dalravik.Framework.BizModule
             IList<ProductGift> productGiftList = pService.GetGiftList();
             IList<DataViewRecord> giftList = new System.Collections.ObjectModel.Collection<DataViewRecord>();
             // A gift rule applies only inside its date window, while its pool is above zero, and
-            // when both the price and the quantity bought reach BuyQuantity. DateTime.Now is read
-            // separately for each bound.
-            IList<ProductGift> filterProductGiftList = productGiftList.Where(pg => pg.ProductID == productID && pg.StartDate <= DateTime.Now && pg.EndDate >= DateTime.Now && pg.TotalQuantity > 0 && constPrice >= pg.BuyQuantity && quantity >= pg.BuyQuantity).ToList();
+            // when the price reaches BuyPrice and the quantity bought reaches BuyQuantity. DateTime.Now
+            // is read separately for each bound.
+            IList<ProductGift> filterProductGiftList = productGiftList.Where(pg => pg.ProductID == productID && pg.StartDate <= DateTime.Now && pg.EndDate >= DateTime.Now && pg.TotalQuantity > 0 && constPrice >= pg.BuyPrice && quantity >= pg.BuyQuantity).ToList();
             foreach (ProductGift productGift in filterProductGiftList)
             {
                 Product giftProduct = pService.GetGiftProduct(productGift.GiftProduct);
@@ -230,9 +230,9 @@ namespace Dalravik.Framework.BizModule
                 // Whole number of times the buy threshold is met, rounded down: buying 7 with a
                 // BuyQuantity of 3 gives 2.
                 int times = (int)Math.Floor((double)quantity / (double)productGift.BuyQuantity);
-                // A cumulative gift gives GiftQuantity once, whatever the count bought. Otherwise
-                // the gift scales with times: 2 times at GiftQuantity 2 gives 4.
-                int giftQuantity = productGift.IsCumulation == true ? productGift.GiftQuantity : productGift.GiftQuantity * times;
+                // A cumulative gift scales with times: 2 times at GiftQuantity 2 gives 4. Otherwise
+                // it gives GiftQuantity once, whatever the count bought.
+                int giftQuantity = productGift.IsCumulation == true ? productGift.GiftQuantity * times : productGift.GiftQuantity;
                 // The gift quantity is capped by the promotion's remaining TotalQuantity, so a
                 // large purchase never promises more than the pool holds.
                 if (giftQuantity > productGift.TotalQuantity)

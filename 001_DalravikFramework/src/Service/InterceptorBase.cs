@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.ExceptionServices;
 
 namespace Dalravik.Framework.Service {
 
@@ -60,7 +61,12 @@ namespace Dalravik.Framework.Service {
 
         public object FinalMethodCall(MethodInfo methodInfo, params object[] args) {
 
-            return _finalMethodDelegate.Method.Invoke(_finalMethodDelegate.Target, args);
+            try {
+                return _finalMethodDelegate.Method.Invoke(_finalMethodDelegate.Target, args);
+            } catch (TargetInvocationException e) {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();//调用方收到原方法的异常（如 BeanException）
+                throw;
+            }
         }
 
     }

@@ -165,9 +165,10 @@ namespace Dalravik.Framework.Service {
 
             for (int j = 0; j < methodArgs.Length; j++) {
                 gen.Emit(OpCodes.Ldc_I4, j);//把 arg_j索引值放入栈顶
-                gen.Emit(OpCodes.Ldtoken, methodArgs[j]);//为arg_m创建一个RuntimeTypeHandle，并把其放入栈顶
+                gen.Emit(OpCodes.Ldtoken, methodArgs[j].IsByRef ? methodArgs[j].GetElementType() : methodArgs[j]);//为arg_m创建一个RuntimeTypeHandle，并把其放入栈顶
                 gen.Emit(OpCodes.Call, typeof(Type).GetMethod("GetTypeFromHandle",
                 new Type[] { typeof(RuntimeTypeHandle) }));//从栈顶RuntimeTypeHandle对象创建其类型，并把此类型放入栈顶
+                if (methodArgs[j].IsByRef) gen.Emit(OpCodes.Callvirt, typeof(Type).GetMethod("MakeByRefType"));//ref/out 参数的类型
                 gen.Emit(OpCodes.Stelem_Ref);//将arg_m的类型存入localArgs类型数组中下标为arg_j索引值的数组元素中
                 gen.Emit(OpCodes.Ldloc, localArgs);//在栈顶放入localArgs，以便下一次循环赋值
             }
@@ -192,13 +193,24 @@ namespace Dalravik.Framework.Service {
             for (int h = 0; h < methodArgs.Length; h++) {
                 gen.Emit(OpCodes.Ldc_I4, h);//把 arg_h索引值放入栈顶
                 gen.Emit(OpCodes.Ldarg, h + 1);//将参数arg_h放入栈顶
-                gen.Emit(OpCodes.Box, methodArgs[h]);//将arg_h装箱放入栈顶
+                if (methodArgs[h].IsByRef) gen.Emit(OpCodes.Ldobj, methodArgs[h].GetElementType());//ref/out 参数取其值
+                gen.Emit(OpCodes.Box, methodArgs[h].IsByRef ? methodArgs[h].GetElementType() : methodArgs[h]);//将arg_h装箱放入栈顶
                 gen.Emit(OpCodes.Stelem_Ref);//将arg_n元素存入localParms的数组中的arg_h位置的元素中
                 gen.Emit(OpCodes.Ldloc, localParms);//在栈顶放入localParms
             }
 
             gen.Emit(OpCodes.Call, typeof(InterceptorBase).GetMethod("Call",
             new Type[] { typeof(MethodInfo), typeof(MulticastDelegate), typeof(object[]) }));//调用InterceptorBase.Call方法，从栈顶（当前栈顶的是：localMet, 对象本身，方法委托字段，参数长度，参数localParms）中弹出参数
+
+            for (int h = 0; h < methodArgs.Length; h++) {//ref/out 参数：将 localParms 中的新值写回
+                if (!methodArgs[h].IsByRef) continue;
+                gen.Emit(OpCodes.Ldarg, h + 1);
+                gen.Emit(OpCodes.Ldloc, localParms);
+                gen.Emit(OpCodes.Ldc_I4, h);
+                gen.Emit(OpCodes.Ldelem_Ref);
+                gen.Emit(OpCodes.Unbox_Any, methodArgs[h].GetElementType());
+                gen.Emit(OpCodes.Stobj, methodArgs[h].GetElementType());
+            }
 
             if (method.ReturnType.Equals(typeof(void))) {
                 gen.Emit(OpCodes.Pop);//如果返回类型是void时，弹出测试数据
@@ -212,6 +224,8 @@ namespace Dalravik.Framework.Service {
             ConstructorBuilder constructor = this._proxyTypeBuilder.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, null);
 
             ILGenerator gen = constructor.GetILGenerator();
+            gen.Emit(OpCodes.Ldarg_0);
+            gen.Emit(OpCodes.Call, this._baseType.GetConstructor(Type.EmptyTypes));
             for (int i = 0; i < this._fieldDelegateBuilders.Length; i++) {
 
                 gen.Emit(OpCodes.Ldarg_0);

@@ -1,5 +1,11 @@
 using System;
+using System.Configuration;
+using System.Linq;
 using System.Runtime.Serialization;
+using System.Web.Hosting;
+using System.Web.Script.Serialization;
+using System.Xml;
+using System.Xml.Serialization;
 namespace Dalravik.Framework.ValidManager
 {
     /// <summary>
@@ -50,22 +56,27 @@ namespace Dalravik.Framework.ValidManager
         /// <returns></returns>
         public static ValidRule GetRule(string groupName, string ruleKey)
         {
-            // Always returns a new default rule; neither argument is read.
-            return new ValidRule();
+            return Groups[groupName].Rules[ruleKey];
         }
         /// <summary>
         /// 静态构造函数
         /// </summary>
         static ValidManager()
         {
-            // The group collection is created empty and nothing shown adds to it.
-            Groups = new ValidGroupCollection();
+            // appSettings["ValidRulesFile"] names the rules file, a virtual path such as
+            // "~/App_Data/valid.xml": <groups><group name=".."><rule key=".." ..>..</rule></group></groups>
+            using (XmlReader reader = XmlReader.Create(HostingEnvironment.MapPath(ConfigurationManager.AppSettings["ValidRulesFile"])))
+            {
+                Groups = (ValidGroupCollection)new XmlSerializer(typeof(ValidGroupCollection), new XmlRootAttribute("groups")).Deserialize(reader);
+            }
         }
 
+        /// <summary>
+        /// 分组及规则的 JSON：{ 分组名: { 规则Key: 规则 } }，正则表达式为 ECMAScript
+        /// </summary>
         public static string SerializationJSON()
         {
-            // Always returns null.
-            return null;
+            return new JavaScriptSerializer().Serialize(Groups.ToDictionary(g => g.Name, g => g.Rules.ToDictionary(r => r.Key)));
         }
     }
 }

@@ -5,7 +5,7 @@ namespace Dalravik.Framework.ValidManager
     /// <summary>
     /// 校验分组
     /// </summary>
-    [XmlRoot("group")]
+    [XmlRoot("group"), XmlType("group")]
     public class ValidGroup
     {
         /// <summary>

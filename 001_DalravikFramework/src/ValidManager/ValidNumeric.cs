@@ -59,5 +59,21 @@ namespace Dalravik.Framework.ValidManager
         /// </summary>
         [XmlAttribute("max")]
         public double MaxValue { get; set; }
+
+        /// <summary>
+        /// 数值是否符合规则（大于、大于等于比较 min，小于、小于等于比较 max）
+        /// </summary>
+        public bool Valid(double value)
+        {
+            switch (ValidType)
+            {
+                case NumericValueType.Between: return value >= MinValue && value <= MaxValue;
+                case NumericValueType.NotBetween: return value < MinValue || value > MaxValue;
+                case NumericValueType.GreaterThan: return value > MinValue;
+                case NumericValueType.LessThen: return value < MaxValue;
+                case NumericValueType.EqualGreaterThan: return value >= MinValue;
+                default: return value <= MaxValue;
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using System.Web.Script.Serialization;
 using System.Xml.Serialization;
 
 namespace Dalravik.Framework.ValidManager
@@ -17,7 +18,7 @@ namespace Dalravik.Framework.ValidManager
         [XmlAttribute("error")]
         public string Error { get; set; }
 
-        [XmlIgnore]
+        [XmlIgnore, ScriptIgnore]
         public Regex Regular
         {
             get

@@ -28,17 +28,15 @@ namespace Dalravik.Framework.Web
                     // Masking with int.MaxValue clears the sign bit, so the modulo results below
                     // are never negative.
                     chCode = BitConverter.ToInt32(buffer, 0) & int.MaxValue;
-                    // The parity of the same random value decides digit or letter, so each is
-                    // about equally likely.
+                    // The parity of the random value decides digit or letter, so each is about
+                    // equally likely; the rest of the value picks the character.
                     if (chCode % 2 == 0)
                     {
-                        chJ = (char)('0' + (char)(chCode % 10));
+                        chJ = (char)('0' + (char)(chCode / 2 % 10));
                     }
                     else
                     {
-                        // An odd chCode always gives an odd chCode % 26, so only every other
-                        // letter, starting from B, can be produced.
-                        chJ = (char)('A' + (char)(chCode % ('Z' - 'A' + 1)));
+                        chJ = (char)('A' + (char)(chCode / 2 % ('Z' - 'A' + 1)));
                     }
                     s += chJ.ToString();
                 }

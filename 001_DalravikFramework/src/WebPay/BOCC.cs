@@ -17,7 +17,7 @@ namespace Dalravik.Framework.WebPay
             CommWebPayModule.InserNewWebPayRecord(orderId, orderID);
             #region 数据组装.
             string interfaceVersion = "1.0.0.0";//接口版本号　
-            string orderid = orderId.ToString();
+            string orderid = orderID.ToString();//PayTransId, which DealWithReturn looks up
             string orderDate, orderTime;
             orderDate = DateTime.Now.ToString("yyyyMMdd");
             orderTime = DateTime.Now.ToString("HHmmss");

@@ -1,0 +1,43 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using Dalravik.DB.SqlGateway;
+
+namespace Dalravik.Tests.Content
+{
+    /// <summary>Parameterised SQL for this folder's test data: values are passed as @p0, @p1, ...</summary>
+    internal static class ContentDb
+    {
+        public static int Exec(string sql, params object[] values)
+        {
+            return SqlGateway.CreateInstance().ExecuteNonQuery(sql, CommandType.Text, Params(values));
+        }
+
+        public static T Scalar<T>(string sql, params object[] values)
+        {
+            return SqlGateway.CreateInstance().ExecuteScalar<T>(sql, CommandType.Text, Params(values));
+        }
+
+        /// <summary>The rows as "a:b c:d", columns joined by ':' and rows by ' '.</summary>
+        public static string Rows(string sql, params object[] values)
+        {
+            DataTable table = SqlGateway.CreateInstance().SelectDataSet(sql, CommandType.Text, Params(values)).Tables[0];
+            return string.Join(" ", table.AsEnumerable().Select(r => string.Join(":", r.ItemArray)));
+        }
+
+        /// <summary>A new order of the user; productQuantities are product id, quantity pairs for its lines.</summary>
+        public static int Order(int user, int orderStatus, int paymentStatus, params int[] productQuantities)
+        {
+            int id = Scalar<int>("insert into Orders (OrderUser, OrderStatus, PaymentType, PaymentStatus, UserAddress, DeliverID) values (@p0, @p1, 1, @p2, 0, 1); select cast(scope_identity() as int)", user, orderStatus, paymentStatus);
+            for (int i = 0; i < productQuantities.Length; i += 2)
+                Exec("insert into OrderDetail (OrderID, ProductID, UnitPrice, Quantity, Amount) values (@p0, @p1, 1, @p2, @p2)", id, productQuantities[i], productQuantities[i + 1]);
+            return id;
+        }
+
+        private static SqlParameter[] Params(object[] values)
+        {
+            return values.Select((v, i) => new SqlParameter("@p" + i, v ?? DBNull.Value)).ToArray();
+        }
+    }
+}

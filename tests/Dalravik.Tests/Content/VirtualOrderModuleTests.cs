@@ -1,0 +1,76 @@
+using System;
+using System.Data;
+using System.Linq;
+using Dalravik.Framework.BizModule;
+using Xunit;
+
+namespace Dalravik.Tests.Content
+{
+    /// <summary>Job 20: virtual (recharge) orders and delivery waves.</summary>
+    [Collection("Database")]
+    public class VirtualOrderModuleTests
+    {
+        private static readonly Lazy<bool> Seeded = new Lazy<bool>(() =>
+        {
+            // Product, warehouse-80 stock, then its shelf rows (shelf, LPN, quantity).
+            foreach (var p in new[] { new object[] { 80401, 5, "P8S1", 80001, 3, "P8S2", 80002, 2 }, new object[] { 80402, 1, "P8S3", 80003, 1 },
+                                      new object[] { 80403, 1, "P8S4", 80004, 1 }, new object[] { 80404, 10, "P8S5", 80005, 10 } })
+            {
+                ContentDb.Exec("insert into Product (ProductID, ProductName, ProductSpec, CategoryID, SalePrice) values (@p0, @p1, '50 yuan', 0, 50)", p[0], "P8 card " + p[0]);
+                ContentDb.Exec("insert into Inventory (ProductID, WareHouse, Inventory) values (@p0, 80, @p1)", p[0], p[1]);
+                for (int i = 2; i < p.Length; i += 3)
+                    ContentDb.Exec("insert into ShelfDetail (ShelfID, LPNID, WareHouse, ProductID, Quantity, ReceivingPrice) values (@p0, @p1, 80, @p2, @p3, 9.5)", p[i], p[i + 1], p[0], p[i + 2]);
+            }
+            return true;
+        });
+
+        private readonly VirtualOrderModule module = BizModule.CreateModule<VirtualOrderModule>();
+
+        public VirtualOrderModuleTests()
+        {
+            Assert.True(Seeded.Value);
+        }
+
+        private static int RechargeOrder(int productID, int quantity)
+        {
+            int order = ContentDb.Order(80401, 2, 3, productID, quantity);
+            ContentDb.Exec("insert into RechargeOrder (OrderID, RechargeNumber, RechargeStatus) values (@p0, '13800000000', 1)", order);
+            return order;
+        }
+
+        [Fact]
+        public void WaveTakesTheOrdersOffTheShelvesAndFinishesThem()
+        {
+            int first = RechargeOrder(80401, 2), second = RechargeOrder(80401, 2);
+            Assert.Contains(module.SearchVirtualOrderList(0, "", "").AsEnumerable(), r => (int)r["OrderID"] == second);
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            Assert.Contains(module.SearchVirtualOrderList(1, today, today).AsEnumerable(), r => (int)r["OrderID"] == first && (string)r["RechargeNumber"] == "13800000000");
+            Assert.DoesNotContain(module.SearchVirtualOrderList(2, "", "").AsEnumerable(), r => (int)r["OrderID"] == first);
+
+            module.InsertVirtualWaveInfo(1, 1, "p8", "p8", 2, 4, new[] { first.ToString(), second.ToString() }, 80);
+
+            int wave = ContentDb.Scalar<int>("select WaveID from WaveOrder where OrderID = @p0", first);
+            Assert.Equal(wave, ContentDb.Scalar<int>("select WaveID from WaveOrder where OrderID = @p0", second));
+            Assert.Equal(4, ContentDb.Scalar<int>("select Quantity from Wave where WaveID = @p0", wave));
+            Assert.Equal("P8S1:3 P8S2:1", ContentDb.Rows("select ShelfID, sum(Quantity) from WaveDetail where WaveID = @p0 group by ShelfID order by ShelfID", wave));
+            Assert.Equal("1 P8S2:1", ContentDb.Rows("select Inventory from Inventory where ProductID = 80401") + " " + ContentDb.Rows("select ShelfID, Quantity from ShelfDetail where ProductID = 80401"));
+            Assert.Equal(5, ContentDb.Scalar<int>("select OrderStatus from Orders where OrderID = @p0", second));
+            Assert.Equal(2, ContentDb.Scalar<int>("select RechargeStatus from RechargeOrder where OrderID = @p0", first));
+        }
+
+        [Theory]
+        [InlineData(2, new[] { 80402, 2 })]
+        [InlineData(3, new[] { 80403, 2, 80404, 1 })] // the first order is short, the last is not
+        public void WaveIsRefusedWhenStockDoesNotCoverIt(int quantityAll, int[] productQuantities)
+        {
+            var orders = Enumerable.Range(0, productQuantities.Length / 2).Select(i => RechargeOrder(productQuantities[2 * i], productQuantities[2 * i + 1])).ToArray();
+            string stock = ContentDb.Rows("select ProductID, Inventory from Inventory where ProductID in (80402, 80403, 80404) order by ProductID");
+
+            module.InsertVirtualWaveInfo(1, 1, "p8", "p8", orders.Length, quantityAll, orders.Select(o => o.ToString()).ToArray(), 80);
+
+            Assert.Equal(0, ContentDb.Scalar<int>("select count(*) from WaveOrder where OrderID in (@p0, @p1)", orders[0], orders.Last()));
+            Assert.Equal(stock, ContentDb.Rows("select ProductID, Inventory from Inventory where ProductID in (80402, 80403, 80404) order by ProductID"));
+            Assert.Equal("2:2", ContentDb.Rows("select o.OrderStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", orders.Last()));
+        }
+    }
+}

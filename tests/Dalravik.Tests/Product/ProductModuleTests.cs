@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using Dalravik.DB.Entity;
+using Dalravik.DB.SqlGateway;
+using Dalravik.Framework;
+using Dalravik.Framework.BizModule;
+using Xunit;
+
+namespace Dalravik.Tests.Product
+{
+    /// <summary>Jobs 1-3: product detail and prices, product lists, gifts and buying limits.</summary>
+    [Collection("Database")]
+    public class ProductModuleTests
+    {
+        private static int orderID;
+
+        // Ids 50001-50099 belong to these tests. Products: 50001 steel kettle (promotion, group-buy
+        // tier, stock in two warehouses), 50002 glass kettle (fixed stock, one tier), 50003 teapot
+        // (promotion, two tiers, no stock row), 50004 gift cup (stock 3), 50005 gift card (SaleType 3,
+        // not on sale), 50006 not on sale.
+        private static readonly Lazy<bool> Seeded = new Lazy<bool>(() =>
+        {
+            DateTime from = DateTime.Now.AddDays(-1), to = DateTime.Now.AddDays(10);
+            Exec("insert into Category (CategoryID, ParentID, CategoryName, CategoryLevel) values (50001, 0, 'P5 top', 1), (50002, 50001, 'P5 sub', 2), (50003, 0, 'P5 gifts', 1)");
+            Exec("insert into Brand (BrandID, BrandName) values (50001, 'P5 brand A'), (50002, 'P5 brand B')");
+            Exec("insert into ProviderType (ProviderTypeID, ProviderTypeName, StableInventory, StableNumber) values (231, 'P5 fixed', 1, 999), (232, 'P5 live', 0, 0)");
+            const string product = "insert into Product (ProductID, ProductName, CategoryID, BrandID, SaleType, SalePrice, ListOrderID, UnitWeight, AllowSale) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)";
+            Exec(product, 50001, "P5 zorvik kettle steel", 50001, 50001, 232, 100m, 1, 1.5m, true);
+            Exec(product, 50002, "P5 zorvik kettle glass", 50002, 50002, 231, 60m, 2, 0.5m, true);
+            Exec(product, 50003, "P5 zorvik teapot", 50001, 50001, 232, 40m, 3, 1m, true);
+            Exec(product, 50004, "P5 gift cup", 50003, 50001, 232, 5m, 1, 0.2m, true);
+            Exec(product, 50005, "P5 gift card", 50003, 50001, 3, 1m, 2, 0m, false);
+            Exec(product, 50006, "P5 zorvik hidden", 50001, 50001, 232, 10m, 4, 0m, false);
+            Exec("insert into ProductPicture (PicID, ProductID, OrderID, Size80) values (50002, 50001, 2, 0), (50001, 50001, 1, 1)");
+            Exec("insert into Inventory (ProductID, WareHouse, Inventory) values (50001, 50001, 7), (50001, 50002, 3), (50004, 50001, 3)");
+            const string promotion = "insert into SalePromotion (SalePromotionID, ProductID, SalePromotionPrice, AllowQuantity, BuyNumType, StartTime, EndTime, PromotionStatus) values (@p0, @p1, @p2, 2, 1, @p3, @p4, 1)";
+            Exec(promotion, 50001, 50001, 80m, from, to);
+            Exec(promotion, 50003, 50003, 30m, from, to);
+            Exec("insert into SalePromotionExtend (SalePromotionID, AllowTotalNum, PanicbuyGroup) values (50001, 10, 3)");
+            Exec("insert into GroupBuy (GroupID, ProductID, GroupTitle, SalePrice, StartDate, EndDate, GroupState) values (50001, 50001, 'P5', 70, @p0, @p1, 2), (50002, 50002, 'P5', 55, @p0, @p1, 2), (50003, 50003, 'P5', 35, @p0, @p1, 2)", from, to);
+            Exec("insert into GroupBuyTier (GroupID, BuyPrice, AllowQuantity) values (50001, 70, 5), (50002, 55, 4), (50003, 35, 3), (50003, 33, 6)");
+            Exec("insert into ProductGroup (ProductGroupID, GroupName, GroupPrice, GroupState, StartDate, EndDate) values (50001, 'P5 set', 150, 2, @p0, @p1)", from, to);
+            Exec("insert into ProductGroupDetail (ProductGroupID, ProductID, ProductQuantity) values (50001, 50001, 1), (50001, 50002, 2)");
+            // 50001: cumulative gift card, 50002: gift cup once per purchase, 50003: spend 500.
+            const string gift = "insert into ProductGifts (GiftID, ProductID, GiftProduct, BuyPrice, BuyQuantity, GiftQuantity, StartDate, EndDate, TotalQuantity, GiftState, IsCumulation) values (@p0, 50003, @p1, @p2, @p3, 2, @p4, @p5, @p6, 2, @p7)";
+            Exec(gift, 50001, 50005, 0m, 3, from, to, 5, true);
+            Exec(gift, 50002, 50004, 0m, 3, from, to, 100, false);
+            Exec(gift, 50003, 50004, 500m, 1, from, to, 100, false);
+            Exec("insert into PromotionAction (PromotionActionID, PromotionActionTitle, StartTime, EndTime, GiftProductID, GiftProductQuantity, Disabled) values (50001, 'P5 action', @p0, @p1, 50004, 2, 1)", from, to);
+            orderID = Scalar<int>("insert into Orders (OrderUser, OrderStatus, OrderType, PaymentType, UserAddress, DeliverID, DeliverTime) values (50001, 5, 1, 1, 0, 1, @p0) select @@IDENTITY", from);
+            Exec("insert into OrderDetail (OrderID, ProductID, UnitPrice, Quantity, Amount) values (@p0, 50001, 80, 2, 160), (@p0, 50002, 60, 5, 300)", orderID);
+            Exec("insert into OrderPromotion (OrderID, PromotionType, PromotionID, PromotionQuantity) values (@p0, 2, 50001, 2)", orderID);
+            Exec("insert into Areas (AreaID, AreaName, AreaLevel, ParentID) values (50001, 'P5 province', 1, 0)");
+            Exec("insert into ProductFreeShipping (ProductID, AreaID, DeliverFee) values (50001, 50001, 0)");
+            Exec("insert into ccbSalePrice (id, ProductID, SalePrice) values (50001, 50001, 88)");
+            Exec("insert into PromotionPage (PromotionPageID, PromotionPageTitle, Disable, StartTime, EndTime) values (50001, 'P5 page', 1, @p0, @p1)", from, to);
+            Exec("insert into PromotionPageGroup (PromotionPageGroupID, PromotionPageID, PromotionPageGroupTitle) values (50001, 50001, 'P5 group')");
+            Exec("insert into PromotionPageProduct (PromotionPageGroupID, ProductID, ExtendPrice) values (50001, 50001, 75), (50001, 50002, null)");
+            Exec("insert into CategoryCommend (CategoryID, ShowPage, CommendType, ProductID, OrderID) values (50001, 1, 1, 50003, 1), (50001, 1, 1, 50001, 2), (50002, 1, 2, 50002, 1)");
+            Exec("insert into ScoreProduct (ProductID, Score, OrderID) values (50001, 800, 1), (50002, 500, 2), (50003, 300, 3)");
+            return true;
+        });
+
+        private readonly ProductModule module = BizModule.CreateModule<ProductModule>();
+
+        public ProductModuleTests()
+        {
+            Assert.True(Seeded.Value);
+        }
+
+        [Fact]
+        public void Job1ProductDetailPriceGroupAndProductsById()
+        {
+            DataViewRecord kettle = module.GetSaleProduct(50001);
+            Assert.Equal(100m, kettle["Price"]);
+            Assert.Equal(50001, kettle["ProductPicture.PicID"]);
+            Assert.Equal((short)3, kettle["SalePromotion.PanicbuyGroup"]);
+            Assert.Equal(true, kettle["GroupBuyProduct"]);
+            Assert.Equal(70m, kettle["SalePromotion.SalePromotionPrice"]);
+            Assert.Equal(5, kettle["SalePromotion.AllowQuantity"]);
+            Assert.Equal(10, kettle["Inventory"]);
+            Assert.Equal(80m, module.GetSaleProduct(50001, false)["Price"]);
+            Assert.Null(module.GetSaleProduct(50006));
+
+            Assert.Equal("P5 set", module.GetProductGroup(50001).GroupName);
+            IList<DataViewRecord> members = module.GetGroupProducts(50001);
+            Assert.Equal(new[] { 1, 2 }, members.OrderBy(m => (int)m["Product.ProductID"]).Select(m => (int)m["ProductGroup.ProductQuantity"]));
+            Assert.Null(module.GetGroupProducts(50099));
+
+            Assert.Equal(new[] { 50001, 50002 }, module.GetProduct(new[] { 50001, 50006, 50002 }).Select(p => p.ProductID));
+            ProductListItem teapot = module.GetProduct(50003);
+            Assert.Equal(30m, teapot.SalePrice);
+            Assert.Equal("P5 top", teapot.CategoryName);
+            DataSet detail = module.GetProductDetail(50001);
+            Assert.Equal(3, detail.Tables.Count);
+            Assert.Equal(new[] { 50001, 50002 }, detail.Tables[2].AsEnumerable().Select(r => r.Field<int>("PicID")));
+        }
+
+        [Fact]
+        public void Job2ListsSearchRankingCommentAndPointProducts()
+        {
+            Assert.Equal(new[] { 50001, 50002, 50003 }, module.GetCategoryProductList(50001).Select(p => p.ProductID));
+            int total;
+            DataTable page = module.GetCategoryProductList(50001, 9, 2, out total);
+            Assert.Equal(3, total);
+            Assert.Equal(50003, page.Rows.Cast<DataRow>().Single().Field<int>("ProductID"));
+            Assert.Equal(new[] { 50002 }, module.GetRechargeProductList(50002).Select(p => p.ProductID));
+            Assert.Equal(new[] { 50002 }, module.GetBrandProduct(50002).Select(p => p.ProductID));
+            Assert.Equal(new[] { 50003, 50001 }, module.GetBrowseProduct(new[] { "50003", "50001" }).Select(p => p.ProductID));
+            Assert.Contains(module.GetAllProductList().AsEnumerable(), r => r.Field<int>("ProductID") == 50002);
+
+            Assert.Equal(new[] { 50002 }, module.GetSearchProduct(new[] { "zorvik", "glass" }, 10, 0, 0).Select(p => p.ProductID));
+            Assert.Equal(new[] { 50001, 50003 }, module.GetSearchProduct(new[] { "zorvik" }, 10, 50001, 50001).Select(p => p.ProductID));
+            Assert.Equal(new[] { 50001, 50002 }, module.GetSearchLeftCategory(new[] { "zorvik" }, 10, 0, 0).Select(p => p.CategoryID));
+
+            Assert.Equal(new[] { 50002, 50001 }, module.GetCategoryRank(50001, 2).AsEnumerable().Select(r => r.Field<int>("ProductID")));
+            Assert.Equal(new[] { 50002, 50001 }, module.GetIndexCategoryRank().AsEnumerable().Where(r => r.Field<int>("TopCategoryID") == 50001).Select(r => r.Field<int>("ProductID")));
+            Assert.Equal(new[] { 50003 }, module.GetSameCategoryProduct(50001, 5, 50001).Select(p => p.ProductID));
+            Assert.Equal(new[] { 50003, 50001 }, module.GetCategoryCommend(50001, 1, 5, 1).Select(p => p.ProductID));
+            Assert.Equal(new[] { 50001, 50003, 50002 }, module.GetIndexCategoryProduct().Where(p => p.ProductID / 100 == 500).Select(p => p.ProductID));
+            Assert.Contains(module.GetPromotionProduct(100), p => p.ProductID == 50001 && p.salepromotionprice == 80m);
+
+            Assert.Equal(new[] { 50001, 50002 }, module.GetCommentProduct(orderID, 5).Select(p => p.ProductID).OrderBy(i => i));
+            Assert.Equal(1, module.UpdateProductComment(orderID, 50002));
+            Assert.Equal(new[] { 50001 }, module.GetCommentProduct(orderID, 5).Select(p => p.ProductID));
+            Assert.Equal(2m, module.GetScores("50001,50002"));
+
+            int pageCount;
+            DataTable points = module.GetProductPointList(2, 2, out pageCount).Tables[0];
+            Assert.Equal(2, pageCount);
+            Assert.Equal(300, points.Rows.Cast<DataRow>().Single().Field<int>("Score"));
+        }
+
+        [Fact]
+        public void Job3GiftsLimitsWarehouseFreeShippingAndPagePrices()
+        {
+            DataViewRecord actionGift = module.GetPromotionGift(50001);
+            Assert.Equal(3, actionGift["Inventory"]);
+            Assert.Equal(2, module.GetPromotionBuyNum(1)[50001]);
+            Assert.Equal(2, module.GetUserPanicbuy(50001)[50001]);
+            Assert.Equal(8, module.GetProductAllowNum()[50001]);
+            Assert.Equal(new[] { 50001 }, module.GetProdcutWareHouse(new[] { 50001, 50003, 50004 }, 50002));
+            Assert.Equal(0m, module.CheckFreeShippingProduct(50001)[50001]);
+            Assert.Equal(new[] { 50001 }, module.CheckFreeShippingProduct("P5 province").Keys);
+            Assert.Equal("P5 province", module.GetFreeShippingArea(50001).Single().AreaName);
+            Assert.Equal(88m, module.GetCCBSalePrice()[50001]);
+            Assert.Equal(new Dictionary<int, decimal> { { 50001, 75m } }, ProductModule.GetPromotionPageExtendPrice(50001));
+            Assert.Equal(new[] { 50001, 50002 }, module.GetPromotionCodeProduct(50001).OrderBy(i => i));
+        }
+
+        [Fact]
+        public void PromotionAndGroupBuyPricesApplyByTierCount()
+        {
+            // One tier and no promotion: the tier makes the promotion keys, with BuyNumType 0.
+            DataViewRecord glass = module.GetSaleProduct(50002);
+            Assert.Equal(55m, glass["SalePromotion.SalePromotionPrice"]);
+            Assert.Equal(0, glass["SalePromotion.BuyNumType"]);
+            // Two tiers: the promotion stands.
+            DataViewRecord teapot = module.GetSaleProduct(50003);
+            Assert.False(teapot.ContainsKey("GroupBuyProduct"));
+            Assert.Equal(30m, teapot["SalePromotion.SalePromotionPrice"]);
+            // The isGroup overload: promotion price or list price, and a running group buy required.
+            Assert.Equal(60m, module.GetSaleProduct(50002, true)["Price"]);
+            Assert.Null(module.GetSaleProduct(50004, true));
+        }
+
+        [Fact]
+        public void GiftQuantityIsCumulativeOrOncePerRuleAndCappedByPool()
+        {
+            Dictionary<int, object> seven = module.GetGiftProduct(50003, 40m, 7).ToDictionary(g => (int)g["ProductGift.GiftID"], g => g["Total.GiftQuantity"]);
+            Assert.Equal(new Dictionary<int, object> { { 50001, 4 }, { 50002, 2 } }, seven);
+            DataViewRecord card = module.GetGiftProduct(50003, 40m, 9).Single(g => (int)g["ProductGift.GiftID"] == 50001);
+            Assert.Equal(5, card["Total.GiftQuantity"]);
+            Assert.Equal(1000, card["Inventory"]);
+        }
+
+        [Fact]
+        public void StockIsFixedByProviderTypeOrLiveWithZeroForNoRow()
+        {
+            Assert.Equal(999, module.GetSaleProduct(50002)["Inventory"]);
+            Assert.Equal(0, module.GetSaleProduct(50003)["Inventory"]);
+        }
+
+        [Fact]
+        public void PagingCountsAfterTheBrandFilterAndClampsToTheLastPage()
+        {
+            IList<ProductListItem> list = module.GetCategoryProductList(50001);
+            int total;
+            Assert.Equal(new[] { 50003 }, module.GetProductList(list, 5, 2, out total, "30", 0).Select(p => p.ProductID));
+            Assert.Equal(3, total);
+            Assert.Equal(new[] { 50003 }, module.GetProductList(list, 1, 1, out total, "20", 50001).Select(p => p.ProductID));
+            Assert.Equal(2, total);
+            Assert.Empty(module.GetProductList(new List<ProductListItem>(), 1, 2, out total, "10", 0));
+        }
+
+        private static void Exec(string sql, params object[] values)
+        {
+            SqlGateway.CreateInstance().ExecuteNonQuery(sql, CommandType.Text, Params(values));
+        }
+
+        private static T Scalar<T>(string sql, params object[] values)
+        {
+            return SqlGateway.CreateInstance().ExecuteScalar<T>(sql, CommandType.Text, Params(values));
+        }
+
+        private static SqlParameter[] Params(object[] values)
+        {
+            return values.Select((v, i) => new SqlParameter("@p" + i, v ?? DBNull.Value)).ToArray();
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Linq;
+using System.Web;
+using Dalravik.DB.SqlGateway;
+using Dalravik.Framework.WebPay;
+using Dalravik.Tests.Support;
+using Xunit;
+
+namespace Dalravik.Tests.WebPay
+{
+    /// <summary>
+    /// A gateway's page: runs the IWebPay named by the X-Gateway header inside the request:
+    /// GetRquest when X-Order gives "orderId payAmount", else DealWithReturn(Request). Writes the
+    /// result, one item a line.
+    /// </summary>
+    public sealed class GatewayPage : IHttpHandler
+    {
+        public bool IsReusable { get { return false; } }
+
+        public void ProcessRequest(HttpContext context)
+        {
+            var pay = (IWebPay)Activator.CreateInstance(typeof(IWebPay).Assembly.GetType("Dalravik.Framework.WebPay." + context.Request.Headers["X-Gateway"], true));
+            string[] order = (context.Request.Headers["X-Order"] ?? "").Split(' ');
+            context.Response.Write(order.Length == 2
+                ? pay.GetRquest(int.Parse(order[0]), decimal.Parse(order[1], CultureInfo.InvariantCulture))
+                : string.Join("\n", pay.DealWithReturn(context.Request).ToArray()));
+        }
+    }
+
+    /// <summary>The shop's side: orders awaiting payment, the gateway pages, the database.</summary>
+    internal static class Shop
+    {
+        /// <summary>
+        /// An order awaiting payment with its payment record (PaymentId "WP" + OrderID) and, when
+        /// asked, a payment transaction 900000 + OrderID as GetRquest records it. Gives the OrderID.
+        /// </summary>
+        public static int NewOrder(decimal payAmount, bool withTrans = false)
+        {
+            int id = Scalar<int>(@"INSERT INTO Orders (OrderUser, PaymentType, TotalAmount, PayAmount, UserAddress, DeliverID) VALUES (9009, 1, @p0, @p0, 0, 1)
+SELECT CAST(SCOPE_IDENTITY() AS int)", payAmount);
+            Exec("INSERT INTO OrderPaymentInfo (PaymentId, OrderID, PaymentTypeID, PayAmount, UserId) VALUES (@p0, @p1, 1, @p2, 9009)", "WP" + id, id, payAmount);
+            if (withTrans)
+                Exec("INSERT INTO WebPayTrans (PayTransId, OrderId, PaymentId, PaymentTypeId, RequestAmount) VALUES (@p0, @p1, @p2, 1, @p3)", 900000 + id, id, "WP" + id, payAmount);
+            return id;
+        }
+
+        /// <summary>The pay page: the gateway's request for the order.</summary>
+        public static string Pay(string gateway, int orderId, decimal payAmount)
+        {
+            return Send(gateway, "/NetPay/Pay.aspx", null, "X-Order: " + orderId + " " + payAmount.ToString(CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The gateway's return page: what DealWithReturn gives for the bank's reply.</summary>
+        public static string[] Reply(string gateway, string url, string form = null)
+        {
+            return Send(gateway, url, form).Split('\n');
+        }
+
+        private static string Send(string gateway, string url, string form, params string[] headers)
+        {
+            WebHost.Response r = WebHost.Send<GatewayPage>(url, form, null, headers.Concat(new[] { "X-Gateway: " + gateway }).ToArray());
+            Assert.True(r.Status == 200, r.Body);
+            return r.Body;
+        }
+
+        /// <summary>(Orders.PaymentStatus, WebPayTrans.Status) of the order's latest transaction; 3 is paid.</summary>
+        public static Tuple<int, string> State(int orderId)
+        {
+            return Tuple.Create(Scalar<int>("SELECT PaymentStatus FROM Orders WHERE OrderID = @p0", orderId),
+                Scalar<string>("SELECT Status FROM WebPayTrans WHERE OrderId = @p0 ORDER BY PayTransId DESC", orderId));
+        }
+
+        public static T Scalar<T>(string sql, params object[] values)
+        {
+            return SqlGateway.CreateInstance().ExecuteScalar<T>(sql, CommandType.Text, Params(values));
+        }
+
+        public static void Exec(string sql, params object[] values)
+        {
+            SqlGateway.CreateInstance().ExecuteNonQuery(sql, CommandType.Text, Params(values));
+        }
+
+        private static SqlParameter[] Params(object[] values)
+        {
+            return values.Select((v, i) => new SqlParameter("@p" + i, v)).ToArray();
+        }
+    }
+}
