@@ -1136,6 +1136,7 @@ END
 GO
 
 -- Marks an order paid (PaymentStatus 3; the code treats PaymentStatus > 2 as paid).
+-- No NOCOUNT: the caller returns the rows affected.
 CREATE PROCEDURE dbo.SP_Order_UpdatePaymentStatus
     @orderID int,
     @PaymentDate datetime
@@ -1222,7 +1223,7 @@ BEGIN
 END
 GO
 
--- Completes a member's profile and adds the given address.
+-- Completes a member's profile and adds the given address (rows affected go back to the caller).
 CREATE PROCEDURE dbo.SP_UserInfo_PerfectUserInfo
     @userName varchar(200),
     @sex bit = NULL,
