@@ -18,6 +18,8 @@ for (int i = 0; i < args.Length; i++)
 var engine = new Engine();
 var loader = new Session();
 foreach (var file in scripts)
+{
+    if (!File.Exists(file)) { Console.Error.WriteLine($"script not found: {file}"); return 1; }
     foreach (var batch in Regex.Split(File.ReadAllText(file), @"^[ \t]*GO[ \t]*(?:--[^\n]*)?\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
     {
         if (string.IsNullOrWhiteSpace(batch)) continue;
@@ -29,6 +31,7 @@ foreach (var file in scripts)
             return 1;
         }
     }
+}
 
 var listener = new TcpListener(IPAddress.Loopback, port);
 listener.Start();

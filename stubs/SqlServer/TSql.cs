@@ -47,7 +47,7 @@ sealed partial class Engine
     readonly Dictionary<string, Routine> procs = new(StringComparer.OrdinalIgnoreCase), funcs = new(StringComparer.OrdinalIgnoreCase);
     Session txOwner;
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
-    static readonly bool Trace = Environment.GetEnvironmentVariable("STANDIN_TRACE") == "1";
+    public static readonly bool Trace = Environment.GetEnvironmentVariable("STANDIN_TRACE") == "1";
 
     public Engine()
     {
@@ -62,7 +62,7 @@ sealed partial class Engine
         var c = new Ctx { S = s, O = o };
         if (vars != null) c.Vars = vars;
         var toks = Lex(sql);
-        if (toks.Count > 0 && toks[0].Is("create") && toks.Count > 1 && IsRoutineKw(toks[1])) { CreateRoutine(toks); return; }
+        if (toks.Count > 1 && (toks[0].Is("create") || toks[0].Is("alter")) && (IsRoutineKw(toks[1]) || toks[1].Is("or"))) { CreateRoutine(toks); return; }
         try { foreach (var st in Parse(toks)) Exec(st, c); }
         catch (ReturnSignal) { }
     }
@@ -85,7 +85,7 @@ sealed partial class Engine
         return o;
     }
 
-    public void ResetSession(Session s) => s.NoCount = false;
+    public void ResetSession(Session s) => s.NoCount = s.NoExec = false;
     public void EndSession(Session s) { if (s.TranCount > 0) Rollback(s); }
 
     // ================= transactions =================
@@ -120,9 +120,10 @@ sealed partial class Engine
         var m = se.Message; var msg = (m.StartsWith("SQLite Error") ? m[(m.IndexOf(": ") + 2)..] : m).Trim('.', '\'', ' ');
         if (msg.StartsWith("no such table: ")) return new SqlError($"Invalid object name '{msg[15..].Replace("main.", "")}'.", 208);
         if (msg.StartsWith("no such column: ")) return new SqlError($"Invalid column name '{msg[16..].Split('.').Last()}'.", 207);
-        if (msg.StartsWith("UNIQUE constraint failed")) return new SqlError($"Violation of PRIMARY KEY or UNIQUE constraint. Cannot insert duplicate key ({msg[25..]}).", 2627, 14);
+        if (msg.StartsWith("UNIQUE constraint failed")) return new SqlError($"Violation of PRIMARY KEY or UNIQUE constraint. Cannot insert duplicate key ({msg[25..].Trim()}).", 2627, 14);
         if (msg.StartsWith("NOT NULL constraint failed: ")) { var p = msg[28..].Split('.'); return new SqlError($"Cannot insert the value NULL into column '{p.Last()}', table '{p[0]}'; column does not allow nulls. INSERT fails.", 515); }
         if (msg.Contains("values were supplied") || msg.Contains(" values for ")) return new SqlError("Column name or number of supplied values does not match table definition.", 213);
+        if (msg.StartsWith("no such function: ")) return new SqlError($"'{msg[18..]}' is not a recognized built-in function name.", 195, 15);
         if (msg.Contains("syntax error")) return new SqlError($"Incorrect syntax ({msg}).", 102, 15);
         return new SqlError(msg);
     }
@@ -162,7 +163,8 @@ sealed partial class Engine
             }
             if (char.IsDigit(ch) || (ch == '.' && i + 1 < s.Length && char.IsDigit(s[i + 1])))
             {
-                while (i < s.Length && (char.IsLetterOrDigit(s[i]) || s[i] == '.')) i++;
+                if (ch == '0' && i + 1 < s.Length && (s[i + 1] == 'x' || s[i + 1] == 'X')) i += 2;
+                while (i < s.Length && (char.IsDigit(s[i]) || s[i] == '.' || (i > st + 1 && char.IsAsciiHexDigit(s[i]) && s[st + 1] is 'x' or 'X'))) i++;
                 r.Add(new Tok(K.Num, s[st..i])); continue;
             }
             if (char.IsLetter(ch) || ch == '_' || ch == '@' || ch == '#')
@@ -371,7 +373,6 @@ sealed partial class Engine
             case "rollback": Rollback(c.S); return;
             case "create":
                 if (t[1].Is("table")) { CreateTable(t, c); return; }
-                if (IsRoutineKw(t[1])) { CreateRoutine(t); return; }
                 if (t.Any(x => x.Is("index"))) { CreateIndex(t); return; }
                 break;
             case "drop": Drop(t); return;
@@ -452,7 +453,6 @@ sealed partial class Engine
         var nt = t.Take(a).ToList();
         foreach (var (x, y) in items) { if (nt.Count > a) nt.Add(new Tok(K.Op, ",")); nt.AddRange(t.Skip(x + 2).Take(y - x - 2)); }
         nt.AddRange(t.Skip(e));
-        if (e == t.Count && !t.Skip(a).Any(x => x.Is("from"))) { } // plain SELECT @a = expr
         c.Binds.Clear(); var sb = new StringBuilder(); X(c, nt, 0, nt.Count, sb);
         using var cmd = Cmd(c, sb.ToString());
         if (NoExec(c, cmd)) return true;

@@ -88,7 +88,9 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
     };
 
     // ---- TDS encoding of TYPE_INFO and values ----
-    static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
+    // Chinese_PRC_CI_AS: case-insensitive, code page 936 (GBK) for char/varchar/text parameters.
+    public static readonly byte[] Collation = { 0x04, 0x08, 0xD0, 0x00, 0x00 };
+    static readonly Encoding Gbk = CodePagesEncodingProvider.Instance.GetEncoding(936);
 
     public void WriteTypeInfo(BinaryWriter w)
     {
@@ -212,7 +214,7 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
                     data = ms.ToArray();
                 }
                 else { int n = r.ReadUInt16(); if (n == 0xFFFF) return (t, null); data = r.ReadBytes(n); }
-                return (t, !chars ? data : tt is 0xE7 or 0xEF ? Encoding.Unicode.GetString(data) : Encoding.Latin1.GetString(data));
+                return (t, !chars ? data : tt is 0xE7 or 0xEF ? Encoding.Unicode.GetString(data) : Gbk.GetString(data));
             }
             case 0x63: case 0x23: case 0x22:
             {
@@ -220,7 +222,7 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
                 int n = r.ReadInt32(); var t = tt == 0x22 ? new SqlType("varbinary", -1) : NVarChar;
                 if (n == -1) return (t, null);
                 var b = r.ReadBytes(n);
-                return (t, tt == 0x63 ? Encoding.Unicode.GetString(b) : tt == 0x23 ? Encoding.Latin1.GetString(b) : b);
+                return (t, tt == 0x63 ? Encoding.Unicode.GetString(b) : tt == 0x23 ? Gbk.GetString(b) : b);
             }
             default: throw new SqlError($"The stand-in does not support parameter type 0x{tt:X2}.", 8016);
         }
@@ -269,6 +271,7 @@ sealed class TdsConnection(TcpClient client, Engine engine)
                     {
                         if (e is not SqlError and not Microsoft.Data.Sqlite.SqliteException) Console.Error.WriteLine("stand-in fault: " + e);
                         var err = e as SqlError ?? engine.MapError(e);
+                        if (Engine.Trace) Console.Error.WriteLine($"error> {err.Number}: {err.Message}");
                         Error(err.Number, err.Class, err.Message);
                         Done(0xFD, 0x02, 0, 0);
                     }
@@ -325,7 +328,7 @@ sealed class TdsConnection(TcpClient client, Engine engine)
         packetSize = Math.Clamp(BitConverter.ToInt32(d, 8), 512, 32767);
         string db = Str(d, 36 + 4 * 8); if (db == "") db = "master";
         EnvChange(1, db, "master");
-        EnvChangeBin(7, new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }, Array.Empty<byte>());
+        EnvChangeBin(7, SqlType.Collation, Array.Empty<byte>());
         Token(0xAD, t => { t.Write((byte)1); t.Write(new byte[] { 0x74, 0, 0, 4 }); BVar(t, "Microsoft SQL Server"); t.Write(new byte[] { 16, 0, 0x10, 0 }); });
         EnvChange(4, packetSize.ToString(), "4096");
         Done(0xFD, 0, 0, 0);

@@ -257,14 +257,13 @@ sealed partial class Engine
             return best;
         }
         int pos = -1, prec = 9;
-        for (int i = a + 1, d = 0; i < b; i++)
+        for (int i = a + 1; i < b; i++)
         {
             if (t[i].Op("(")) { i = Close(t, i); continue; }
             if (t[i].Is("case")) { i = CaseEnd(t, i); continue; }
             if (t[i].Kind != K.Op || !OperandEnd(t[i - 1])) continue;
             int p = t[i].Text is "+" or "-" ? 1 : t[i].Text is "*" or "/" or "%" ? 2 : 9;
             if (p <= prec && p < 9) { prec = p; pos = i; }
-            _ = d;
         }
         if (pos > 0) return Combine(TypeOf(c, sc, t, a, pos), TypeOf(c, sc, t, pos + 1, b), t[pos].Text);
         var k = t[a];
@@ -446,7 +445,6 @@ sealed partial class Engine
 
     void Alter(List<Tok> t, Ctx c)
     {
-        if (IsRoutineKw(t[1])) { CreateRoutine(t); return; }
         if (t[1].Is("table"))
         {
             int i = 2; var name = NameAt(t, ref i);
@@ -457,7 +455,7 @@ sealed partial class Engine
 
     void CreateRoutine(List<Tok> t)
     {
-        int i = 1; var kind = Lower(t[i++]); if (kind == "proc") kind = "procedure";
+        int i = t[1].Is("or") ? 3 : 1; var kind = Lower(t[i++]); if (kind == "proc") kind = "procedure";
         var name = NameAt(t, ref i);
         var ps = new List<Param>();
         int pe = i; bool paren = kind == "function" || t[i].Op("(");

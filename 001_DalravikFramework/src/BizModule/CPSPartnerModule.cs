@@ -94,7 +94,8 @@ namespace Dalravik.Framework.BizModule
             {
                 return false;
             }
-            if (!uri.IsAbsoluteUri)
+            // Mono reads a path such as "/cart.aspx" as an absolute file URI.
+            if (!uri.IsAbsoluteUri || (uri.IsFile && value.StartsWith("/")))
             {
                 return !value.StartsWith("//") && !value.StartsWith("/\\") && !value.StartsWith("\\");
             }
@@ -109,7 +110,7 @@ namespace Dalravik.Framework.BizModule
         {
             if (!string.IsNullOrEmpty(source))
             {
-                OrderService.UpdateOrderSource(orderID, ""); ;
+                OrderService.UpdateOrderSource(orderID, source); ;
             }
 
             if (HttpContext.Current.Request.Cookies["CPSinfo"] != null)

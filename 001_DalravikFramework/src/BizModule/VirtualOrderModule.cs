@@ -46,12 +46,11 @@ namespace Dalravik.Framework.BizModule
             bool flag = true;
             int quantity = 0;
             int inventory = 0;
-            // Only the last order's inventory stays in the variable after the loop, and that is
-            // the value compared with quantityAll.
+            // The smallest stock among the orders is the value compared with quantityAll.
             for (int j = 0; j < orderIDs.Length; j++)
             {
                 orderID = int.Parse(orderIDs[j]);
-                inventory = ods.GetOrderInventory(orderID);
+                inventory = j == 0 ? ods.GetOrderInventory(orderID) : Math.Min(inventory, ods.GetOrderInventory(orderID));
             }
             if (inventory >= quantityAll)
             {

@@ -76,7 +76,7 @@ namespace Dalravik.Framework.WebPay {
                 orderModule.UpdatePaymentStatus(orderId, DateTime.Now);
 
                 //WebPayTrans
-                WebPayService.UpdatePayStatus(webpayTrans.PaymentId, xml.Element("total_fee").Value,
+                WebPayService.UpdatePayStatus(webpayTrans.PaymentId, xml.Element("out_trade_no").Value,
                     paymentInfo, Convert.ToDecimal(xml.Element("total_fee").Value), webpayTrans.PayTransId, "S");
                 returnResult.Add("1000");
                 return returnResult;

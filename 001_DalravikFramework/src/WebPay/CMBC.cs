@@ -91,37 +91,37 @@ namespace Dalravik.Framework.WebPay
             var ordePayTransInfo = DB.Service.WebPayService.GetOrderIdByPayTransId(Convert.ToInt32(payTransId));
             //根据信息处理订单状态
             //0：支付成功；1：进一步处理中；2：支付失败
-            if (rdata[5] != "0")
+            if (rdata[7] != "0")
             {
-                if (rdata[5] == "1")
+                if (rdata[7] == "1")
                 {
                     ar.Add("需要等待进一步的确认，请您稍后在订单明细中查看支付状态。");
-                    DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[2]), ordePayTransInfo.PayTransId, "W");
+                    DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, "W");
                 }
-                if (rdata[5] == "2")
+                if (rdata[7] == "2")
                 {
                     ar.Add("订单支付失败，请在您的订单明细中重新提交支付。");
-                    DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[2]), ordePayTransInfo.PayTransId, "F");
+                    DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, "F");
                 }
                 return ar;
             }
 
             //核对支付的金额并处理
-            if (ordePayTransInfo.RequestAmount != Convert.ToDecimal(rdata[2]))
+            if (ordePayTransInfo.RequestAmount != Convert.ToDecimal(rdata[1]))
             {
                 ar.Add("您支付的金额和实际的货款不同，请联系我们：400-000-0000。");
-                DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[2]), ordePayTransInfo.PayTransId, "W");
+                DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, "W");
                 return ar;
             }
 
             //支付成功
             ar.Add("S");
             ar.Add(ordePayTransInfo.OrderId);
-            ar.Add(rdata[2]);
+            ar.Add(rdata[1]);
 
             BizModule.OrderModule om = BizModule.BizModule.CreateModule<BizModule.OrderModule>();
             om.UpdatePaymentStatus(ordePayTransInfo.OrderId, DateTime.Now);
-            DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[2]), ordePayTransInfo.PayTransId, "S");
+            DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, "S");
             return ar;
         }
 

@@ -171,9 +171,8 @@ then baseprice else ceiling(baseprice + ( @orderWeight - Allowweight ) * ExceedU
         /// <returns></returns>
         public virtual void AddProductToOrder(int orderid, int productid, decimal price, short quantity, bool isgift)
         {
-            // A positional insert with six values; it must match the OrderDetail column list that
-            // CreateGpasOrder uses.
-            string sql = "insert into OrderDetail values (@OrderID, @ProductID, @Price, @Quantity, @Amount, @IsGift)";
+            // A positional insert; IsComment, the seventh column, starts at 0 (not reviewed).
+            string sql = "insert into OrderDetail values (@OrderID, @ProductID, @Price, @Quantity, @Amount, @IsGift, 0)";
 
             SqlParameter[] param = new SqlParameter[6];
             param[0] = new SqlParameter("@OrderID", System.Data.SqlDbType.Int, 4);
@@ -215,6 +214,9 @@ then baseprice else ceiling(baseprice + ( @orderWeight - Allowweight ) * ExceedU
 
             param.Add(new SqlParameter("@OrderStatus", System.Data.SqlDbType.TinyInt, 1));
             param["@OrderStatus"].Value = newOrder.OrderStatus;
+
+            param.Add(new SqlParameter("@OrderType", System.Data.SqlDbType.TinyInt, 1));
+            param["@OrderType"].Value = newOrder.OrderType;
 
             param.Add(new SqlParameter("@PaymentType", System.Data.SqlDbType.TinyInt, 1));
             param["@PaymentType"].Value = newOrder.PaymentType;
@@ -270,8 +272,10 @@ then baseprice else ceiling(baseprice + ( @orderWeight - Allowweight ) * ExceedU
             // ShowPrice is always sent as 1, whatever the order's own value.
             param["@ShowPrice"].Value = 1;
 
-           // The stored procedure's first result is taken as the new OrderID. This overload sends
-           // neither OrderType nor WareHouse.
+            param.Add(new SqlParameter("@WareHouse", System.Data.SqlDbType.TinyInt, 2));
+            param["@WareHouse"].Value = newOrder.WareHouse;
+
+           // The stored procedure's first result is taken as the new OrderID.
            return SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(sql, System.Data.CommandType.StoredProcedure,param.ToArray());
 
         }
@@ -422,10 +426,7 @@ then baseprice else ceiling(baseprice + ( @orderWeight - Allowweight ) * ExceedU
                     new SqlParameter("@Code", voucherCode), new SqlParameter("@GpasID", groupPurchaseID), new SqlParameter("@OrderID", orderId));
 
 
-                // This insert lists six values with no column names, while the other CreateOrder
-                // inserts seven including IsComment; FillOrderDetailSqlParameter always supplies
-                // @IsComment, so the extra parameter is simply ignored here.
-                string orderDetailSql = "insert into OrderDetail values (@OrderID, @ProductID, @Price, @Quantity, @Amount, @IsGift)";
+                string orderDetailSql = "insert into OrderDetail values (@OrderID, @ProductID, @Price, @Quantity, @Amount, @IsGift,@IsComment)";
                 foreach (OrderDetail detail in detailList)
                 {
                     SqlGateway.SqlGateway.CreateInstance().ExecuteNonQuery(tr, orderDetailSql, System.Data.CommandType.Text, FillOrderDetailSqlParameter(orderId, detail));
@@ -753,8 +754,8 @@ VALUES  ( @PayMentTypeId,@OrderId,@PayAmount,@PaymentId,@UserId,'')";
         public virtual int CancelOrder(int orderID)
         {
             StringBuilder sql = new StringBuilder();
-            // Only orders in status 1 can be cancelled; the return value is 0 when the order is in
-            // any other status or does not exist.
+            // Only orders in status 1 can be cancelled; the return value is -1 (no update ran) when
+            // the order is in any other status or does not exist.
             sql.Append("if(Exists(select OrderID from Orders where orderID=@orderID and OrderStatus=1)) ");
             sql.Append("update Orders set OrderStatus=10 where orderID=@orderID");
 
@@ -901,8 +902,9 @@ VALUES  ( @PayMentTypeId,@OrderId,@PayAmount,@PaymentId,@UserId,'')";
         {
             StringBuilder sql = new StringBuilder();
             sql.Append("select DeliverTime from Orders where OrderID=@OrderID");
-            // Single() throws if the order does not exist.
-            return SqlGateway.SqlGateway.CreateInstance().SelectScalar<DateTime>(sql.ToString(), System.Data.CommandType.Text,new SqlParameter("@OrderID",OrderID)).Single();
+            // An order not delivered yet (NULL DeliverTime) or not found gives DateTime.MinValue, as
+            // Order.DeliverTime reads a NULL.
+            return SqlGateway.SqlGateway.CreateInstance().SelectScalar<DateTime>(sql.ToString(), System.Data.CommandType.Text,new SqlParameter("@OrderID",OrderID)).SingleOrDefault();
         }
     }
 

@@ -84,7 +84,7 @@ namespace Dalravik.DB.Service
                 new SqlParameter("@CommentTitle", SqlDbType.VarChar, 500),
                 new SqlParameter("@CommentContent", SqlDbType.VarChar, 500),                
                 new SqlParameter("@UserID", SqlDbType.Int, 4),
-                new SqlParameter("@ReplyID", SqlDbType.TinyInt, 3),
+                new SqlParameter("@ReplyID", SqlDbType.Int, 4),
                 new SqlParameter("@RankRate", SqlDbType.TinyInt, 3),
                 new SqlParameter("@userName", SqlDbType.VarChar, 200)        
             };

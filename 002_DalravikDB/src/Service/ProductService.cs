@@ -45,8 +45,7 @@ namespace Dalravik.DB.Service
         /// </summary>
         public virtual ProductGroup GetProductGroup(int groupID)
         {
-            SqlParameter param = new SqlParameter("@groupID", groupID);
-            ProductGroup group = SqlGateway.SqlGateway.CreateInstance().SelectSingle<ProductGroup>("select * from dbo.ProductGroup where ProductGroupID=@groupID ", CommandType.Text, param);
+            ProductGroup group = SqlGateway.SqlGateway.CreateInstance().SelectSingle<ProductGroup>("select * from dbo.ProductGroup where ProductGroupID=@groupID ", CommandType.Text, new SqlParameter("@groupID", groupID));
             if (group != null)
                 group.ProductsView = SqlGateway.SqlGateway.CreateInstance().SelectScalar<int, int>("select ProductID,ProductQuantity from dbo.ProductGroupDetail where ProductGroupID=@groupID ", CommandType.Text, "ProductID", "ProductQuantity", new SqlParameter("@groupID", groupID));
             return group;

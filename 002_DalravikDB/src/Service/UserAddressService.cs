@@ -72,9 +72,9 @@ namespace Dalravik.DB.Service
             {
                 sql.Append("update UserAddress set IsDefault=0 where UserID=@UserID and IsDefault=1 ");
             }
-            // Only title, name, area, address, phones and user decide whether the row matches.
-            // Email, zip code and the default flag are not compared.
-            sql.Append("if(not Exists(select * from [UserAddress] where [AddressTitle]=@AddressTitle and [RealName]=@RealName and [AreaID]=@AreaID and [Address]=@Address and [Telephone]=@Telephone and [Cellphone]=@Cellphone and [UserID]=@UserID)) ");
+            // Only title, name, area, address, phones and user decide whether the edited row is
+            // unchanged. Email, zip code and the default flag are not compared.
+            sql.Append("if(not Exists(select * from [UserAddress] where [AddressTitle]=@AddressTitle and [RealName]=@RealName and [AreaID]=@AreaID and [Address]=@Address and [Telephone]=@Telephone and [Cellphone]=@Cellphone and [UserID]=@UserID and [UserAddressID]=@UserAddressID)) ");
             sql.Append("begin ");
             // When the address fields changed, the old row is soft-deleted and a new row is
             // inserted, so records that point at the old row keep the old address.

@@ -110,7 +110,7 @@ namespace Dalravik.DB.Service
             strSql.Append("select top(1) ui.UserID, UserEmail, UserName, Sex, Birthday, RecommendUser, Balance, CurrSocer, UserType, ");
             strSql.Append("UserAddressID, RealName, AreaID, Address, Telephone, Cellphone, ZipCode, IsDefault ");
             strSql.Append("from dbo.UserInfor ui left outer join dbo.UserAddress ua ");
-            strSql.Append("on ui.UserID=ua.UserID ");
+            strSql.Append("on ui.UserID=ua.UserID and ua.IsDelete=0 ");
             // An empty or null userName selects by userID; otherwise the name wins and userID is
             // ignored. Both parameters are always sent, and the unused one is harmless.
             if (string.IsNullOrEmpty(userName))

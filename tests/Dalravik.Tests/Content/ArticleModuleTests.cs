@@ -92,7 +92,7 @@ namespace Dalravik.Tests.Content
         public void PromotionPageOutsideItsWindowOrSwitchedOffShowsNothing(int pageID)
         {
             DataSet page = module.GetPromotionDetail(pageID);
-            Assert.Equal(1, page.Tables.Count);
+            Assert.Single(page.Tables);
             Assert.Equal(0, page.Tables[0].Rows.Count);
             Assert.Equal(0, ArticleModule.GetPromotionPageDetail(pageID).Rows.Count);
         }

@@ -15,9 +15,11 @@ namespace Dalravik.Tests.Orders
     {
         private readonly OrderModule _orders = BizModule.CreateModule<OrderModule>();
 
-        private int Place(int userID, int productID)
+        private int Place(int userID, int productID, int minutesAgo = 0)
         {
-            return _orders.CreateOrder(NewOrder(userID), new List<OrderDetail> { Line(productID, 50m, 1) }, null, null, null);
+            Order order = NewOrder(userID);
+            order.OrderTime = order.OrderTime.AddMinutes(-minutesAgo);
+            return _orders.CreateOrder(order, new List<OrderDetail> { Line(productID, 50m, 1) }, null, null, null);
         }
 
         private static int[] Ids(DataTable orders)
@@ -28,7 +30,7 @@ namespace Dalravik.Tests.Orders
         [Fact]
         public void MemberListsReadsAndCancelsOrders()
         {
-            int first = Place(60301, Kettle), second = Place(60301, Teapot);
+            int first = Place(60301, Kettle, 1), second = Place(60301, Teapot);
 
             Assert.Equal(new[] { second, first }, Ids(_orders.GetUserOrder(60301)));
             Assert.Equal(new[] { second }, Ids(_orders.GetUserOrder(60301, 1)));
@@ -38,7 +40,7 @@ namespace Dalravik.Tests.Orders
             Assert.NotEqual(OrderPaymentInfoModule.GetOrderPaymentId(first), OrderPaymentInfoModule.GetOrderPaymentId(second));
             Assert.Equal(1, _orders.CancelOrder(first));
             Assert.Equal((byte)OrderStatusCode.Cancel, _orders.GetOrder(first).OrderStatus);
-            Assert.Equal(0, _orders.CancelOrder(first));
+            Assert.Equal(-1, _orders.CancelOrder(first));
             Assert.Equal(IdService.GetWebPayTransID() + 1, IdService.GetWebPayTransID());
         }
 
@@ -60,6 +62,7 @@ namespace Dalravik.Tests.Orders
         public void FinishedOrderHasADeliverTimeIsListedAndCanBeReviewed()
         {
             int id = Place(60303, Cup);
+            Assert.Equal(DateTime.MinValue, _orders.GetDeliverTime(id));
             new VirtualOrderService().UpdateVirtualOrderStatus(id, "dianqu", (int)OrderStatusCode.Finish, 2, 5);
 
             Assert.InRange(_orders.GetDeliverTime(id), DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(5));

@@ -30,6 +30,7 @@ namespace Dalravik.Tests.Orders
                 new List<OrderPromotion> { new OrderPromotion { PromotionType = 0, PromotionAmount = 5m, PromotionID = TeaSet, PromotionQuantity = 1 } },
                 new Invoice { InvoiceType = Vat, InvoiceTitle = "Ord6 Ltd", InvoiceTotal = 130m }, "O6PLACE");
             _orders.AddProductToOrder(id, Cup, 5m, 2, true);
+            _orders.CreateOrderPromotion(id, new List<OrderPromotion> { new OrderPromotion { PromotionType = 1, PromotionAmount = 0m, PromotionID = TeaSet, PromotionQuantity = 2 } });
 
             DataSet detail = AsMember(60101, () => _orders.GetOrderDetail(id));
 
@@ -37,7 +38,8 @@ namespace Dalravik.Tests.Orders
             Assert.Equal(140m, order["PayAmount"]);
             Assert.Equal("Ord6 Ltd", order["InvoiceTitle"]);
             Assert.Equal(new[] { "Ord6 Cup x2 = 10.00 gift", "Ord6 Kettle x2 = 100.00", "Ord6 Teapot x1 = 30.00" }, Lines(detail));
-            Assert.Equal("Ord6 Tea set", detail.Tables[2].Rows.Cast<DataRow>().Single()["GroupName"]);
+            Assert.Equal(new[] { "Ord6 Tea set 0 x1", "Ord6 Tea set 1 x2" },
+                detail.Tables[2].Rows.Cast<DataRow>().Select(r => string.Format("{0} {1} x{2}", r["GroupName"], r["PromotionType"], r["PromotionQuantity"])).OrderBy(s => s).ToArray());
             Assert.Equal("O6PLACE", detail.Tables[3].Rows.Cast<DataRow>().Single()["PromotionCode"]);
         }
 
@@ -83,10 +85,10 @@ namespace Dalravik.Tests.Orders
         [Fact]
         public void OrderIsRolledBackWhenALineFails()
         {
-            // The second line's amount does not fit OrderDetail.Amount, decimal(12,2).
+            // The second line's amount does not fit OrderDetail.Amount, decimal(12,2): SqlClient refuses it.
             var lines = new List<OrderDetail> { Line(Kettle, 50m, 1), Line(Teapot, 9999999999m, 20) };
 
-            Assert.ThrowsAny<Exception>(() => _orders.CreateOrder(NewOrder(60105), lines, null, null, null));
+            Assert.Throws<ArgumentException>(() => _orders.CreateOrder(NewOrder(60105), lines, null, null, null));
 
             Assert.Equal(0, _orders.GetUserOrder(60105).Rows.Count);
             Assert.Equal(0, Db.Scalar<int>("select count(*) from OrderPaymentInfo where UserId = 60105"));

@@ -59,6 +59,7 @@ namespace Dalravik.Tests.Product
             Exec("insert into PromotionPage (PromotionPageID, PromotionPageTitle, Disable, StartTime, EndTime) values (50001, 'P5 page', 1, @p0, @p1)", from, to);
             Exec("insert into PromotionPageGroup (PromotionPageGroupID, PromotionPageID, PromotionPageGroupTitle) values (50001, 50001, 'P5 group')");
             Exec("insert into PromotionPageProduct (PromotionPageGroupID, ProductID, ExtendPrice) values (50001, 50001, 75), (50001, 50002, null)");
+            Exec("insert into CategoryNavig (NavigID, NavigContent, CategoryID, ShowPage, ChannelID) values (50001, 'P5', 50002, 50001, 50001)");
             Exec("insert into CategoryCommend (CategoryID, ShowPage, CommendType, ProductID, OrderID) values (50001, 1, 1, 50003, 1), (50001, 1, 1, 50001, 2), (50002, 1, 2, 50002, 1)");
             Exec("insert into ScoreProduct (ProductID, Score, OrderID) values (50001, 800, 1), (50002, 500, 2), (50003, 300, 3)");
             return true;
@@ -119,6 +120,7 @@ namespace Dalravik.Tests.Product
             Assert.Equal(new[] { 50002, 50001 }, module.GetCategoryRank(50001, 2).AsEnumerable().Select(r => r.Field<int>("ProductID")));
             Assert.Equal(new[] { 50002, 50001 }, module.GetIndexCategoryRank().AsEnumerable().Where(r => r.Field<int>("TopCategoryID") == 50001).Select(r => r.Field<int>("ProductID")));
             Assert.Equal(new[] { 50003 }, module.GetSameCategoryProduct(50001, 5, 50001).Select(p => p.ProductID));
+            Assert.Equal(new[] { 50002 }, module.GetPageShowCategory(50001, 50001).Select(p => p.ProductID));
             Assert.Equal(new[] { 50003, 50001 }, module.GetCategoryCommend(50001, 1, 5, 1).Select(p => p.ProductID));
             Assert.Equal(new[] { 50001, 50003, 50002 }, module.GetIndexCategoryProduct().Where(p => p.ProductID / 100 == 500).Select(p => p.ProductID));
             Assert.Contains(module.GetPromotionProduct(100), p => p.ProductID == 50001 && p.salepromotionprice == 80m);
@@ -126,6 +128,8 @@ namespace Dalravik.Tests.Product
             Assert.Equal(new[] { 50001, 50002 }, module.GetCommentProduct(orderID, 5).Select(p => p.ProductID).OrderBy(i => i));
             Assert.Equal(1, module.UpdateProductComment(orderID, 50002));
             Assert.Equal(new[] { 50001 }, module.GetCommentProduct(orderID, 5).Select(p => p.ProductID));
+            Assert.Equal((byte)1, module.GetProductListByOrder(orderID, 50002).AsEnumerable().Single().Field<byte>("IsComment"));
+            Assert.Equal(1, module.GetSureComment(50001, 50001, DateTime.Now));
             Assert.Equal(2m, module.GetScores("50001,50002"));
 
             int pageCount;

@@ -30,7 +30,7 @@ namespace Dalravik.Tests.Support
     /// authentication, MemberHttpModule, session state), with Session available; the session
     /// lives on when the next request carries "ASP.NET_SessionId=" + r.Cookie("ASP.NET_SessionId").
     /// The handler runs in the web application's own AppDomain: statics set by the test are not
-    /// seen there, so pass data in the request. Client address 127.0.0.1, host localhost:80.
+    /// seen there, so pass data in the request. Request.Url is http://127.0.0.1/..., client 127.0.0.1.
     /// The application root is the test output folder (its bin is filled from it at start); its
     /// web.config (tests/Dalravik.Tests/WebRoot/web.config) holds the SqlServer connection string,
     /// forms authentication with cookie ".DALRAVIK", a fixed machineKey, MemberHttpModule and
@@ -60,7 +60,6 @@ namespace Dalravik.Tests.Support
         }
 
         public override object InitializeLifetimeService() { return null; }
-
         public Response Process(string url, string form, string[] headers)
         {
             var request = new Worker(url, form, headers);
@@ -103,7 +102,8 @@ namespace Dalravik.Tests.Support
             public Startup(IMessageSink sink) : base(sink)
             {
                 FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-                object own = ConfigurationManager.AppSettings == null ? null : system.GetValue(null);
+                RuntimeHelpers.RunClassConstructor(typeof(ConfigurationManager).TypeHandle);
+                object own = system.GetValue(null);
                 RuntimeHelpers.RunClassConstructor(typeof(HttpRuntime).TypeHandle);
                 system.SetValue(null, own);
             }
@@ -113,7 +113,6 @@ namespace Dalravik.Tests.Support
         public sealed class Dispatch : IHttpHandler, IRequiresSessionState
         {
             public bool IsReusable { get { return false; } }
-
             public void ProcessRequest(HttpContext context)
             {
                 ((IHttpHandler)Activator.CreateInstance(Type.GetType(context.Request.Headers[HandlerHeader], true))).ProcessRequest(context);
@@ -154,11 +153,7 @@ namespace Dalravik.Tests.Support
             public override void SendKnownResponseHeader(int index, string value) { SendUnknownResponseHeader(GetKnownResponseHeaderName(index), value); }
             public override void SendUnknownResponseHeader(string name, string value) { Result.Headers.Add(name + ": " + value); }
             public override void SendResponseFromMemory(byte[] data, int length) { _body.Write(data, 0, length); }
-            public override void EndOfRequest()
-            {
-                Result.Bytes = _body.ToArray();
-                Done.Set();
-            }
+            public override void EndOfRequest() { Result.Bytes = _body.ToArray(); Done.Set(); }
         }
     }
 }

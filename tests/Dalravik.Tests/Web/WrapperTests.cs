@@ -35,12 +35,7 @@ namespace Dalravik.Tests.Web
             Assert.Equal(3, length);
             Assert.Equal("您好，李四", echo);
         }
-    }
 
-    /// <summary>GirlModule's service reads the connection string: these run with the database tests.</summary>
-    [Collection("Database")]
-    public class WrapperDatabaseTests
-    {
         [Fact]
         public void ProxyCallThrowsTheModulesOwnException()
         {
@@ -48,7 +43,11 @@ namespace Dalravik.Tests.Web
 
             Assert.Throws<BeanException>(() => module.InsertVote(1, 10000, "127.0.0.1"));
         }
+    }
 
+    [Collection("Database")]
+    public class WrapperDatabaseTests
+    {
         [Fact]
         public void ProxiedGirlModuleReadsThroughItsService()
         {

@@ -14,7 +14,9 @@ namespace Dalravik.Tests.WebPay
     /// <summary>
     /// A gateway's page: runs the IWebPay named by the X-Gateway header inside the request:
     /// GetRquest when X-Order gives "orderId payAmount", else DealWithReturn(Request). Writes the
-    /// result, one item a line.
+    /// result, one item a line. Under Mono the host's SimpleWorkerRequest takes only the first path
+    /// segment as the file path; the page restores the whole path, which a page-relative MapPath
+    /// (CMBC's "../NetPay/keyfile/…") resolves against.
     /// </summary>
     public sealed class GatewayPage : IHttpHandler
     {
@@ -22,6 +24,7 @@ namespace Dalravik.Tests.WebPay
 
         public void ProcessRequest(HttpContext context)
         {
+            context.RewritePath(context.Request.Path, "", null);
             var pay = (IWebPay)Activator.CreateInstance(typeof(IWebPay).Assembly.GetType("Dalravik.Framework.WebPay." + context.Request.Headers["X-Gateway"], true));
             string[] order = (context.Request.Headers["X-Order"] ?? "").Split(' ');
             context.Response.Write(order.Length == 2

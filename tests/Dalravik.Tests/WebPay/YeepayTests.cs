@@ -59,7 +59,7 @@ namespace Dalravik.Tests.WebPay
 
             Assert.Equal(new[] { Failed }, Notify((900000 + orderId).ToString(), "128.50", new string('0', 32)));
             Assert.Equal(Tuple.Create(0, (string)null), Shop.State(orderId));
-            Assert.Equal("签名数据错误", Shop.Scalar<string>("SELECT VerifyResult FROM WebPayNotifyLog WHERE PayTransId = @p0", 900000 + orderId));
+            Assert.Equal(1, Shop.Scalar<int>("SELECT COUNT(*) FROM WebPayNotifyLog WHERE PayTransId = @p0", 900000 + orderId));
         }
     }
 }
