@@ -18,14 +18,13 @@ sealed record Tok(K Kind, string Text)
 abstract record Stmt;
 sealed record Block(List<Stmt> Body) : Stmt;
 sealed record IfStmt(List<Tok> Cond, Stmt Then, Stmt Else) : Stmt;
-sealed record WhileStmt(List<Tok> Cond, Stmt Body) : Stmt;
 sealed record Simple(List<Tok> T) : Stmt;
 
 sealed record Col(string Name, SqlType Type, bool Identity = false);
 sealed class ResultSet { public List<Col> Cols = new(); public List<object[]> Rows = new(); }
 sealed class Var { public SqlType Type; public object Value; }
 sealed class Outcome { public List<object> Events = new(); public int Status; public Dictionary<string, Var> Outputs = new(StringComparer.OrdinalIgnoreCase); }
-sealed class Session { static int next; public int Id = ++next; public int TranCount; public string Savepoint; public bool NoCount, NoExec; }
+sealed class Session { static int next; public int Id = ++next; public int TranCount; public string Savepoint; public bool NoCount; }
 sealed record Param(string Name, SqlType Type, List<Tok> Default, bool Output);
 sealed record Routine(string Name, List<Param> Params, List<Stmt> Body, List<Tok> Select);
 
@@ -38,7 +37,6 @@ sealed class Ctx
 }
 
 sealed class ReturnSignal(int status) : Exception { public int Status = status; }
-sealed class LoopSignal(bool brk) : Exception { public bool Break = brk; }
 
 sealed partial class Engine
 {
@@ -85,7 +83,7 @@ sealed partial class Engine
         return o;
     }
 
-    public void ResetSession(Session s) => s.NoCount = s.NoExec = false;
+    public void ResetSession(Session s) => s.NoCount = false;
     public void EndSession(Session s) { if (s.TranCount > 0) Rollback(s); }
 
     // ================= transactions =================
@@ -181,8 +179,7 @@ sealed partial class Engine
     }
 
     static readonly HashSet<string> StmtKw = new(StringComparer.OrdinalIgnoreCase)
-    { "select", "insert", "update", "delete", "declare", "set", "if", "else", "begin", "end", "while", "exec", "execute", "return",
-      "print", "with", "create", "drop", "alter", "truncate", "raiserror", "throw", "commit", "rollback", "break", "continue", "use" };
+    { "select", "insert", "update", "delete", "declare", "set", "if", "else", "begin", "end", "exec", "execute", "return", "with", "create" };
 
     static bool IsRoutineKw(Tok t) => t.Is("proc") || t.Is("procedure") || t.Is("function") || t.Is("view") || t.Is("trigger");
 
@@ -212,8 +209,7 @@ sealed partial class Engine
         while (i < t.Count && t[i].Op(";")) i++;
         if (i >= t.Count) throw new SqlError("Incorrect syntax near the end of the batch.", 102, 15);
         var h = t[i];
-        bool tran(int k) => k < t.Count && (t[k].Is("tran") || t[k].Is("transaction"));
-        if (h.Is("begin") && !tran(i + 1))
+        if (h.Is("begin"))
         {
             i++; var body = new List<Stmt>();
             while (true)
@@ -224,11 +220,10 @@ sealed partial class Engine
                 body.Add(ParseStmt(t, ref i));
             }
         }
-        if (h.Is("if") || h.Is("while"))
+        if (h.Is("if"))
         {
             i++; var cond = Collect(t, ref i, true);
             var then = ParseStmt(t, ref i);
-            if (h.Is("while")) return new WhileStmt(cond, then);
             int j = i; while (j < t.Count && t[j].Op(";")) j++;
             if (j < t.Count && t[j].Is("else")) { i = j + 1; return new IfStmt(cond, then, ParseStmt(t, ref i)); }
             return new IfStmt(cond, then, null);
@@ -274,19 +269,8 @@ sealed partial class Engine
         switch (st)
         {
             case Block b: foreach (var s in b.Body) Exec(s, c); break;
-            case IfStmt f when c.S.NoExec: // SET NOEXEC ON: compile every branch, run nothing
-                Cond(c, f.Cond); Exec(f.Then, c); if (f.Else != null) Exec(f.Else, c);
-                break;
-            case WhileStmt w when c.S.NoExec: Cond(c, w.Cond); Exec(w.Body, c); break;
             case IfStmt f:
                 if (Cond(c, f.Cond)) Exec(f.Then, c); else if (f.Else != null) Exec(f.Else, c);
-                break;
-            case WhileStmt w:
-                while (Cond(c, w.Cond))
-                {
-                    try { Exec(w.Body, c); }
-                    catch (LoopSignal l) { if (l.Break) break; }
-                }
                 break;
             case Simple s: ExecSimple(s.T, c); break;
         }
@@ -299,7 +283,6 @@ sealed partial class Engine
         var sb = new StringBuilder(cond ? "SELECT CASE WHEN (" : "SELECT (");
         c.Binds.Clear(); X(c, t, a, b, sb); sb.Append(cond ? ") THEN 1 ELSE 0 END" : ")");
         using var cmd = Cmd(c, sb.ToString());
-        if (NoExec(c, cmd)) return null;
         var v = cmd.ExecuteScalar();
         return v is DBNull ? null : v;
     }
@@ -312,15 +295,11 @@ sealed partial class Engine
         return cmd;
     }
 
-    static bool NoExec(Ctx c, SqliteCommand cmd) { if (c.S.NoExec) cmd.Prepare(); return c.S.NoExec; }
-
     static string Lower(Tok t) => t.Text.ToLowerInvariant();
 
     void ExecSimple(List<Tok> t, Ctx c)
     {
         var h = t[0];
-        if (c.S.NoExec && Lower(h) is "exec" or "execute" or "return" or "raiserror" or "throw" or "begin" or "commit" or "rollback"
-            or "create" or "drop" or "alter" or "truncate" or "break" or "continue") return;
         switch (Lower(h))
         {
             case "declare":
@@ -347,37 +326,14 @@ sealed partial class Engine
                     return;
                 }
                 if (t.Count > 2 && t[1].Is("nocount")) c.S.NoCount = t[2].Is("on");
-                if (t.Count > 2 && t[1].Is("noexec")) c.S.NoExec = t[2].Is("on");
                 return; // other SET options are ignored
             case "select": if (AssignSelect(t, c)) return; break;
             case "exec": case "execute": ExecProc(t, c); return;
             case "return":
                 throw new ReturnSignal(t.Count > 1 ? Convert.ToInt32(Eval(c, t, 1, t.Count) ?? 0L) : 0);
-            case "print": case "use": return;
-            case "break": case "continue": throw new LoopSignal(h.Is("break"));
-            case "raiserror":
-            {
-                int close = Close(t, 1); var args = Split(t, 2, close);
-                var msg = Convert.ToString(Eval(c, t, args[0].Item1, args[0].Item2), Inv);
-                int sev = args.Count > 1 ? Convert.ToInt32(Eval(c, t, args[1].Item1, args[1].Item2)) : 16;
-                if (sev > 10) throw new SqlError(msg, 50000, (byte)sev);
-                return;
-            }
-            case "throw":
-            {
-                var args = Split(t, 1, t.Count);
-                throw new SqlError(Convert.ToString(Eval(c, t, args[1].Item1, args[1].Item2), Inv), Convert.ToInt32(Eval(c, t, args[0].Item1, args[0].Item2)));
-            }
-            case "begin": Begin(c.S); return;
-            case "commit": Commit(c.S); return;
-            case "rollback": Rollback(c.S); return;
             case "create":
                 if (t[1].Is("table")) { CreateTable(t, c); return; }
-                if (t.Any(x => x.Is("index"))) { CreateIndex(t); return; }
                 break;
-            case "drop": Drop(t); return;
-            case "alter": Alter(t, c); return;
-            case "truncate": t = Lex("DELETE FROM " + string.Join(" ", t.Skip(2))); break;
         }
         RunSql(c, t);
     }
@@ -455,7 +411,6 @@ sealed partial class Engine
         nt.AddRange(t.Skip(e));
         c.Binds.Clear(); var sb = new StringBuilder(); X(c, nt, 0, nt.Count, sb);
         using var cmd = Cmd(c, sb.ToString());
-        if (NoExec(c, cmd)) return true;
         using var r = cmd.ExecuteReader();
         long n = 0;
         while (r.Read()) { n++; for (int i = 0; i < targets.Count; i++) Assign(targets[i], r.IsDBNull(i) ? null : r.GetValue(i)); }
@@ -469,7 +424,6 @@ sealed partial class Engine
         var targets = t[0].Is("update") ? UpdateVars(ref t, c) : null;
         c.Binds.Clear(); var sb = new StringBuilder(); X(c, t, 0, t.Count, sb);
         using var cmd = Cmd(c, sb.ToString());
-        if (NoExec(c, cmd)) return;
         using var r = cmd.ExecuteReader();
         if (r.FieldCount == 0 || targets != null)
         {
@@ -568,13 +522,7 @@ sealed partial class Engine
     // ================= procedures =================
     void ExecProc(List<Tok> t, Ctx c)
     {
-        int i = 1; Var ret = null;
-        if (t[i].Op("(")) // EXEC (@sql)
-        {
-            var sql = Convert.ToString(Eval(c, t, i + 1, Close(t, i)), Inv);
-            RunBatch(sql, c.S, c.O); return;
-        }
-        if (t[i].Kind == K.Var && t[i + 1].Op("=")) { ret = GetVar(c, t[i].Text); i += 2; }
+        int i = 1;
         var name = new StringBuilder();
         while (i < t.Count && (t[i].IsName || t[i].Op("."))) name.Append(t[i++].Text);
         var args = new List<(string, Var, bool)>(); var outs = new List<(int, Var)>();
@@ -586,26 +534,11 @@ sealed partial class Engine
             if (output) e--;
             var v = new Var { Type = SqlType.NVarChar };
             if (e - s == 1 && t[s].Kind == K.Var && !t[s].Text.StartsWith("@@")) { var src = GetVar(c, t[s].Text); v = new Var { Type = src.Type, Value = src.Value }; if (output) outs.Add((args.Count, src)); }
-            else if (e - s == 1 && t[s].Is("default")) continue;
             else v.Value = Eval(c, t, s, e);
             args.Add((pname, v, output));
         }
-        var pn = StripName(name.ToString());
-        int status;
-        if (pn.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-        {
-            var vars = DeclareFromString(args.Count > 1 ? (string)args[1].Item2.Value : "");
-            for (int k = 2; k < args.Count; k++)
-            {
-                var (an, av, _) = args[k];
-                var target = an != null ? vars[an] : vars.Values.ElementAt(k - 2);
-                Assign(target, av.Value); args[k] = (an, target, args[k].Item3);
-            }
-            RunBatch(Convert.ToString(args[0].Item2.Value, Inv), c.S, c.O, vars); status = 0;
-        }
-        else status = CallProc(pn, args, c);
+        CallProc(StripName(name.ToString()), args, c);
         foreach (var (k, target) in outs) Assign(target, args[k].Item2.Value);
-        if (ret != null) Assign(ret, (long)status);
     }
 
     int CallProc(string name, List<(string Name, Var V, bool Output)> args, Ctx caller)

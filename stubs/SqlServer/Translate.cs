@@ -46,7 +46,6 @@ sealed partial class Engine
                     break;
                 case "insert": if (i + 1 < b && !t[i + 1].Is("into")) { o.Append("INSERT INTO "); continue; } break;
                 case "delete": if (i + 1 < b && !t[i + 1].Is("from")) { o.Append("DELETE FROM "); continue; } break;
-                case "current_timestamp": o.Append("getdate() "); continue;
             }
             if (i + 1 < b && t[i + 1].Op("(")) { i = Func(c, t, i, o); continue; }
             o.Append(k.Text).Append(' ');
@@ -65,8 +64,7 @@ sealed partial class Engine
         switch (name)
         {
             case "isnull": o.Append($"ifnull({A(0)}, {A(1)}) "); break;
-            case "getdate": case "sysdatetime": case "getutcdate": o.Append("getdate() "); break;
-            case "dateadd": case "datediff": case "datepart":
+            case "dateadd": case "datediff":
                 o.Append($"{name}('{Lower(t[args[0].Item1])}', {Rest(1)}) "); break;
             case "convert":
             {
@@ -101,14 +99,7 @@ sealed partial class Engine
 
     string VarRef(Ctx c, string n)
     {
-        switch (n.ToLowerInvariant())
-        {
-            case "@@identity": return "last_insert_rowid()";
-            case "@@rowcount": return c.RowCount.ToString(Inv);
-            case "@@trancount": return c.S.TranCount.ToString(Inv);
-            case "@@error": return "0";
-            case "@@spid": return (50 + c.S.Id).ToString(Inv);
-        }
+        if (n.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) return "last_insert_rowid()";
         if (c.Subst.TryGetValue(n, out var s)) return s;
         var v = GetVar(c, n);
         var p = "@v_" + c.Binds.Count;
@@ -310,9 +301,8 @@ sealed partial class Engine
         SqlType Arg(int n) => n < args.Count ? TypeOf(c, sc, t, args[n].Item1, args[n].Item2) : null;
         switch (Lower(t[a]))
         {
-            case "count": case "datediff": case "datepart": case "year": case "month": case "day": case "len": case "charindex":
-            case "datalength": case "object_id": case "isnumeric": return SqlType.Int;
-            case "count_big": case "rank": case "dense_rank": case "row_number": case "ntile": return SqlType.BigInt;
+            case "count": case "datediff": case "len": case "charindex": return SqlType.Int;
+            case "rank": case "dense_rank": case "row_number": return SqlType.BigInt;
             case "sum": case "avg":
             {
                 var x = Arg(0);
@@ -321,9 +311,9 @@ sealed partial class Engine
                 return x.IsInteger && x.Kind != "bigint" || x.Kind == "bit" ? SqlType.Int : x;
             }
             case "min": case "max": case "abs": case "round": return Arg(0);
-            case "ceiling": case "floor": { var x = Arg(0); return x?.Kind == "decimal" ? new SqlType("decimal", 0, x.Prec, 0) : x; }
-            case "isnull": case "coalesce": case "ifnull": case "nullif": return Arg(0) ?? Arg(1);
-            case "getdate": case "sysdatetime": case "getutcdate": case "dateadd": return SqlType.DateTime;
+            case "ceiling": { var x = Arg(0); return x?.Kind == "decimal" ? new SqlType("decimal", 0, x.Prec, 0) : x; }
+            case "isnull": case "coalesce": return Arg(0) ?? Arg(1);
+            case "getdate": case "dateadd": return SqlType.DateTime;
             case "convert": { int j = a + 2; return ParseType(t, ref j); }
             case "cast":
             {
@@ -331,10 +321,9 @@ sealed partial class Engine
                 j++; return ParseType(t, ref j);
             }
             case "newid": return new SqlType("uniqueidentifier");
-            case "scope_identity": case "ident_current": return new SqlType("decimal", 0, 38, 0);
+            case "scope_identity": return new SqlType("decimal", 0, 38, 0);
             case "rand": return SqlType.Float;
-            case "substring": case "left": case "right": case "replace": case "ltrim": case "rtrim": case "upper": case "lower": case "str":
-            case "space": case "replicate": case "char": case "nchar": case "reverse": case "stuff": case "concat": case "trim": return SqlType.NVarChar;
+            case "substring": case "left": case "right": case "replace": case "ltrim": case "rtrim": case "upper": case "lower": return SqlType.NVarChar;
             default: return null;
         }
     }
@@ -420,39 +409,6 @@ sealed partial class Engine
         objects[name] = cols;
     }
 
-    void CreateIndex(List<Tok> t)
-    {
-        int i = 1; bool unique = false;
-        for (; !t[i].Is("index"); i++) if (t[i].Is("unique")) unique = true;
-        var iname = t[++i].Text; i += 2;
-        var table = NameAt(t, ref i);
-        var cols = string.Join(", ", Split(t, i + 1, Close(t, i)).Select(r => string.Join(" ", t.Skip(r.Item1).Take(r.Item2 - r.Item1).Select(x => x.Kind == K.Quoted ? $"\"{x.Text}\"" : x.Text))));
-        Raw($"CREATE {(unique ? "UNIQUE " : "")}INDEX \"{table}_{iname}\" ON \"{table}\" ({cols})");
-    }
-
-    void Drop(List<Tok> t)
-    {
-        var kind = Lower(t[1]); int i = 2; bool ifExists = false;
-        if (t[i].Is("if")) { ifExists = true; i += 2; }
-        foreach (var (a, _) in Split(t, i, t.Count))
-        {
-            int j = a; var name = NameAt(t, ref j);
-            bool found = kind is "proc" or "procedure" ? procs.Remove(name) : kind == "function" ? funcs.Remove(name) && objects.Remove(name) : objects.Remove(name);
-            if (kind is "table" or "view" && found) Raw($"DROP {kind.ToUpperInvariant()} \"{name}\"");
-            if (!found && !ifExists) throw new SqlError($"Cannot drop the {kind} '{name}', because it does not exist or you do not have permission.", 3701, 11);
-        }
-    }
-
-    void Alter(List<Tok> t, Ctx c)
-    {
-        if (t[1].Is("table"))
-        {
-            int i = 2; var name = NameAt(t, ref i);
-            if (t.Skip(i).Any(x => x.Is("foreign") || x.Is("check") || x.Is("nocheck"))) return; // constraints that SQLite need not enforce
-        }
-        throw new SqlError("The stand-in does not support this ALTER statement: " + string.Join(" ", t.Take(8)));
-    }
-
     void CreateRoutine(List<Tok> t)
     {
         int i = t[1].Is("or") ? 3 : 1; var kind = Lower(t[i++]); if (kind == "proc") kind = "procedure";
@@ -508,10 +464,9 @@ sealed partial class Engine
 
     static string Part(object p) => Convert.ToString(p).ToLowerInvariant() switch
     {
-        "year" or "yy" or "yyyy" => "year", "quarter" or "qq" or "q" => "quarter", "month" or "mm" or "m" => "month",
-        "dayofyear" or "dy" or "y" or "day" or "dd" or "d" or "weekday" or "dw" => "day", "week" or "wk" or "ww" => "week",
-        "hour" or "hh" => "hour", "minute" or "mi" or "n" => "minute", "second" or "ss" or "s" => "second", "millisecond" or "ms" => "ms",
-        var x => throw new SqlError($"'{x}' is not a recognized datepart option.", 155, 15)
+        "year" or "yy" or "yyyy" => "year", "month" or "mm" or "m" => "month", "day" or "dd" or "d" => "day",
+        "hour" or "hh" => "hour", "minute" or "mi" or "n" => "minute", "second" or "ss" or "s" => "second",
+        var x => throw new SqlError($"The stand-in does not support the datepart '{x}'.", 155, 15)
     };
 
     void RegisterFunctions()
@@ -526,36 +481,21 @@ sealed partial class Engine
             var d = Date(a[2]); int n = Convert.ToInt32(a[1]);
             return Fmt(Part(a[0]) switch
             {
-                "year" => d.AddYears(n), "quarter" => d.AddMonths(3 * n), "month" => d.AddMonths(n), "week" => d.AddDays(7 * n),
-                "day" => d.AddDays(n), "hour" => d.AddHours(n), "minute" => d.AddMinutes(n), "second" => d.AddSeconds(n), _ => d.AddMilliseconds(n)
+                "year" => d.AddYears(n), "month" => d.AddMonths(n), "day" => d.AddDays(n), "hour" => d.AddHours(n), "minute" => d.AddMinutes(n), _ => d.AddSeconds(n)
             });
         });
-        Fn("datediff", a =>
+        Fn("datediff", a => // counts boundaries crossed, as SQL Server does
         {
             if (Null(a)) return null;
             DateTime x = Date(a[1]), y = Date(a[2]);
+            long Units(DateTime d, long ticks) => d.Ticks / ticks;
             return Part(a[0]) switch
             {
-                "year" => y.Year - x.Year, "quarter" => (y.Year * 4 + (y.Month - 1) / 3) - (x.Year * 4 + (x.Month - 1) / 3),
-                "month" => (y.Year * 12 + y.Month) - (x.Year * 12 + x.Month), "week" => (long)((y.Date - x.Date).TotalDays / 7),
-                "day" => (long)(y.Date - x.Date).TotalDays, "hour" => (long)((y.Ticks / TimeSpan.TicksPerHour) - (x.Ticks / TimeSpan.TicksPerHour)),
-                "minute" => (y.Ticks / TimeSpan.TicksPerMinute) - (x.Ticks / TimeSpan.TicksPerMinute),
-                "second" => (y.Ticks / TimeSpan.TicksPerSecond) - (x.Ticks / TimeSpan.TicksPerSecond), _ => (long)(y - x).TotalMilliseconds
+                "year" => y.Year - x.Year, "month" => (y.Year * 12 + y.Month) - (x.Year * 12 + x.Month), "day" => Units(y, TimeSpan.TicksPerDay) - Units(x, TimeSpan.TicksPerDay),
+                "hour" => Units(y, TimeSpan.TicksPerHour) - Units(x, TimeSpan.TicksPerHour), "minute" => Units(y, TimeSpan.TicksPerMinute) - Units(x, TimeSpan.TicksPerMinute),
+                _ => Units(y, TimeSpan.TicksPerSecond) - Units(x, TimeSpan.TicksPerSecond)
             };
         });
-        Fn("datepart", a =>
-        {
-            if (Null(a)) return null;
-            var d = Date(a[1]);
-            return Part(a[0]) switch
-            {
-                "year" => d.Year, "quarter" => (d.Month - 1) / 3 + 1, "month" => d.Month, "week" => CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(d, CalendarWeekRule.FirstDay, DayOfWeek.Sunday),
-                "day" => d.Day, "hour" => d.Hour, "minute" => d.Minute, "second" => d.Second, _ => (object)d.Millisecond
-            };
-        });
-        Fn("year", a => Null(a) ? null : Date(a[0]).Year);
-        Fn("month", a => Null(a) ? null : Date(a[0]).Month);
-        Fn("day", a => Null(a) ? null : Date(a[0]).Day);
         Fn("len", a => Null(a) ? null : Convert.ToString(a[0], CultureInfo.InvariantCulture).TrimEnd(' ').Length);
         Fn("charindex", a =>
         {
@@ -567,14 +507,6 @@ sealed partial class Engine
         Fn("tsql_left", a => Null(a) ? null : Convert.ToString(a[0], CultureInfo.InvariantCulture) is var s && Convert.ToInt32(a[1]) is var n && n < s.Length ? s[..Math.Max(0, n)] : s);
         Fn("tsql_right", a => Null(a) ? null : Convert.ToString(a[0], CultureInfo.InvariantCulture) is var s && Convert.ToInt32(a[1]) is var n && n < s.Length ? s[(s.Length - Math.Max(0, n))..] : s);
         Fn("ceiling", a => Null(a) ? null : a[0] is long l ? l : Math.Ceiling(Convert.ToDouble(a[0], CultureInfo.InvariantCulture)));
-        Fn("floor", a => Null(a) ? null : a[0] is long l ? l : Math.Floor(Convert.ToDouble(a[0], CultureInfo.InvariantCulture)));
-        Fn("isnumeric", a => !Null(a) && double.TryParse(Convert.ToString(a[0], CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out _) ? 1 : 0);
-        Fn("object_id", a =>
-        {
-            if (Null(a)) return null;
-            var n = StripName(Convert.ToString(a[0]));
-            return objects.ContainsKey(n) || procs.ContainsKey(n) || funcs.ContainsKey(n) ? (object)(long)(n.ToLowerInvariant().GetHashCode() & 0x7FFFFFFF) : null;
-        });
         Fn("tsql_cast", a =>
         {
             if (a[0] == null || a[0] is DBNull) return null;
@@ -583,11 +515,7 @@ sealed partial class Engine
             string s;
             if (style >= 0 && v is string vs && vs.Length >= 8 && !double.TryParse(vs, NumberStyles.Any, CultureInfo.InvariantCulture, out _)
                 && DateTime.TryParse(vs, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d))
-                s = d.ToString(style switch
-                {
-                    20 or 120 => "yyyy-MM-dd HH:mm:ss", 23 => "yyyy-MM-dd", 112 => "yyyyMMdd", 111 => "yyyy/MM/dd", 102 => "yyyy.MM.dd",
-                    108 or 8 => "HH:mm:ss", _ => "yyyy-MM-dd HH:mm:ss.fff"
-                }, CultureInfo.InvariantCulture);
+                s = d.ToString(style is 20 or 120 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
             else s = v is double dv ? dv.ToString("R", CultureInfo.InvariantCulture) : v is byte[] bs ? Encoding.UTF8.GetString(bs) : Convert.ToString(v, CultureInfo.InvariantCulture);
             return type.Len > 0 && s.Length > type.Len ? s[..type.Len] : s;
         });
