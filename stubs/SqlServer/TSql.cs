@@ -24,7 +24,7 @@ sealed record Col(string Name, SqlType Type, bool Identity = false);
 sealed class ResultSet { public List<Col> Cols = new(); public List<object[]> Rows = new(); }
 sealed class Var { public SqlType Type; public object Value; }
 sealed class Outcome { public List<object> Events = new(); public int Status; public Dictionary<string, Var> Outputs = new(StringComparer.OrdinalIgnoreCase); }
-sealed class Session { static int next; public int Id = ++next; public int TranCount; public string Savepoint; public bool NoCount; }
+sealed class Session { static int next; public int Id = Interlocked.Increment(ref next); public int TranCount; public string Savepoint; public bool NoCount; }
 sealed record Param(string Name, SqlType Type, List<Tok> Default, bool Output);
 sealed record Routine(string Name, List<Param> Params, List<Stmt> Body, List<Tok> Select);
 
@@ -33,7 +33,7 @@ sealed class Ctx
     public Dictionary<string, Var> Vars = new(StringComparer.OrdinalIgnoreCase);
     public Dictionary<string, string> Subst = new(StringComparer.OrdinalIgnoreCase);
     public Dictionary<string, object> Binds = new();
-    public Session S; public Outcome O; public long RowCount;
+    public Session S; public Outcome O;
 }
 
 sealed class ReturnSignal(int status) : Exception { public int Status = status; }
@@ -60,7 +60,7 @@ sealed partial class Engine
         var c = new Ctx { S = s, O = o };
         if (vars != null) c.Vars = vars;
         var toks = Lex(sql);
-        if (toks.Count > 1 && (toks[0].Is("create") || toks[0].Is("alter")) && (IsRoutineKw(toks[1]) || toks[1].Is("or"))) { CreateRoutine(toks); return; }
+        if (toks.Count > 1 && toks[0].Is("create") && IsRoutineKw(toks[1])) { CreateRoutine(toks); return; }
         try { foreach (var st in Parse(toks)) Exec(st, c); }
         catch (ReturnSignal) { }
     }
@@ -181,7 +181,7 @@ sealed partial class Engine
     static readonly HashSet<string> StmtKw = new(StringComparer.OrdinalIgnoreCase)
     { "select", "insert", "update", "delete", "declare", "set", "if", "else", "begin", "end", "exec", "execute", "return", "with", "create" };
 
-    static bool IsRoutineKw(Tok t) => t.Is("proc") || t.Is("procedure") || t.Is("function") || t.Is("view") || t.Is("trigger");
+    static bool IsRoutineKw(Tok t) => t.Is("proc") || t.Is("procedure") || t.Is("function") || t.Is("view");
 
     static int Close(List<Tok> t, int open)
     {
@@ -251,12 +251,10 @@ sealed partial class Engine
             if (cond) break;
             if (k.Is("select"))
             {
-                if (prev != null && (prev.Is("union") || prev.Is("all") || prev.Is("except") || prev.Is("intersect"))) continue;
+                if (prev != null && (prev.Is("union") || prev.Is("all"))) continue;
                 if (!sawSelect && !sawValues && (head.Is("insert") || head.Is("with"))) { sawSelect = true; continue; }
             }
             if (k.Is("set") && head.Is("update") && !sawSet) { sawSet = true; continue; }
-            if (k.Is("with") && i + 1 < t.Count && (t[i + 1].Op("(") || t[i + 1].Is("ties"))) continue;
-            if ((k.Is("delete") || k.Is("update")) && prev != null && prev.Is("on")) continue;
             if ((k.Is("insert") || k.Is("update") || k.Is("delete")) && head.Is("with") && !sawSelect) { sawSelect = true; continue; }
             break;
         }
@@ -307,7 +305,6 @@ sealed partial class Engine
                 {
                     if (t[a].Kind != K.Var) throw new SqlError("Incorrect syntax near DECLARE.", 102, 15);
                     int i = a + 1; if (t[i].Is("as")) i++;
-                    if (t[i].Is("table")) throw new SqlError("The stand-in does not support table variables.");
                     var type = ParseType(t, ref i);
                     var v = c.Vars[t[a].Text] = new Var { Type = type };
                     if (i < b && t[i].Op("=")) Assign(v, Eval(c, t, i + 1, b));
@@ -316,13 +313,7 @@ sealed partial class Engine
             case "set":
                 if (t.Count > 1 && t[1].Kind == K.Var)
                 {
-                    var v = GetVar(c, t[1].Text);
-                    if (t[2].Op("=")) Assign(v, Eval(c, t, 3, t.Count));
-                    else if (t[2].Text is "+=" or "-=")
-                    {
-                        var e = new List<Tok> { t[1], new(K.Op, t[2].Text[..1]), new(K.Op, "(") }; e.AddRange(t.Skip(3)); e.Add(new(K.Op, ")"));
-                        Assign(v, Eval(c, e, 0, e.Count));
-                    }
+                    Assign(GetVar(c, t[1].Text), Eval(c, t, 3, t.Count));
                     return;
                 }
                 if (t.Count > 2 && t[1].Is("nocount")) c.S.NoCount = t[2].Is("on");
@@ -346,7 +337,6 @@ sealed partial class Engine
     static SqlType ParseType(List<Tok> t, ref int i)
     {
         var name = t[i++].Text; if (name.Equals("dbo", StringComparison.OrdinalIgnoreCase) && t[i].Op(".")) name = t[(i += 2) - 1].Text;
-        if (name.Equals("double", StringComparison.OrdinalIgnoreCase) && i < t.Count && t[i].Is("precision")) i++;
         int a = 0, b = 0; bool args = false;
         if (i < t.Count && t[i].Op("("))
         {
@@ -385,12 +375,7 @@ sealed partial class Engine
     {
         int i = s + 1;
         if (i < b && (t[i].Is("distinct") || t[i].Is("all"))) i++;
-        if (i < b && t[i].Is("top"))
-        {
-            i++; i = t[i].Op("(") ? Close(t, i) + 1 : i + 1;
-            if (i < b && t[i].Is("percent")) i++;
-            if (i + 1 < b && t[i].Is("with") && t[i + 1].Is("ties")) i += 2;
-        }
+        if (i < b && t[i].Is("top")) { i++; i = t[i].Op("(") ? Close(t, i) + 1 : i + 1; }
         int e = i;
         for (; e < b; e++)
         {
@@ -412,9 +397,7 @@ sealed partial class Engine
         c.Binds.Clear(); var sb = new StringBuilder(); X(c, nt, 0, nt.Count, sb);
         using var cmd = Cmd(c, sb.ToString());
         using var r = cmd.ExecuteReader();
-        long n = 0;
-        while (r.Read()) { n++; for (int i = 0; i < targets.Count; i++) Assign(targets[i], r.IsDBNull(i) ? null : r.GetValue(i)); }
-        c.RowCount = n;
+        while (r.Read()) for (int i = 0; i < targets.Count; i++) Assign(targets[i], r.IsDBNull(i) ? null : r.GetValue(i));
         return true;
     }
 
@@ -429,16 +412,13 @@ sealed partial class Engine
         {
             long n = 0;
             while (targets != null && r.Read()) { n++; for (int i = 0; i < targets.Count; i++) Assign(targets[i], r.IsDBNull(i) ? null : r.GetValue(i)); }
-            c.RowCount = targets != null ? n : r.RecordsAffected;
-            if (!c.S.NoCount) c.O.Events.Add(c.RowCount);
+            if (!c.S.NoCount) c.O.Events.Add(targets != null ? n : (long)r.RecordsAffected);
             return;
         }
-        var rs = ReadResult(r, c, t);
-        c.RowCount = rs.Rows.Count;
-        c.O.Events.Add(rs);
+        c.O.Events.Add(ReadResult(r, c, t));
     }
 
-    /// <summary>UPDATE ... SET @v = col = expr / @v = expr: the variables are set from a RETURNING clause.</summary>
+    /// <summary>UPDATE ... SET @v = col = expr: the variables are set from a RETURNING clause.</summary>
     static List<Var> UpdateVars(ref List<Tok> tr, Ctx c)
     {
         var t = tr;
@@ -458,7 +438,8 @@ sealed partial class Engine
             {
                 vars.Add(GetVar(c, t[a].Text)); if (ret.Count > 1) ret.Add(new(K.Op, ","));
                 s = a + 2;
-                if (t[s].IsName && t[s + 1].Op("=")) ret.Add(t[s]); else { ret.AddRange(t.GetRange(s, b - s)); continue; }
+                if (!(t[s].IsName && t[s + 1].Op("="))) throw new SqlError("The stand-in supports only SET @v = column = expression in an UPDATE.");
+                ret.Add(t[s]);
             }
             if (nt.Count > set + 1) nt.Add(new(K.Op, ","));
             nt.AddRange(t.GetRange(s, b - s));

@@ -244,6 +244,10 @@ sealed class TdsConnection(TcpClient client, Engine engine)
     MemoryStream reply = new();
     BinaryWriter w;
 
+    // VERSION 16.0.4096, ENCRYPTION = 2 (not supported: no TLS), INSTOPT 0, THREADID empty, MARS 0.
+    static readonly byte[] PreLogin = Convert.FromHexString(
+        "00001A0006" + "0100200001" + "0200210001" + "0300220000" + "0400220001" + "FF" + "100010000000" + "02" + "00" + "00");
+
     public void Run()
     {
         try
@@ -259,7 +263,7 @@ sealed class TdsConnection(TcpClient client, Engine engine)
                     {
                         switch (type)
                         {
-                            case 0x12: w.Write(Convert.FromHexString("00001A000601002000010200210001030022000004002200 01FF100010000000020000".Replace(" ", ""))); break;
+                            case 0x12: w.Write(PreLogin); break;
                             case 0x10: Login(data); break;
                             case 0x01: Batch(data); break;
                             case 0x03: Rpc(data); break;
@@ -308,13 +312,13 @@ sealed class TdsConnection(TcpClient client, Engine engine)
         return b;
     }
 
-    void Send(int type = 0x04)
+    void Send()
     {
         var data = reply.ToArray(); int max = packetSize - 8; byte id = 1;
         for (int off = 0; off == 0 || off < data.Length; off += max)
         {
             int n = Math.Min(max, data.Length - off); bool last = off + n >= data.Length;
-            var h = new byte[] { (byte)type, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 52, id++, 0 };
+            var h = new byte[] { 0x04, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 52, id++, 0 };
             stream.Write(h); stream.Write(data, off, n);
             if (last) break;
         }
@@ -398,15 +402,13 @@ sealed class TdsConnection(TcpClient client, Engine engine)
                 foreach (var c in rs.Cols) { w.Write(0); w.Write((ushort)1); c.Type.WriteTypeInfo(w); BVar(w, c.Name); }
                 foreach (var row in rs.Rows)
                 {
-                    w.Write((byte)0xD1);
+                    var vals = new object[row.Length]; // converted first, so that a failure leaves no half-written row
                     for (int k = 0; k < row.Length; k++)
-                    {
-                        object v;
-                        try { v = rs.Cols[k].Type.ToClr(row[k]); }
+                        try { vals[k] = rs.Cols[k].Type.ToClr(row[k]); }
                         catch (Exception e) when (e is FormatException or OverflowException or InvalidCastException)
                         { throw new SqlError($"Conversion failed when converting the value '{row[k]}' to data type {rs.Cols[k].Type}.", 245); }
-                        rs.Cols[k].Type.WriteValue(w, v);
-                    }
+                    w.Write((byte)0xD1);
+                    for (int k = 0; k < row.Length; k++) rs.Cols[k].Type.WriteValue(w, vals[k]);
                 }
                 Done(done, (ushort)(more | 0x10), 0xC1, rs.Rows.Count);
             }

@@ -1,6 +1,6 @@
 // Stand-in for SQL Server used by the tests and the example; not a real server.
 // Translate.cs: rewrites T-SQL expressions and queries into SQLite SQL, works out the SQL Server type of result
-// columns, handles the DDL (tables, views, procedures, functions, indexes) and registers the T-SQL functions SQLite lacks.
+// columns, handles the DDL (tables, views, procedures, inline functions) and registers the T-SQL functions SQLite lacks.
 using System.Globalization;
 using System.Text;
 using Scope = System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, SqlType>>;
@@ -36,14 +36,9 @@ sealed partial class Engine
                         i += 2; var sb = new StringBuilder();
                         if (t[i].Op("(")) { int e = Close(t, i); X(c, t, i + 1, e, sb); i = e; } else X(c, t, i, i + 1, sb);
                         limit = sb.ToString();
-                        if (i + 1 < b && t[i + 1].Is("percent")) { i++; limit = null; }
-                        if (i + 2 < b && t[i + 1].Is("with") && t[i + 2].Is("ties")) i += 2;
                     }
                     continue;
-                case "with":
-                    if (i + 1 < b && t[i + 1].Op("(")) { i = Close(t, i + 1); continue; } // table hints
-                    if (i == a) { o.Append("WITH RECURSIVE "); continue; }
-                    break;
+                case "with": if (i == a) { o.Append("WITH RECURSIVE "); continue; } break;
                 case "insert": if (i + 1 < b && !t[i + 1].Is("into")) { o.Append("INSERT INTO "); continue; } break;
                 case "delete": if (i + 1 < b && !t[i + 1].Is("from")) { o.Append("DELETE FROM "); continue; } break;
             }
@@ -83,7 +78,7 @@ sealed partial class Engine
             default:
                 if (funcs.TryGetValue(name, out var f) && f.Select != null)
                 {
-                    var fc = new Ctx { S = c.S, O = c.O, Binds = c.Binds, RowCount = c.RowCount };
+                    var fc = new Ctx { S = c.S, O = c.O, Binds = c.Binds };
                     for (int k = 0; k < f.Params.Count; k++)
                     {
                         fc.Subst[f.Params[k].Name] = k < args.Count ? $"({A(k)})" : "NULL";
@@ -406,12 +401,20 @@ sealed partial class Engine
             extra.Add((identity != null ? "UNIQUE(" : "PRIMARY KEY(") + string.Join(",", pk.Select(n => $"\"{n}\"")) + ")");
         Raw($"CREATE TABLE \"{name}\" ({string.Join(", ", defs.Concat(extra))})");
         if (identity != null && seed != 1) Raw($"INSERT INTO sqlite_sequence(name, seq) VALUES ('{name}', {seed - 1})");
+        // Dates are stored as text in one format, so that they compare correctly whatever form a literal had.
+        foreach (var col in cols.Where(x => x.Type.Kind is "datetime" or "date"))
+        {
+            var f = col.Type.Kind == "date" ? "%Y-%m-%d" : "%Y-%m-%d %H:%M:%f";
+            foreach (var ev in new[] { "INSERT", "UPDATE OF \"" + col.Name + "\"" })
+                Raw($"CREATE TRIGGER \"{name}_{col.Name}_{ev[..6]}\" AFTER {ev} ON \"{name}\" WHEN strftime('{f}', NEW.\"{col.Name}\") <> NEW.\"{col.Name}\" "
+                    + $"BEGIN UPDATE \"{name}\" SET \"{col.Name}\" = strftime('{f}', \"{col.Name}\") WHERE rowid = NEW.rowid; END");
+        }
         objects[name] = cols;
     }
 
     void CreateRoutine(List<Tok> t)
     {
-        int i = t[1].Is("or") ? 3 : 1; var kind = Lower(t[i++]); if (kind == "proc") kind = "procedure";
+        int i = 1; var kind = Lower(t[i++]); if (kind == "proc") kind = "procedure";
         var name = NameAt(t, ref i);
         var ps = new List<Param>();
         int pe = i; bool paren = kind == "function" || t[i].Op("(");
@@ -422,10 +425,9 @@ sealed partial class Engine
             {
                 int j = a + 1; if (t[j].Is("as")) j++;
                 var type = ParseType(t, ref j);
-                if (j < b && t[j].Is("varying")) j++;
                 List<Tok> def = null; int e = b;
                 bool output = false;
-                while (e - 1 > j && (t[e - 1].Is("output") || t[e - 1].Is("out") || t[e - 1].Is("readonly"))) { output |= !t[e - 1].Is("readonly"); e--; }
+                while (e - 1 > j && (t[e - 1].Is("output") || t[e - 1].Is("out"))) { output = true; e--; }
                 if (j < e && t[j].Op("=")) def = t.GetRange(j + 1, e - j - 1);
                 ps.Add(new Param(t[a].Text, type, def, output));
             }
@@ -440,7 +442,6 @@ sealed partial class Engine
         while (!t[i].Is("as")) i++;
         i++;
         if (kind == "procedure") { procs[name] = new Routine(name, ps, Parse(t.GetRange(i, t.Count - i)), null); return; }
-        if (kind == "trigger") throw new SqlError("The stand-in does not support triggers.");
         if (kind == "function" && t[i].Is("return")) i++;
         int end = t.Count; while (end > i && t[end - 1].Op(";")) end--;
         if (t[i].Op("(") && Close(t, i) == end - 1) { i++; end--; }

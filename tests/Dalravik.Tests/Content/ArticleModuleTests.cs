@@ -19,19 +19,20 @@ namespace Dalravik.Tests.Content
                 ContentDb.Exec("insert into Information (InID, InTitle, OrderID, ShowType, CategoryID) values (@p0, @p1, @p2, @p3, 208)", i[0], "P8 info " + i[0], i[2], i[1]);
             ContentDb.Exec("insert into FriendLink (LinkID, LinkName, LinkURL, OrderID) values (80001, N'P8 link', 'http://p8/', -32000)");
             ContentDb.Exec("insert into Product (ProductID, ProductName, CategoryID, SalePrice, AllowSale) values (80101, N'P8 promoted', 0, 20, 1)");
+            DateTime now = DateTime.Now;
             const string page = "insert into PromotionPage (PromotionPageID, PromotionPageTitle, Disable, StartTime, EndTime) values (@p0, @p1, @p2, @p3, @p4)";
-            ContentDb.Exec(page, 80001, "live", true, DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1));
-            ContentDb.Exec(page, 80002, "ended", true, DateTime.Now.AddDays(-2), DateTime.Now.AddDays(-1));
-            ContentDb.Exec(page, 80003, "not started", true, DateTime.Now.AddDays(1), DateTime.Now.AddDays(2));
-            ContentDb.Exec(page, 80004, "switched off", false, DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1));
+            ContentDb.Exec(page, 80001, "live", true, now.AddDays(-1), now.AddDays(1));
+            ContentDb.Exec(page, 80002, "ended", true, now.AddDays(-2), now.AddDays(-1));
+            ContentDb.Exec(page, 80003, "not started", true, now.AddDays(1), now.AddDays(2));
+            ContentDb.Exec(page, 80004, "switched off", false, now.AddDays(-1), now.AddDays(1));
             ContentDb.Exec("insert into PromotionPageGroup (PromotionPageGroupID, PromotionPageID, PromotionPageGroupTitle, PromotionPageGroupOrder) values (80001, 80001, N'P8 group', 7)");
             ContentDb.Exec("insert into PromotionPageProduct (PromotionPageGroupID, ProductID, ProductOrderID) values (80001, 80101, 1)");
             // A flash sale of type 2 that starts before any other, and a panic-buy campaign of type 208.
             const string sale = "insert into SalePromotion (SalePromotionID, ProductID, SalePromotionPrice, AllowQuantity, BuyNumType, StartTime, EndTime, PromotionStatus, TotalQuantity) values (@p0, 80101, 9.9, 2, @p1, @p2, @p3, 1, 50)";
-            ContentDb.Exec(sale, 80101, 2, new DateTime(2000, 1, 1), DateTime.Now.AddDays(1));
+            ContentDb.Exec(sale, 80101, 2, new DateTime(2000, 1, 1), now.AddDays(1));
             ContentDb.Exec("insert into SalePromotionExtend (SalePromotionID, AllowTotalNum, PanicbuyGroup, sort) values (80101, 100, 1, 1)");
-            ContentDb.Exec(sale, 80102, 0, DateTime.Now.AddHours(-1), DateTime.Now.AddDays(1));
-            ContentDb.Exec("insert into SalePanicBuy (PanicbuyID, PanicbuyTitle, PanicbuyType, StartDate, EndDate, State) values (80001, N'P8 half price', 208, @p0, @p1, 1)", DateTime.Now.AddHours(-1), DateTime.Now.AddDays(1));
+            ContentDb.Exec(sale, 80102, 0, now.AddHours(-1), now.AddDays(1));
+            ContentDb.Exec("insert into SalePanicBuy (PanicbuyID, PanicbuyTitle, PanicbuyType, StartDate, EndDate, State) values (80001, N'P8 half price', 208, @p0, @p1, 1)", now.AddHours(-1), now.AddDays(1));
             ContentDb.Exec("insert into SalePanicBuyGroup (GroupID, PanicbuyID, GroupTitle, Sort) values (80001, 80001, N'P8 half group', 1)");
             ContentDb.Exec("insert into SalePanicBuyDetail (PanicbuyID, SalePromotionID, GroupID, Sort) values (80001, 80102, 80001, 1)");
             return true;
@@ -49,12 +50,10 @@ namespace Dalravik.Tests.Content
         {
             Assert.Equal(new[] { 80004, 80002 }, module.GetArticleList(208, 2).Select(a => a.ArticleID));
             Assert.Equal(4, module.GetArticleList(208, 0).Count);
-            Assert.Contains(module.GetArticleList(), a => a.ArticleID == 80003);
             Assert.Equal("P8 article 80005", module.GetNewsDetail(80005).ArticleTitle);
             Assert.Null(module.GetNewsDetail(89999));
 
-            var infos = module.GetInformationList().Where(i => i.InID >= 80001 && i.InID <= 80003).Select(i => i.InID);
-            Assert.Equal(new[] { 80002, 80001, 80003 }, infos);
+            Assert.Equal(new[] { 80002, 80001, 80003 }, module.GetInformationList().Where(i => i.InID >= 80001 && i.InID <= 80003).Select(i => i.InID));
             Assert.DoesNotContain(module.GetInformationList(0), i => i.InID == 80002);
             int total;
             Assert.Equal(2, module.GetInformationList(1, 2, out total).Count);

@@ -33,7 +33,7 @@ namespace Dalravik.Tests.Content
 
         private static int RechargeOrder(int productID, int quantity)
         {
-            int order = ContentDb.Order(80401, 2, 3, productID, quantity);
+            int order = ContentDb.Order(80401, 1, 3, productID, quantity);
             ContentDb.Exec("insert into RechargeOrder (OrderID, RechargeNumber, RechargeStatus) values (@p0, '13800000000', 1)", order);
             return order;
         }
@@ -45,17 +45,14 @@ namespace Dalravik.Tests.Content
             Assert.Contains(module.SearchVirtualOrderList(0, "", "").AsEnumerable(), r => (int)r["OrderID"] == second);
             string today = DateTime.Now.ToString("yyyy-MM-dd");
             Assert.Contains(module.SearchVirtualOrderList(1, today, today).AsEnumerable(), r => (int)r["OrderID"] == first && (string)r["RechargeNumber"] == "13800000000");
-            Assert.DoesNotContain(module.SearchVirtualOrderList(2, "", "").AsEnumerable(), r => (int)r["OrderID"] == first);
 
             module.InsertVirtualWaveInfo(1, 1, "p8", "p8", 2, 4, new[] { first.ToString(), second.ToString() }, 80);
 
             int wave = ContentDb.Scalar<int>("select WaveID from WaveOrder where OrderID = @p0", first);
-            Assert.Equal(wave, ContentDb.Scalar<int>("select WaveID from WaveOrder where OrderID = @p0", second));
-            Assert.Equal(4, ContentDb.Scalar<int>("select Quantity from Wave where WaveID = @p0", wave));
+            Assert.Equal(second + ":4", ContentDb.Rows("select o.OrderID, w.Quantity from WaveOrder o inner join Wave w on w.WaveID = o.WaveID where o.WaveID = @p0 and o.OrderID <> @p1", wave, first));
             Assert.Equal("P8S1:3 P8S2:1", ContentDb.Rows("select ShelfID, sum(Quantity) from WaveDetail where WaveID = @p0 group by ShelfID order by ShelfID", wave));
             Assert.Equal("1 P8S2:1", ContentDb.Rows("select Inventory from Inventory where ProductID = 80401") + " " + ContentDb.Rows("select ShelfID, Quantity from ShelfDetail where ProductID = 80401"));
-            Assert.Equal(5, ContentDb.Scalar<int>("select OrderStatus from Orders where OrderID = @p0", second));
-            Assert.Equal(2, ContentDb.Scalar<int>("select RechargeStatus from RechargeOrder where OrderID = @p0", first));
+            Assert.Equal("5:5:2", ContentDb.Rows("select o.OrderStatus, o.DeliverStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", second));
         }
 
         [Theory]

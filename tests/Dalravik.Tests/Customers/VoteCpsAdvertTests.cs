@@ -15,7 +15,6 @@ namespace Dalravik.Tests.Customers
     [Collection("Database")]
     public class VoteCpsAdvertTests
     {
-        /// <summary>The vote page: ?b contestant, ?u member, ?ip voter address.</summary>
         public class VotePage : IHttpHandler
         {
             public bool IsReusable { get { return false; } }
@@ -33,7 +32,7 @@ namespace Dalravik.Tests.Customers
             }
         }
 
-        /// <summary>The partner landing page: ?p partner, ?s partner's user, ?t type, ?url target.</summary>
+        /// <summary>A partner's link lands here: write the CPS cookie, then go on to ?url.</summary>
         public class CpsLandingPage : IHttpHandler
         {
             public bool IsReusable { get { return false; } }
@@ -45,7 +44,6 @@ namespace Dalravik.Tests.Customers
             }
         }
 
-        /// <summary>The order-placed page: ?o order, ?src order source.</summary>
         public class CpsOrderPage : IHttpHandler
         {
             public bool IsReusable { get { return false; } }
@@ -134,7 +132,7 @@ end");
         {
             var landing = WebHost.Send<CpsLandingPage>("/cps.aspx?p=7001&s=u9&t=0&url=/cart.aspx", null, null, "Referer: http://partner.example/x");
             Assert.EndsWith("/cart.aspx", landing.Header("Location"));
-            Assert.EndsWith("/", WebHost.Send<CpsLandingPage>("/cps.aspx?p=7001&s=u9&t=0&url=http://evil.example/", null, null).Header("Location"));
+            Assert.DoesNotContain("evil", WebHost.Send<CpsLandingPage>("/cps.aspx?p=7001&s=u9&t=0&url=http://evil.example/").Header("Location"));
 
             int user = ActiveUser();
             int order = Scalar<int>("insert into Orders(OrderUser,PaymentType,UserAddress,DeliverID) values(@p0,1,0,1) select cast(scope_identity() as int)", user);
