@@ -13,7 +13,6 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
         NVarChar = new("nvarchar", -1), Float = new("float"), Dec = new("decimal", 0, 38, 4);
     public bool IsString => Kind == "nvarchar";
     public bool IsInteger => Kind is "int" or "bigint" or "smallint" or "tinyint";
-    public bool IsNumeric => IsInteger || Kind is "decimal" or "float" or "bit";
 
     /// <summary>Maps a T-SQL type name (and its arguments) to the type the server reports.</summary>
     public static SqlType Of(string name, int a = 0, int b = 0, bool hasArgs = false)
