@@ -44,6 +44,15 @@ namespace Dalravik.Example
 
         private static void Run()
         {
+            // The catalog is kept by the shop's back office, which is not in this library: the
+            // example writes a category and two products itself.
+            var db = Dalravik.DB.SqlGateway.SqlGateway.CreateInstance();
+            db.ExecuteNonQuery("insert into Category (CategoryID, CategoryName, ParentID) values (@ID, @Name, 0)", CommandType.Text,
+                new SqlParameter("@ID", 1), new SqlParameter("@Name", "Tea"));
+            foreach (var product in new[] { Tuple.Create(1001, "Green tea", 50m), Tuple.Create(1002, "Tea cup", 30m) })
+                db.ExecuteNonQuery("insert into Product (ProductID, ProductName, CategoryID, SalePrice, AllowSale) values (@ID, @Name, 1, @Price, 1)", CommandType.Text,
+                    new SqlParameter("@ID", product.Item1), new SqlParameter("@Name", product.Item2), new SqlParameter("@Price", product.Item3));
+
             var users = BizModule.CreateModule<UserInforModule>();
             users.AddUserInfo("alice", "alice@example.com", 1);
             int userID = (int)users.GetUserInfo(0, "alice")["UserID"];

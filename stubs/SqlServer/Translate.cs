@@ -503,7 +503,7 @@ sealed partial class Engine
             if (Null(a)) return null;
             string n = Convert.ToString(a[0], CultureInfo.InvariantCulture), h = Convert.ToString(a[1], CultureInfo.InvariantCulture);
             int start = a.Length > 2 ? Math.Max(0, Convert.ToInt32(a[2]) - 1) : 0;
-            return start > h.Length ? 0 : h.IndexOf(n, start, StringComparison.OrdinalIgnoreCase) + 1;
+            return n.Length == 0 || start > h.Length ? 0 : h.IndexOf(n, start, StringComparison.OrdinalIgnoreCase) + 1;
         });
         Fn("tsql_left", a => Null(a) ? null : Convert.ToString(a[0], CultureInfo.InvariantCulture) is var s && Convert.ToInt32(a[1]) is var n && n < s.Length ? s[..Math.Max(0, n)] : s);
         Fn("tsql_right", a => Null(a) ? null : Convert.ToString(a[0], CultureInfo.InvariantCulture) is var s && Convert.ToInt32(a[1]) is var n && n < s.Length ? s[(s.Length - Math.Max(0, n))..] : s);
