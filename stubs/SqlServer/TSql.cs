@@ -125,7 +125,7 @@ sealed partial class Engine
         if (msg.StartsWith("NOT NULL constraint failed: ")) { var p = msg[28..].Split('.'); return new SqlError($"Cannot insert the value NULL into column '{p.Last()}', table '{p[0]}'; column does not allow nulls. INSERT fails.", 515); }
         if (msg.Contains("values were supplied") || msg.Contains(" values for ")) return new SqlError("Column name or number of supplied values does not match table definition.", 213);
         if (msg.StartsWith("no such function: ")) return new SqlError($"'{msg[18..]}' is not a recognized built-in function name.", 195, 15);
-        if (msg == "interrupted") return new SqlError("The statement was stopped after 30 s (the stand-in's limit; is a recursive CTE endless?).", 530);
+        if (msg == "interrupted") return new SqlError("The statement was stopped after 10 s (the stand-in's limit; is a recursive CTE endless?).", 530);
         if (msg.Contains("syntax error")) return new SqlError($"Incorrect syntax ({msg}).", 102, 15);
         return new SqlError(msg);
     }
@@ -292,7 +292,7 @@ sealed partial class Engine
     SqliteCommand Cmd(Ctx c, string sql)
     {
         var cmd = db.CreateCommand(); cmd.CommandText = sql;
-        deadline = DateTime.UtcNow.AddSeconds(30);
+        deadline = DateTime.UtcNow.AddSeconds(10);
         if (Trace) Console.Error.WriteLine("sqlite> " + sql);
         foreach (var (n, v) in c.Binds) cmd.Parameters.AddWithValue(n, v ?? DBNull.Value);
         return cmd;

@@ -2,6 +2,7 @@ using System.Data;
 using System.Linq;
 using Dalravik.Framework.BizModule;
 using Xunit;
+using Dalravik.Tests.Support;
 
 namespace Dalravik.Tests.Content
 {
@@ -13,10 +14,10 @@ namespace Dalravik.Tests.Content
         public void RegionTreeListsChildrenAndAreaDetailWalksUpToTheProvince()
         {
             const string area = "insert into Areas (AreaID, AreaName, AreaLevel, ParentID) values (@p0, @p1, @p2, @p3)";
-            ContentDb.Exec(area, 80001, "P8 province", 1, 0);
-            ContentDb.Exec(area, 80002, "P8 city", 2, 80001);
-            ContentDb.Exec(area, 80003, "P8 district", 3, 80002);
-            ContentDb.Exec(area, 80004, "P8 town", 2, 80001);
+            Db.Exec(area, 80001, "P8 province", 1, 0);
+            Db.Exec(area, 80002, "P8 city", 2, 80001);
+            Db.Exec(area, 80003, "P8 district", 3, 80002);
+            Db.Exec(area, 80004, "P8 town", 2, 80001);
             var module = BizModule.CreateModule<AreasModule>();
 
             Assert.Equal(new[] { 80002, 80004 }, module.GetAreaList(2, 80001).Select(a => a.AreaID).OrderBy(id => id));

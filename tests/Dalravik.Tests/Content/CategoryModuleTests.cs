@@ -4,6 +4,7 @@ using System.Linq;
 using Dalravik.DB.Service;
 using Dalravik.Framework.BizModule;
 using Xunit;
+using Dalravik.Tests.Support;
 
 namespace Dalravik.Tests.Content
 {
@@ -15,27 +16,27 @@ namespace Dalravik.Tests.Content
         {
             // 80001 > 80002 > 80003 and 80001 > 80005; 80004 is hidden and 80006 hangs under it.
             const string cat = "insert into Category (CategoryID, ParentID, CategoryName, CategoryLevel, OrderID, IsShow) values (@p0, @p1, @p2, @p3, @p4, @p5)";
-            ContentDb.Exec(cat, 80001, 0, "P8 food", 1, 1, true);
-            ContentDb.Exec(cat, 80002, 80001, "P8 fruit", 2, 2, true);
-            ContentDb.Exec(cat, 80003, 80002, "P8 apples", 3, 1, true);
-            ContentDb.Exec(cat, 80004, 80001, "P8 hidden", 2, 3, false);
-            ContentDb.Exec(cat, 80005, 80001, "P8 milk", 2, 1, true);
-            ContentDb.Exec(cat, 80006, 80004, "P8 under hidden", 3, 1, true);
-            ContentDb.Exec("insert into RecommendPage (PageID, PageName) values (80001, N'P8 page')");
+            Db.Exec(cat, 80001, 0, "P8 food", 1, 1, true);
+            Db.Exec(cat, 80002, 80001, "P8 fruit", 2, 2, true);
+            Db.Exec(cat, 80003, 80002, "P8 apples", 3, 1, true);
+            Db.Exec(cat, 80004, 80001, "P8 hidden", 2, 3, false);
+            Db.Exec(cat, 80005, 80001, "P8 milk", 2, 1, true);
+            Db.Exec(cat, 80006, 80004, "P8 under hidden", 3, 1, true);
+            Db.Exec("insert into RecommendPage (PageID, PageName) values (80001, N'P8 page')");
             const string navig = "insert into CategoryNavig (NavigID, NavigContent, CategoryID, OrderID, ShowPage, NavigType, ChannelID) values (@p0, @p1, @p2, @p3, 80001, @p4, 80001)";
-            ContentDb.Exec(navig, 80001, "fruit link", 80002, 2, 1);
-            ContentDb.Exec(navig, 80002, "apple link", 80003, 1, 2);
+            Db.Exec(navig, 80001, "fruit link", 80002, 2, 1);
+            Db.Exec(navig, 80002, "apple link", 80003, 1, 2);
             const string img = "insert into RecommendImages (ImgID, ImgTitle, ImgURL, RankRate, Type, CategoryID, ImgPage) values (@p0, @p1, 'a.jpg', @p2, @p3, 80001, 208)";
-            ContentDb.Exec(img, 80001, "third", 3, 1);
-            ContentDb.Exec(img, 80002, "first", 1, 1);
-            ContentDb.Exec(img, 80003, "second", 2, 1);
-            ContentDb.Exec(img, 80004, "other type", 0, 2);
+            Db.Exec(img, 80001, "third", 3, 1);
+            Db.Exec(img, 80002, "first", 1, 1);
+            Db.Exec(img, 80003, "second", 2, 1);
+            Db.Exec(img, 80004, "other type", 0, 2);
             const string brand = "insert into Brand (BrandID, BrandName, BrandENName, OrderID) values (@p0, @p1, @p1, @p2)";
             const string rb = "insert into ReCommendBrand (CategoryID, BrandID, OrderID) values (80001, @p0, @p1)";
             for (int i = 1; i <= 3; i++)
             {
-                ContentDb.Exec(brand, 80000 + i, "P8 brand " + i, i);
-                ContentDb.Exec(rb, 80000 + i, new[] { 2, 1, 3 }[i - 1]);
+                Db.Exec(brand, 80000 + i, "P8 brand " + i, i);
+                Db.Exec(rb, 80000 + i, new[] { 2, 1, 3 }[i - 1]);
             }
             return true;
         });

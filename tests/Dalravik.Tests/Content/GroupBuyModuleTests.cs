@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Dalravik.Framework.BizModule;
 using Xunit;
+using Dalravik.Tests.Support;
 
 namespace Dalravik.Tests.Content
 {
@@ -12,13 +13,13 @@ namespace Dalravik.Tests.Content
         private static readonly Lazy<bool> Seeded = new Lazy<bool>(() =>
         {
             for (int p = 80201; p <= 80204; p++)
-                ContentDb.Exec("insert into Product (ProductID, ProductName, CategoryID, SalePrice, MarketPrice) values (@p0, @p1, 0, 30, 40)", p, "P8 tuan " + p);
+                Db.Exec("insert into Product (ProductID, ProductName, CategoryID, SalePrice, MarketPrice) values (@p0, @p1, 0, 30, 40)", p, "P8 tuan " + p);
             const string gb = "insert into GroupBuy (GroupID, ProductID, GroupTitle, SalePrice, StartDate, EndDate, BuyNum, GroupState, WareHouse, Sort) values (@p0, @p1, @p2, 20, @p3, @p4, @p5, @p6, @p7, -1000)";
             DateTime now = DateTime.Now;
-            ContentDb.Exec(gb, 80001, 80201, "running", now.AddDays(-1), now.AddDays(1), 10, 2, 0);
-            ContentDb.Exec(gb, 80002, 80202, "ended", now.AddDays(-2), now.AddDays(-1), 5, 2, 0);
-            ContentDb.Exec(gb, 80003, 80203, "not approved", now.AddDays(-1), now.AddDays(1), 0, 1, 0);
-            ContentDb.Exec(gb, 80004, 80204, "warehouse 81", now.AddDays(-1), now.AddDays(1), 0, 2, 81);
+            Db.Exec(gb, 80001, 80201, "running", now.AddDays(-1), now.AddDays(1), 10, 2, 0);
+            Db.Exec(gb, 80002, 80202, "ended", now.AddDays(-2), now.AddDays(-1), 5, 2, 0);
+            Db.Exec(gb, 80003, 80203, "not approved", now.AddDays(-1), now.AddDays(1), 0, 1, 0);
+            Db.Exec(gb, 80004, 80204, "warehouse 81", now.AddDays(-1), now.AddDays(1), 0, 2, 81);
             return true;
         });
 
@@ -38,7 +39,7 @@ namespace Dalravik.Tests.Content
             Assert.Equal(new[] { 80004 }, module.GetGroupBuyList(80001, 81).Where(g => g.GroupID >= 80001 && g.GroupID <= 80004).Select(g => g.GroupID));
             Assert.DoesNotContain(module.GetGroupBuyList(80001, 82), g => g.GroupID == 80004);
 
-            int order = ContentDb.Order(80201, 1, 0, 80201, 2, 80202, 1);
+            int order = Db.Order(80201, 1, 0, 80201, 2, 80202, 1);
             module.InsertGroupBuyOrder(order);
             Assert.Equal(12, module.GetTotalBuyNum(80001));
             Assert.Equal(5, module.GetTotalBuyNum(80002));

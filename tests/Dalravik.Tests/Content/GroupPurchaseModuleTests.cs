@@ -16,23 +16,23 @@ namespace Dalravik.Tests.Content
         {
             const string gpas = "insert into GroupPurchases (GroupPurchaseID, GpasTitle, GpasType, StartTime, EndTime, Usable) values (@p0, @p1, @p2, @p3, @p4, @p5)";
             DateTime now = DateTime.Now;
-            ContentDb.Exec(gpas, 80001, "P8 gpas", 1, now.AddDays(-1), now.AddDays(1), true);
-            ContentDb.Exec(gpas, 80002, "P8 other", 2, now.AddDays(-1), now.AddDays(1), true);
-            ContentDb.Exec(gpas, 80003, "P8 not started", 1, now.AddDays(1), now.AddDays(2), true);
-            ContentDb.Exec(gpas, 80004, "P8 switched off", 1, now.AddDays(-1), now.AddDays(1), false);
-            ContentDb.Exec(gpas, 80005, "P8 ended", 1, now.AddDays(-2), now.AddDays(-1), true);
+            Db.Exec(gpas, 80001, "P8 gpas", 1, now.AddDays(-1), now.AddDays(1), true);
+            Db.Exec(gpas, 80002, "P8 other", 2, now.AddDays(-1), now.AddDays(1), true);
+            Db.Exec(gpas, 80003, "P8 not started", 1, now.AddDays(1), now.AddDays(2), true);
+            Db.Exec(gpas, 80004, "P8 switched off", 1, now.AddDays(-1), now.AddDays(1), false);
+            Db.Exec(gpas, 80005, "P8 ended", 1, now.AddDays(-2), now.AddDays(-1), true);
             const string product = "insert into GroupPurchaseProduct (GroupPurchaseID, ProductID, Quantity) values (@p0, @p1, @p2)";
-            ContentDb.Exec(product, 80001, 80301, 2);
-            ContentDb.Exec(product, 80001, 80302, 1);
-            ContentDb.Exec(product, 80003, 80301, 4);
-            ContentDb.Exec(product, 80005, 80301, 5);
+            Db.Exec(product, 80001, 80301, 2);
+            Db.Exec(product, 80001, 80302, 1);
+            Db.Exec(product, 80003, 80301, 4);
+            Db.Exec(product, 80005, 80301, 5);
             const string code = "insert into GroupPurchaseCode (GroupPurchaseID, VoucherCode, IsUsed) values (@p0, @p1, @p2)";
             foreach (string c in new[] { "P8A1", "P8A3", "P8A4" })
-                ContentDb.Exec(code, 80001, c, false);
-            ContentDb.Exec(code, 80001, "P8A2", true);
-            ContentDb.Exec(code, 80002, "P8B1", false);
-            ContentDb.Exec(code, 80003, "P8C1", false);
-            ContentDb.Exec(code, 80005, "P8E1", false);
+                Db.Exec(code, 80001, c, false);
+            Db.Exec(code, 80001, "P8A2", true);
+            Db.Exec(code, 80002, "P8B1", false);
+            Db.Exec(code, 80003, "P8C1", false);
+            Db.Exec(code, 80005, "P8E1", false);
             return true;
         });
 
@@ -52,7 +52,7 @@ namespace Dalravik.Tests.Content
             Assert.Contains(module.CheckGroupCode("P8A1"), new[] { 2, 1 });
             Assert.Equal(products, module.GetPromotionProduct("P8A1"));
 
-            int order = ContentDb.Order(80301, 1, 0, 80301, 2, 80302, 1);
+            int order = Db.Order(80301, 1, 0, 80301, 2, 80302, 1);
             Assert.Equal(2, module.UpdateCodeUse(new Dictionary<string, int> { { "P8A3", 80001 }, { "P8A2", 80001 }, { "P8A4", 80001 } }, order));
             Assert.False(module.ValidGpasCode(80001, "P8A3"));
             Assert.Equal(new[] { 80301, 80302 }, module.GetGroupProductID(order).OrderBy(p => p));

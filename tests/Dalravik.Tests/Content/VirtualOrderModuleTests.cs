@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using Dalravik.Framework.BizModule;
 using Xunit;
+using Dalravik.Tests.Support;
 
 namespace Dalravik.Tests.Content
 {
@@ -16,10 +17,10 @@ namespace Dalravik.Tests.Content
             foreach (var p in new[] { new object[] { 80401, 5, "P8S1", 80001, 3, "P8S2", 80002, 2 }, new object[] { 80402, 1, "P8S3", 80003, 1 },
                                       new object[] { 80403, 1, "P8S4", 80004, 1 }, new object[] { 80404, 10, "P8S5", 80005, 10 } })
             {
-                ContentDb.Exec("insert into Product (ProductID, ProductName, ProductSpec, CategoryID, SalePrice) values (@p0, @p1, '50 yuan', 0, 50)", p[0], "P8 card " + p[0]);
-                ContentDb.Exec("insert into Inventory (ProductID, WareHouse, Inventory) values (@p0, 80, @p1)", p[0], p[1]);
+                Db.Exec("insert into Product (ProductID, ProductName, ProductSpec, CategoryID, SalePrice) values (@p0, @p1, '50 yuan', 0, 50)", p[0], "P8 card " + p[0]);
+                Db.Exec("insert into Inventory (ProductID, WareHouse, Inventory) values (@p0, 80, @p1)", p[0], p[1]);
                 for (int i = 2; i < p.Length; i += 3)
-                    ContentDb.Exec("insert into ShelfDetail (ShelfID, LPNID, WareHouse, ProductID, Quantity, ReceivingPrice) values (@p0, @p1, 80, @p2, @p3, 9.5)", p[i], p[i + 1], p[0], p[i + 2]);
+                    Db.Exec("insert into ShelfDetail (ShelfID, LPNID, WareHouse, ProductID, Quantity, ReceivingPrice) values (@p0, @p1, 80, @p2, @p3, 9.5)", p[i], p[i + 1], p[0], p[i + 2]);
             }
             return true;
         });
@@ -33,8 +34,8 @@ namespace Dalravik.Tests.Content
 
         private static int RechargeOrder(int productID, int quantity)
         {
-            int order = ContentDb.Order(80401, 1, 3, productID, quantity);
-            ContentDb.Exec("insert into RechargeOrder (OrderID, RechargeNumber, RechargeStatus) values (@p0, '13800000000', 1)", order);
+            int order = Db.Order(80401, 1, 3, productID, quantity);
+            Db.Exec("insert into RechargeOrder (OrderID, RechargeNumber, RechargeStatus) values (@p0, '13800000000', 1)", order);
             return order;
         }
 
@@ -48,11 +49,11 @@ namespace Dalravik.Tests.Content
 
             module.InsertVirtualWaveInfo(1, 1, "p8", "p8", 2, 4, new[] { first.ToString(), second.ToString() }, 80);
 
-            int wave = ContentDb.Scalar<int>("select WaveID from WaveOrder where OrderID = @p0", first);
-            Assert.Equal(second + ":4", ContentDb.Rows("select o.OrderID, w.Quantity from WaveOrder o inner join Wave w on w.WaveID = o.WaveID where o.WaveID = @p0 and o.OrderID <> @p1", wave, first));
-            Assert.Equal("P8S1:3 P8S2:1", ContentDb.Rows("select ShelfID, sum(Quantity) from WaveDetail where WaveID = @p0 group by ShelfID order by ShelfID", wave));
-            Assert.Equal("1 P8S2:1", ContentDb.Rows("select Inventory from Inventory where ProductID = 80401") + " " + ContentDb.Rows("select ShelfID, Quantity from ShelfDetail where ProductID = 80401"));
-            Assert.Equal("5:5:2", ContentDb.Rows("select o.OrderStatus, o.DeliverStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", second));
+            int wave = Db.Scalar<int>("select WaveID from WaveOrder where OrderID = @p0", first);
+            Assert.Equal(second + ":4", Db.Rows("select o.OrderID, w.Quantity from WaveOrder o inner join Wave w on w.WaveID = o.WaveID where o.WaveID = @p0 and o.OrderID <> @p1", wave, first));
+            Assert.Equal("P8S1:3 P8S2:1", Db.Rows("select ShelfID, sum(Quantity) from WaveDetail where WaveID = @p0 group by ShelfID order by ShelfID", wave));
+            Assert.Equal("1 P8S2:1", Db.Rows("select Inventory from Inventory where ProductID = 80401") + " " + Db.Rows("select ShelfID, Quantity from ShelfDetail where ProductID = 80401"));
+            Assert.Equal("5:5:2", Db.Rows("select o.OrderStatus, o.DeliverStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", second));
         }
 
         [Theory]
@@ -61,13 +62,13 @@ namespace Dalravik.Tests.Content
         public void WaveIsRefusedWhenStockDoesNotCoverIt(int quantityAll, int[] productQuantities)
         {
             var orders = Enumerable.Range(0, productQuantities.Length / 2).Select(i => RechargeOrder(productQuantities[2 * i], productQuantities[2 * i + 1])).ToArray();
-            string stock = ContentDb.Rows("select ProductID, Inventory from Inventory where ProductID in (80402, 80403, 80404) order by ProductID");
+            string stock = Db.Rows("select ProductID, Inventory from Inventory where ProductID in (80402, 80403, 80404) order by ProductID");
 
             module.InsertVirtualWaveInfo(1, 1, "p8", "p8", orders.Length, quantityAll, orders.Select(o => o.ToString()).ToArray(), 80);
 
-            Assert.Equal(0, ContentDb.Scalar<int>("select count(*) from WaveOrder where OrderID in (@p0, @p1)", orders[0], orders.Last()));
-            Assert.Equal(stock, ContentDb.Rows("select ProductID, Inventory from Inventory where ProductID in (80402, 80403, 80404) order by ProductID"));
-            Assert.Equal("2:2", ContentDb.Rows("select o.OrderStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", orders.Last()));
+            Assert.Equal(0, Db.Scalar<int>("select count(*) from WaveOrder where OrderID in (@p0, @p1)", orders[0], orders.Last()));
+            Assert.Equal(stock, Db.Rows("select ProductID, Inventory from Inventory where ProductID in (80402, 80403, 80404) order by ProductID"));
+            Assert.Equal("2:2", Db.Rows("select o.OrderStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", orders.Last()));
         }
     }
 }

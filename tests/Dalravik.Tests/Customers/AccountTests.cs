@@ -6,6 +6,8 @@ using Dalravik.Framework.BizModule;
 using Xunit;
 using static Dalravik.Tests.Customers.CustomerData;
 
+using Dalravik.Tests.Support;
+
 namespace Dalravik.Tests.Customers
 {
     /// <summary>Jobs 12–14: accounts, balance and score records, joint-login and CPS users.</summary>
@@ -37,7 +39,7 @@ namespace Dalravik.Tests.Customers
             Assert.True(users.GetUserInfo(id).IsActivation);
 
             Assert.True(users.CheckLogin(name));
-            Exec("update UserInfor set UserLabel='b' where UserID=@p0", id);
+            Db.Exec("update UserInfor set UserLabel='b' where UserID=@p0", id);
             Assert.False(users.CheckLogin(name));
         }
 
@@ -51,7 +53,7 @@ namespace Dalravik.Tests.Customers
             users.RetrievePassword(name + "@t.example", guid);
             Assert.Equal(name, users.RetrievePassword(guid, 3).Rows[0]["UserName"]);
 
-            Exec("update RetrievePassword set ApplicationDate=dateadd(day,-3,getdate()) where GUID=@p0", guid);
+            Db.Exec("update RetrievePassword set ApplicationDate=dateadd(day,-3,getdate()) where GUID=@p0", guid);
             Assert.Equal(0, users.RetrievePassword(guid, 3).Rows.Count);
             Assert.Equal(1, users.RetrievePassword(guid, 4).Rows.Count);
 
@@ -66,8 +68,8 @@ namespace Dalravik.Tests.Customers
             string name;
             int id = NewUser(out name);
             string card = Unique("C7");
-            Exec("insert into CashCard(CashCardID,CardAmount) values(@p0,50)", card);
-            Exec(@"if not exists(select * from UserScoreType where TypeID=1) insert into UserScoreType(TypeID,TypeName) values(1,'order')
+            Db.Exec("insert into CashCard(CashCardID,CardAmount) values(@p0,50)", card);
+            Db.Exec(@"if not exists(select * from UserScoreType where TypeID=1) insert into UserScoreType(TypeID,TypeName) values(1,'order')
 if not exists(select * from UserScoreType where TypeID=2) insert into UserScoreType(TypeID,TypeName) values(2,'exchange')");
 
             users.AddUserScoreRecord(id, 300, 1);
@@ -100,7 +102,7 @@ if not exists(select * from UserScoreType where TypeID=2) insert into UserScoreT
             {
                 IntroducerID = 7001, UserID = id, SourceUserID = "u1", SourceURL = "http://partner.example/", SourceIP = "10.7.0.1", Type = 2, VisitDate = DateTime.Now
             }));
-            Assert.Equal("u1", Scalar<string>("select SourceUserID from CPSUserInfo where UserID=@p0 and IntroducerID=7001", id));
+            Assert.Equal("u1", Db.Scalar<string>("select SourceUserID from CPSUserInfo where UserID=@p0 and IntroducerID=7001", id));
         }
     }
 }

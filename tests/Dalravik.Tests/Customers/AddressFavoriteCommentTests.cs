@@ -5,6 +5,8 @@ using Dalravik.Framework.BizModule;
 using Xunit;
 using static Dalravik.Tests.Customers.CustomerData;
 
+using Dalravik.Tests.Support;
+
 namespace Dalravik.Tests.Customers
 {
     /// <summary>Jobs 15–17: user addresses, favorites and a user's lists, product comments and feedback.</summary>
@@ -17,7 +19,7 @@ namespace Dalravik.Tests.Customers
         public AddressFavoriteCommentTests()
         {
             // Areas 7001 (province) > 7002 (city, warehouse 7); products 7001–7003 on sale.
-            Exec(@"if not exists(select * from Areas where AreaID=7001)
+            Db.Exec(@"if not exists(select * from Areas where AreaID=7001)
 begin
 insert into Areas(AreaID,AreaName,AreaLevel,ParentID,AreaDetail,WareHouseID) values(7001,'C7Province',1,0,'C7Province',7)
 insert into Areas(AreaID,AreaName,AreaLevel,ParentID,AreaDetail,WareHouseID) values(7002,'C7Harbour',2,7001,'C7Province C7Harbour',7)
@@ -125,21 +127,21 @@ end");
             int user = NewUser(out name);
             int product = 7001;
             Assert.Equal(1, comments.AddProductComment(new ProductComment { ProductID = product, RankRate = 5, CommentTitle = "t", CommentContent = "c", UserID = user, UserName = name }));
-            int comment = Scalar<int>("select max(commentID) from ProductComment where UserID=@p0", user);
+            int comment = Db.Scalar<int>("select max(commentID) from ProductComment where UserID=@p0", user);
             comments.AddProductComment(new ProductComment { ProductID = product, RankRate = 5, CommentTitle = "re", CommentContent = "r", UserID = user, UserName = name, ReplyID = comment });
             Assert.Empty(comments.GetProductComment(product, 0, 1).Where(c => c.UserID == user));
 
-            Exec("update ProductComment set CommentState=2 where UserID=@p0", user);
+            Db.Exec("update ProductComment set CommentState=2 where UserID=@p0", user);
             Assert.Equal(new[] { comment }, comments.GetProductComment(product, 0, 0).Where(c => c.UserID == user).Select(c => c.commentID));
             Assert.Equal(2, comments.GetProductComment(product, 0, 1).Count(c => c.UserID == user));
 
-            Exec("insert into PCommentShow(CommentID,InCategoryID,ShowPage,OrderID) values(@p0,7001,@p1,1)", comment, user);
+            Db.Exec("insert into PCommentShow(CommentID,InCategoryID,ShowPage,OrderID) values(@p0,7001,@p1,1)", comment, user);
             DataRow shown = comments.GetProductComment(7001, user).Rows[0];
             Assert.Equal("C7 tea", shown["ProductName"]);
 
             Assert.Equal(1, comments.AddProductFeedBack(product, user, name + "@t.example", name, "fresh?"));
             Assert.Empty(comments.GetProductFeedBack(product).Select("UserID=" + user));
-            Exec("update FeedBack set FeedBackStatus=2 where UserID=@p0", user);
+            Db.Exec("update FeedBack set FeedBackStatus=2 where UserID=@p0", user);
             Assert.Equal(name, comments.GetProductFeedBack(product).Select("UserID=" + user)[0]["UserName"]);
         }
 
@@ -149,7 +151,7 @@ end");
             string name;
             int user = NewUser(out name);
             comments.AddProductComment(new ProductComment { ProductID = 7001, RankRate = 5, CommentTitle = "re", CommentContent = "r", UserID = user, UserName = name, ReplyID = 7001 });
-            Assert.Equal(7001, Scalar<int>("select ReplyID from ProductComment where UserID=@p0", user));
+            Assert.Equal(7001, Db.Scalar<int>("select ReplyID from ProductComment where UserID=@p0", user));
         }
     }
 }

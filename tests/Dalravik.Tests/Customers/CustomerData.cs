@@ -13,22 +13,6 @@ namespace Dalravik.Tests.Customers
     /// <summary>Test data for the customer tests: parameterised SQL and registered members.</summary>
     internal static class CustomerData
     {
-        /// <summary>Runs SQL with @p0, @p1… bound to the arguments.</summary>
-        public static int Exec(string sql, params object[] args)
-        {
-            return SqlGateway.CreateInstance().ExecuteNonQuery(sql, CommandType.Text, Params(args));
-        }
-
-        public static T Scalar<T>(string sql, params object[] args)
-        {
-            return SqlGateway.CreateInstance().ExecuteScalar<T>(sql, CommandType.Text, Params(args));
-        }
-
-        private static SqlParameter[] Params(object[] args)
-        {
-            return args.Select((a, i) => new SqlParameter("@p" + i, a ?? DBNull.Value)).ToArray();
-        }
-
         /// <summary>A name nobody else uses.</summary>
         public static string Unique(string prefix)
         {

@@ -56,7 +56,7 @@ namespace Dalravik.Tests.Customers
         public VoteCpsAdvertTests()
         {
             // Contestants 7001 (5 old votes), 7002, hidden 7003; partners 7001 (5%, 30 days) and disabled 7002.
-            Exec(@"if not exists(select * from BeautyContestUser where BeautyID=7001)
+            Db.Exec(@"if not exists(select * from BeautyContestUser where BeautyID=7001)
 begin
 insert into BeautyContestUser(BeautyID,UserName,OrderID,isShow) values(7001,'C7 Ann',2,1)
 insert into BeautyContestUser(BeautyID,UserName,OrderID,isShow) values(7002,'C7 Bea',1,1)
@@ -71,7 +71,7 @@ end");
         {
             string name;
             int id = NewUser(out name);
-            Exec("update UserInfor set IsActivation=1 where UserID=@p0", id);
+            Db.Exec("update UserInfor set IsActivation=1 where UserID=@p0", id);
             return id;
         }
 
@@ -123,7 +123,7 @@ end");
             Assert.Equal("您今天的已经投了3票!请您明天继续关注和支持本活动!", Vote(7002, user, "10.7.0.2"));
 
             for (int i = 0; i < 30; i++)
-                Exec("insert into BeautyContestVote(BeautyID,UserID,VoteIP) values(7003,0,'10.7.0.30')");
+                Db.Exec("insert into BeautyContestVote(BeautyID,UserID,VoteIP) values(7003,0,'10.7.0.30')");
             Assert.Equal("您所在的IP地址今天已经超过30票!请您明天继续关注和支持本活动!", Vote(7002, ActiveUser(), "10.7.0.30"));
         }
 
@@ -135,14 +135,14 @@ end");
             Assert.DoesNotContain("evil", WebHost.Send<CpsLandingPage>("/cps.aspx?p=7001&s=u9&t=0&url=http://evil.example/").Header("Location"));
 
             int user = ActiveUser();
-            int order = Scalar<int>("insert into Orders(OrderUser,PaymentType,UserAddress,DeliverID) values(@p0,1,0,1) select cast(scope_identity() as int)", user);
-            Exec("insert into OrderDetail(OrderID,ProductID,UnitPrice,Quantity,Amount) values(@p0,7001,50,2,100)", order);
+            int order = Db.Scalar<int>("insert into Orders(OrderUser,PaymentType,UserAddress,DeliverID) values(@p0,1,0,1) select cast(scope_identity() as int)", user);
+            Db.Exec("insert into OrderDetail(OrderID,ProductID,UnitPrice,Quantity,Amount) values(@p0,7001,50,2,100)", order);
             string member = WebHost.Send<LoginPage>("/login.aspx?id=" + user).Cookie(".DALRAVIK");
             WebHost.Send<CpsOrderPage>("/done.aspx?o=" + order + "&src=partner7001", null, "CPSinfo=" + landing.Cookie("CPSinfo") + "; .DALRAVIK=" + member);
 
-            Assert.Equal("u9", Scalar<string>("select SourceUserID from CPSOrders where OrderID=@p0 and PartnerID=7001", order));
-            Assert.Equal(5m, Scalar<decimal>("select ComAmount from CPSOrders where OrderID=@p0", order));
-            Assert.Equal("partner7001", Scalar<string>("select OrderSource from Orders where OrderID=@p0", order));
+            Assert.Equal("u9", Db.Scalar<string>("select SourceUserID from CPSOrders where OrderID=@p0 and PartnerID=7001", order));
+            Assert.Equal(5m, Db.Scalar<decimal>("select ComAmount from CPSOrders where OrderID=@p0", order));
+            Assert.Equal("partner7001", Db.Scalar<string>("select OrderSource from Orders where OrderID=@p0", order));
         }
 
         [Theory]
@@ -167,16 +167,16 @@ end");
         {
             string label = Unique("ad");
             AdvertService.RecordAdvert(label, "http://ref.example/", "10.7.0.9");
-            Assert.Equal("10.7.0.9", Scalar<string>("select ClientIP from AdvertRecord where AdvertLabel=@p0", label));
+            Assert.Equal("10.7.0.9", Db.Scalar<string>("select ClientIP from AdvertRecord where AdvertLabel=@p0", label));
 
             string to = Unique("m") + "@t.example";
             MailService.AddMailToSend("1000", to, "cc@t.example", "user=1", DateTime.Now);
-            Assert.Equal("1000|user=1", Scalar<string>("select MailFomart + '|' + RelativePara from MailToSend where MailTo=@p0", to));
+            Assert.Equal("1000|user=1", Db.Scalar<string>("select MailFomart + '|' + RelativePara from MailToSend where MailTo=@p0", to));
 
             new ErrorService().AddError("/missing/" + label);
-            Assert.Equal(1, Scalar<int>("select count(*) from error where ErrorPage=@p0", "/missing/" + label));
+            Assert.Equal(1, Db.Scalar<int>("select count(*) from error where ErrorPage=@p0", "/missing/" + label));
 
-            Exec("insert into SystemConfig(ConfigClass,ConfigName,ConfigValue) values(@p0,'RechargeStatus','1')", label);
+            Db.Exec("insert into SystemConfig(ConfigClass,ConfigName,ConfigValue) values(@p0,'RechargeStatus','1')", label);
             ConfigStatus.ConfigClass = label;
             ConfigStatus.ConfigName = "RechargeStatus";
             Assert.Equal("1", ConfigStatus.GetValue());

@@ -3,7 +3,7 @@ using System.IO;
 using System.Web;
 using Dalravik.DB.Entity;
 using Dalravik.Framework.Member;
-using Db = Dalravik.Tests.Content.ContentDb;
+using Dalravik.Tests.Support;
 
 namespace Dalravik.Tests.Orders
 {

@@ -6,7 +6,7 @@ using Dalravik.DB.Service;
 using Dalravik.Framework.BizModule;
 using Xunit;
 using static Dalravik.Tests.Orders.OrderData;
-using Db = Dalravik.Tests.Content.ContentDb;
+using Dalravik.Tests.Support;
 
 namespace Dalravik.Tests.Orders
 {

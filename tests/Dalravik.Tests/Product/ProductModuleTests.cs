@@ -7,6 +7,7 @@ using Dalravik.Framework;
 using Dalravik.Framework.BizModule;
 using Dalravik.Tests.Content;
 using Xunit;
+using Dalravik.Tests.Support;
 
 namespace Dalravik.Tests.Product
 {
@@ -23,44 +24,44 @@ namespace Dalravik.Tests.Product
         private static readonly Lazy<bool> Seeded = new Lazy<bool>(() =>
         {
             DateTime from = DateTime.Now.AddDays(-1), to = DateTime.Now.AddDays(10);
-            ContentDb.Exec("insert into Category (CategoryID, ParentID, CategoryName, CategoryLevel) values (50001, 0, 'P5 top', 1), (50002, 50001, 'P5 sub', 2), (50003, 0, 'P5 gifts', 1)");
-            ContentDb.Exec("insert into Brand (BrandID, BrandName) values (50001, 'P5 brand A'), (50002, 'P5 brand B')");
-            ContentDb.Exec("insert into ProviderType (ProviderTypeID, ProviderTypeName, StableInventory, StableNumber) values (231, 'P5 fixed', 1, 999), (232, 'P5 live', 0, 0)");
+            Db.Exec("insert into Category (CategoryID, ParentID, CategoryName, CategoryLevel) values (50001, 0, 'P5 top', 1), (50002, 50001, 'P5 sub', 2), (50003, 0, 'P5 gifts', 1)");
+            Db.Exec("insert into Brand (BrandID, BrandName) values (50001, 'P5 brand A'), (50002, 'P5 brand B')");
+            Db.Exec("insert into ProviderType (ProviderTypeID, ProviderTypeName, StableInventory, StableNumber) values (231, 'P5 fixed', 1, 999), (232, 'P5 live', 0, 0)");
             const string product = "insert into Product (ProductID, ProductName, CategoryID, BrandID, SaleType, SalePrice, ListOrderID, UnitWeight, AllowSale) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)";
-            ContentDb.Exec(product, 50001, "P5 zorvik kettle steel", 50001, 50001, 232, 100m, 1, 1.5m, true);
-            ContentDb.Exec(product, 50002, "P5 zorvik kettle glass", 50002, 50002, 231, 60m, 2, 0.5m, true);
-            ContentDb.Exec(product, 50003, "P5 zorvik teapot", 50001, 50001, 232, 40m, 3, 1m, true);
-            ContentDb.Exec(product, 50004, "P5 gift cup", 50003, 50001, 232, 5m, 1, 0.2m, true);
-            ContentDb.Exec(product, 50005, "P5 gift card", 50003, 50001, 3, 1m, 2, 0m, false);
-            ContentDb.Exec(product, 50006, "P5 zorvik hidden", 50001, 50001, 232, 10m, 4, 0m, false);
-            ContentDb.Exec("insert into ProductPicture (PicID, ProductID, OrderID, Size80) values (50002, 50001, 2, 0), (50001, 50001, 1, 1)");
-            ContentDb.Exec("insert into Inventory (ProductID, WareHouse, Inventory) values (50001, 50001, 7), (50001, 50002, 3), (50004, 50001, 3)");
+            Db.Exec(product, 50001, "P5 zorvik kettle steel", 50001, 50001, 232, 100m, 1, 1.5m, true);
+            Db.Exec(product, 50002, "P5 zorvik kettle glass", 50002, 50002, 231, 60m, 2, 0.5m, true);
+            Db.Exec(product, 50003, "P5 zorvik teapot", 50001, 50001, 232, 40m, 3, 1m, true);
+            Db.Exec(product, 50004, "P5 gift cup", 50003, 50001, 232, 5m, 1, 0.2m, true);
+            Db.Exec(product, 50005, "P5 gift card", 50003, 50001, 3, 1m, 2, 0m, false);
+            Db.Exec(product, 50006, "P5 zorvik hidden", 50001, 50001, 232, 10m, 4, 0m, false);
+            Db.Exec("insert into ProductPicture (PicID, ProductID, OrderID, Size80) values (50002, 50001, 2, 0), (50001, 50001, 1, 1)");
+            Db.Exec("insert into Inventory (ProductID, WareHouse, Inventory) values (50001, 50001, 7), (50001, 50002, 3), (50004, 50001, 3)");
             const string promotion = "insert into SalePromotion (SalePromotionID, ProductID, SalePromotionPrice, AllowQuantity, BuyNumType, StartTime, EndTime, PromotionStatus) values (@p0, @p1, @p2, 2, 1, @p3, @p4, 1)";
-            ContentDb.Exec(promotion, 50001, 50001, 80m, from, to);
-            ContentDb.Exec(promotion, 50003, 50003, 30m, from, to);
-            ContentDb.Exec("insert into SalePromotionExtend (SalePromotionID, AllowTotalNum, PanicbuyGroup) values (50001, 10, 3)");
-            ContentDb.Exec("insert into GroupBuy (GroupID, ProductID, GroupTitle, SalePrice, StartDate, EndDate, GroupState) values (50001, 50001, 'P5', 70, @p0, @p1, 2), (50002, 50002, 'P5', 55, @p0, @p1, 2), (50003, 50003, 'P5', 35, @p0, @p1, 2)", from, to);
-            ContentDb.Exec("insert into GroupBuyTier (GroupID, BuyPrice, AllowQuantity) values (50001, 70, 5), (50002, 55, 4), (50003, 35, 3), (50003, 33, 6)");
-            ContentDb.Exec("insert into ProductGroup (ProductGroupID, GroupName, GroupPrice, GroupState, StartDate, EndDate) values (50001, 'P5 set', 150, 2, @p0, @p1)", from, to);
-            ContentDb.Exec("insert into ProductGroupDetail (ProductGroupID, ProductID, ProductQuantity) values (50001, 50001, 1), (50001, 50002, 2)");
+            Db.Exec(promotion, 50001, 50001, 80m, from, to);
+            Db.Exec(promotion, 50003, 50003, 30m, from, to);
+            Db.Exec("insert into SalePromotionExtend (SalePromotionID, AllowTotalNum, PanicbuyGroup) values (50001, 10, 3)");
+            Db.Exec("insert into GroupBuy (GroupID, ProductID, GroupTitle, SalePrice, StartDate, EndDate, GroupState) values (50001, 50001, 'P5', 70, @p0, @p1, 2), (50002, 50002, 'P5', 55, @p0, @p1, 2), (50003, 50003, 'P5', 35, @p0, @p1, 2)", from, to);
+            Db.Exec("insert into GroupBuyTier (GroupID, BuyPrice, AllowQuantity) values (50001, 70, 5), (50002, 55, 4), (50003, 35, 3), (50003, 33, 6)");
+            Db.Exec("insert into ProductGroup (ProductGroupID, GroupName, GroupPrice, GroupState, StartDate, EndDate) values (50001, 'P5 set', 150, 2, @p0, @p1)", from, to);
+            Db.Exec("insert into ProductGroupDetail (ProductGroupID, ProductID, ProductQuantity) values (50001, 50001, 1), (50001, 50002, 2)");
             // 50001: cumulative gift card, 50002: gift cup once per purchase, 50003: spend 500.
             const string gift = "insert into ProductGifts (GiftID, ProductID, GiftProduct, BuyPrice, BuyQuantity, GiftQuantity, StartDate, EndDate, TotalQuantity, GiftState, IsCumulation) values (@p0, 50003, @p1, @p2, @p3, 2, @p4, @p5, @p6, 2, @p7)";
-            ContentDb.Exec(gift, 50001, 50005, 0m, 3, from, to, 5, true);
-            ContentDb.Exec(gift, 50002, 50004, 0m, 3, from, to, 100, false);
-            ContentDb.Exec(gift, 50003, 50004, 500m, 1, from, to, 100, false);
-            ContentDb.Exec("insert into PromotionAction (PromotionActionID, PromotionActionTitle, StartTime, EndTime, GiftProductID, GiftProductQuantity, Disabled) values (50001, 'P5 action', @p0, @p1, 50004, 2, 1)", from, to);
-            orderID = ContentDb.Scalar<int>("insert into Orders (OrderUser, OrderStatus, OrderType, PaymentType, UserAddress, DeliverID, DeliverTime) values (50001, 5, 1, 1, 0, 1, @p0) select @@IDENTITY", from);
-            ContentDb.Exec("insert into OrderDetail (OrderID, ProductID, UnitPrice, Quantity, Amount) values (@p0, 50001, 80, 2, 160), (@p0, 50002, 60, 5, 300)", orderID);
-            ContentDb.Exec("insert into OrderPromotion (OrderID, PromotionType, PromotionID, PromotionQuantity) values (@p0, 2, 50001, 2)", orderID);
-            ContentDb.Exec("insert into Areas (AreaID, AreaName, AreaLevel, ParentID) values (50001, 'P5 province', 1, 0)");
-            ContentDb.Exec("insert into ProductFreeShipping (ProductID, AreaID, DeliverFee) values (50001, 50001, 0)");
-            ContentDb.Exec("insert into ccbSalePrice (id, ProductID, SalePrice) values (50001, 50001, 88)");
-            ContentDb.Exec("insert into PromotionPage (PromotionPageID, PromotionPageTitle, Disable, StartTime, EndTime) values (50001, 'P5 page', 1, @p0, @p1)", from, to);
-            ContentDb.Exec("insert into PromotionPageGroup (PromotionPageGroupID, PromotionPageID, PromotionPageGroupTitle) values (50001, 50001, 'P5 group')");
-            ContentDb.Exec("insert into PromotionPageProduct (PromotionPageGroupID, ProductID, ExtendPrice) values (50001, 50001, 75), (50001, 50002, null)");
-            ContentDb.Exec("insert into CategoryNavig (NavigID, NavigContent, CategoryID, ShowPage, ChannelID) values (50001, 'P5', 50002, 50001, 50001)");
-            ContentDb.Exec("insert into CategoryCommend (CategoryID, ShowPage, CommendType, ProductID, OrderID) values (50001, 1, 1, 50003, 1), (50001, 1, 1, 50001, 2), (50002, 1, 2, 50002, 1)");
-            ContentDb.Exec("insert into ScoreProduct (ProductID, Score, OrderID) values (50001, 800, 1), (50002, 500, 2), (50003, 300, 3)");
+            Db.Exec(gift, 50001, 50005, 0m, 3, from, to, 5, true);
+            Db.Exec(gift, 50002, 50004, 0m, 3, from, to, 100, false);
+            Db.Exec(gift, 50003, 50004, 500m, 1, from, to, 100, false);
+            Db.Exec("insert into PromotionAction (PromotionActionID, PromotionActionTitle, StartTime, EndTime, GiftProductID, GiftProductQuantity, Disabled) values (50001, 'P5 action', @p0, @p1, 50004, 2, 1)", from, to);
+            orderID = Db.Scalar<int>("insert into Orders (OrderUser, OrderStatus, OrderType, PaymentType, UserAddress, DeliverID, DeliverTime) values (50001, 5, 1, 1, 0, 1, @p0) select @@IDENTITY", from);
+            Db.Exec("insert into OrderDetail (OrderID, ProductID, UnitPrice, Quantity, Amount) values (@p0, 50001, 80, 2, 160), (@p0, 50002, 60, 5, 300)", orderID);
+            Db.Exec("insert into OrderPromotion (OrderID, PromotionType, PromotionID, PromotionQuantity) values (@p0, 2, 50001, 2)", orderID);
+            Db.Exec("insert into Areas (AreaID, AreaName, AreaLevel, ParentID) values (50001, 'P5 province', 1, 0)");
+            Db.Exec("insert into ProductFreeShipping (ProductID, AreaID, DeliverFee) values (50001, 50001, 0)");
+            Db.Exec("insert into ccbSalePrice (id, ProductID, SalePrice) values (50001, 50001, 88)");
+            Db.Exec("insert into PromotionPage (PromotionPageID, PromotionPageTitle, Disable, StartTime, EndTime) values (50001, 'P5 page', 1, @p0, @p1)", from, to);
+            Db.Exec("insert into PromotionPageGroup (PromotionPageGroupID, PromotionPageID, PromotionPageGroupTitle) values (50001, 50001, 'P5 group')");
+            Db.Exec("insert into PromotionPageProduct (PromotionPageGroupID, ProductID, ExtendPrice) values (50001, 50001, 75), (50001, 50002, null)");
+            Db.Exec("insert into CategoryNavig (NavigID, NavigContent, CategoryID, ShowPage, ChannelID) values (50001, 'P5', 50002, 50001, 50001)");
+            Db.Exec("insert into CategoryCommend (CategoryID, ShowPage, CommendType, ProductID, OrderID) values (50001, 1, 1, 50003, 1), (50001, 1, 1, 50001, 2), (50002, 1, 2, 50002, 1)");
+            Db.Exec("insert into ScoreProduct (ProductID, Score, OrderID) values (50001, 800, 1), (50002, 500, 2), (50003, 300, 3)");
             return true;
         });
 

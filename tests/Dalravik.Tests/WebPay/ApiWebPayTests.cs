@@ -2,6 +2,8 @@ using System;
 using System.Text;
 using Xunit;
 
+using Dalravik.Tests.Support;
+
 namespace Dalravik.Tests.WebPay
 {
     [Collection("Database")]
@@ -10,8 +12,8 @@ namespace Dalravik.Tests.WebPay
         /// <summary>The partner's server-to-server callback: Base64 of the UTF-8 payment XML.</summary>
         private static string[] Callback(string partnerIp, int orderId, string totalFee)
         {
-            Shop.Exec("DELETE FROM SystemConfig WHERE ConfigClass = 'Partner' AND ConfigName = 'FetionClientIp'");
-            Shop.Exec("INSERT INTO SystemConfig (ConfigClass, ConfigName, ConfigValue) VALUES ('Partner', 'FetionClientIp', @p0)", partnerIp);
+            Db.Exec("DELETE FROM SystemConfig WHERE ConfigClass = 'Partner' AND ConfigName = 'FetionClientIp'");
+            Db.Exec("INSERT INTO SystemConfig (ConfigClass, ConfigName, ConfigValue) VALUES ('Partner', 'FetionClientIp', @p0)", partnerIp);
             string xml = "<payment><out_trade_no>" + orderId + "</out_trade_no><total_fee>" + totalFee + "</total_fee></payment>";
             return Shop.Reply("ApiWebPay", "/api/payment.aspx", "payment_info=" + Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(xml))));
         }
@@ -23,7 +25,7 @@ namespace Dalravik.Tests.WebPay
 
             Assert.Equal(new[] { "1000" }, Callback("127.0.0.1", orderId, "64.00"));
             Assert.Equal(Tuple.Create(3, "S"), Shop.State(orderId));
-            Assert.Equal(orderId.ToString(), Shop.Scalar<string>("SELECT BankTranSerialNum FROM WebPayTrans WHERE OrderId = @p0", orderId));
+            Assert.Equal(orderId.ToString(), Db.Scalar<string>("SELECT BankTranSerialNum FROM WebPayTrans WHERE OrderId = @p0", orderId));
         }
 
         [Fact]

@@ -3,6 +3,8 @@ using System.Web;
 using Com.Cmbc.CC.Gateway.Security;
 using Xunit;
 
+using Dalravik.Tests.Support;
+
 namespace Dalravik.Tests.WebPay
 {
     [Collection("Database")]
@@ -17,7 +19,7 @@ namespace Dalravik.Tests.WebPay
 
             //SR|Amount|Currency|PaymentDate|PaymentTime|MerchantId|MerchantName|...
             string[] request = bank.decrypt(HttpUtility.UrlDecode(url.Substring(url.IndexOf("reqStr=") + 7))).Split('|');
-            int payTransId = Shop.Scalar<int>("SELECT PayTransId FROM WebPayTrans WHERE OrderId = @p0", orderId);
+            int payTransId = Db.Scalar<int>("SELECT PayTransId FROM WebPayTrans WHERE OrderId = @p0", orderId);
             Assert.Equal(new[] { "ANTID" + payTransId.ToString("000000000000000"), "256.00", "01" }, new[] { request[0], request[1], request[2] });
             Assert.Equal(new[] { "YOUR_MERCHANTID", "示例商城" }, new[] { request[5], request[6] });
 

@@ -42,11 +42,11 @@ namespace Dalravik.Tests.WebPay
         /// </summary>
         public static int NewOrder(decimal payAmount, bool withTrans = false)
         {
-            int id = Scalar<int>(@"INSERT INTO Orders (OrderUser, PaymentType, TotalAmount, PayAmount, UserAddress, DeliverID) VALUES (9009, 1, @p0, @p0, 0, 1)
+            int id = Db.Scalar<int>(@"INSERT INTO Orders (OrderUser, PaymentType, TotalAmount, PayAmount, UserAddress, DeliverID) VALUES (9009, 1, @p0, @p0, 0, 1)
 SELECT CAST(SCOPE_IDENTITY() AS int)", payAmount);
-            Exec("INSERT INTO OrderPaymentInfo (PaymentId, OrderID, PaymentTypeID, PayAmount, UserId) VALUES (@p0, @p1, 1, @p2, 9009)", "WP" + id, id, payAmount);
+            Db.Exec("INSERT INTO OrderPaymentInfo (PaymentId, OrderID, PaymentTypeID, PayAmount, UserId) VALUES (@p0, @p1, 1, @p2, 9009)", "WP" + id, id, payAmount);
             if (withTrans)
-                Exec("INSERT INTO WebPayTrans (PayTransId, OrderId, PaymentId, PaymentTypeId, RequestAmount) VALUES (@p0, @p1, @p2, 1, @p3)", 900000 + id, id, "WP" + id, payAmount);
+                Db.Exec("INSERT INTO WebPayTrans (PayTransId, OrderId, PaymentId, PaymentTypeId, RequestAmount) VALUES (@p0, @p1, @p2, 1, @p3)", 900000 + id, id, "WP" + id, payAmount);
             return id;
         }
 
@@ -72,23 +72,8 @@ SELECT CAST(SCOPE_IDENTITY() AS int)", payAmount);
         /// <summary>(Orders.PaymentStatus, WebPayTrans.Status) of the order's latest transaction; 3 is paid.</summary>
         public static Tuple<int, string> State(int orderId)
         {
-            return Tuple.Create(Scalar<int>("SELECT PaymentStatus FROM Orders WHERE OrderID = @p0", orderId),
-                Scalar<string>("SELECT Status FROM WebPayTrans WHERE OrderId = @p0 ORDER BY PayTransId DESC", orderId));
-        }
-
-        public static T Scalar<T>(string sql, params object[] values)
-        {
-            return SqlGateway.CreateInstance().ExecuteScalar<T>(sql, CommandType.Text, Params(values));
-        }
-
-        public static void Exec(string sql, params object[] values)
-        {
-            SqlGateway.CreateInstance().ExecuteNonQuery(sql, CommandType.Text, Params(values));
-        }
-
-        private static SqlParameter[] Params(object[] values)
-        {
-            return values.Select((v, i) => new SqlParameter("@p" + i, v)).ToArray();
+            return Tuple.Create(Db.Scalar<int>("SELECT PaymentStatus FROM Orders WHERE OrderID = @p0", orderId),
+                Db.Scalar<string>("SELECT Status FROM WebPayTrans WHERE OrderId = @p0 ORDER BY PayTransId DESC", orderId));
         }
     }
 }

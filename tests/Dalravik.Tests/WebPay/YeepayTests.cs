@@ -4,6 +4,8 @@ using System.Text;
 using System.Web;
 using Xunit;
 
+using Dalravik.Tests.Support;
+
 namespace Dalravik.Tests.WebPay
 {
     [Collection("Database")]
@@ -33,7 +35,7 @@ namespace Dalravik.Tests.WebPay
             int orderId = Shop.NewOrder(128.50m);
             var q = HttpUtility.ParseQueryString(new Uri(Shop.Pay("Yeepay", orderId, 128.50m)).Query, Encoding.GetEncoding("gb2312"));
 
-            Assert.Equal(Shop.Scalar<int>("SELECT PayTransId FROM WebPayTrans WHERE OrderId = @p0", orderId).ToString(), q["p2_Order"]);
+            Assert.Equal(Db.Scalar<int>("SELECT PayTransId FROM WebPayTrans WHERE OrderId = @p0", orderId).ToString(), q["p2_Order"]);
             Assert.Equal("128.50", q["p3_Amt"]);
             Assert.EndsWith("/NetPay/YeepayReceive.aspx", q["p8_Url"]);
             Assert.Equal(Hmac(q["p0_Cmd"] + q["p1_MerId"] + q["p2_Order"] + q["p3_Amt"] + q["p4_Cur"] + q["p5_Pid"] + q["p6_Pcat"] + q["p7_Pdesc"]
@@ -59,7 +61,7 @@ namespace Dalravik.Tests.WebPay
 
             Assert.Equal(new[] { Failed }, Notify((900000 + orderId).ToString(), "128.50", new string('0', 32)));
             Assert.Equal(Tuple.Create(0, (string)null), Shop.State(orderId));
-            Assert.Equal(1, Shop.Scalar<int>("SELECT COUNT(*) FROM WebPayNotifyLog WHERE PayTransId = @p0", 900000 + orderId));
+            Assert.Equal(1, Db.Scalar<int>("SELECT COUNT(*) FROM WebPayNotifyLog WHERE PayTransId = @p0", 900000 + orderId));
         }
     }
 }

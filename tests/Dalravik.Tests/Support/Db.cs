@@ -4,10 +4,10 @@ using System.Data.SqlClient;
 using System.Linq;
 using Dalravik.DB.SqlGateway;
 
-namespace Dalravik.Tests.Content
+namespace Dalravik.Tests.Support
 {
-    /// <summary>Parameterised SQL for this folder's test data: values are passed as @p0, @p1, ...</summary>
-    internal static class ContentDb
+    /// <summary>Parameterised SQL for the tests' own data: values are passed as @p0, @p1, ...</summary>
+    internal static class Db
     {
         public static int Exec(string sql, params object[] values)
         {
