@@ -53,13 +53,15 @@ sealed partial class Engine
         db = new SqliteConnection("Data Source=:memory:");
         db.Open();
         RegisterFunctions();
-        // SQL Server stops a recursive CTE after 100 levels; SQLite would loop for ever and hold every client up.
+        // SQL Server stops a recursive CTE after 100 levels; SQLite would loop for ever and hold every client up,
+        // so a request is stopped after 10 s.
         SQLitePCL.raw.sqlite3_progress_handler(db.Handle, 100000, _ => DateTime.UtcNow > deadline ? 1 : 0, null);
     }
 
     // ================= entry points =================
     public void RunBatch(string sql, Session s, Outcome o, Dictionary<string, Var> vars = null)
     {
+        deadline = DateTime.UtcNow.AddSeconds(10);
         var c = new Ctx { S = s, O = o };
         if (vars != null) c.Vars = vars;
         var toks = Lex(sql);
@@ -71,6 +73,7 @@ sealed partial class Engine
     public Outcome RunRpc(string proc, List<RpcParam> ps, Session s, Outcome o)
     {
         proc = StripName(proc);
+        deadline = DateTime.UtcNow.AddSeconds(10);
         if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
         {
             var vars = DeclareFromString(ps.Count > 1 ? (string)ps[1].Value : "");
@@ -292,7 +295,6 @@ sealed partial class Engine
     SqliteCommand Cmd(Ctx c, string sql)
     {
         var cmd = db.CreateCommand(); cmd.CommandText = sql;
-        deadline = DateTime.UtcNow.AddSeconds(10);
         if (Trace) Console.Error.WriteLine("sqlite> " + sql);
         foreach (var (n, v) in c.Binds) cmd.Parameters.AddWithValue(n, v ?? DBNull.Value);
         return cmd;

@@ -1,10 +1,6 @@
 using System;
-using System.Data;
-using System.Data.SqlClient;
-using System.Linq;
 using System.Web;
 using System.Web.Security;
-using Dalravik.DB.SqlGateway;
 using Dalravik.Framework.BizModule;
 using Dalravik.Framework.Member;
 

@@ -1,10 +1,7 @@
 using System;
-using System.Data;
-using System.Data.SqlClient;
 using System.Globalization;
 using System.Linq;
 using System.Web;
-using Dalravik.DB.SqlGateway;
 using Dalravik.Framework.WebPay;
 using Dalravik.Tests.Support;
 using Xunit;
