@@ -2,6 +2,7 @@
 // Usage: dotnet SqlServerStandIn.dll --port <port> [--script <file.sql>]...
 // Listens on 127.0.0.1, loads the scripts (batches separated by GO lines) into one in-memory SQLite database,
 // prints "ready <port>", and runs until killed or until its standard input (when it is a pipe) closes.
+// STANDIN_TRACE=1 logs every SQLite statement and every error sent to a client on stderr.
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
