@@ -129,7 +129,7 @@ end");
             Assert.Equal(1, comments.AddProductComment(new ProductComment { ProductID = product, RankRate = 5, CommentTitle = "t", CommentContent = "c", UserID = user, UserName = name }));
             int comment = Db.Scalar<int>("select max(commentID) from ProductComment where UserID=@p0", user);
             comments.AddProductComment(new ProductComment { ProductID = product, RankRate = 5, CommentTitle = "re", CommentContent = "r", UserID = user, UserName = name, ReplyID = comment });
-            Assert.Empty(comments.GetProductComment(product, 0, 1).Where(c => c.UserID == user));
+            Assert.DoesNotContain(comments.GetProductComment(product, 0, 1), c => c.UserID == user);
 
             Db.Exec("update ProductComment set CommentState=2 where UserID=@p0", user);
             Assert.Equal(new[] { comment }, comments.GetProductComment(product, 0, 0).Where(c => c.UserID == user).Select(c => c.commentID));
