@@ -52,7 +52,7 @@ namespace Dalravik.Framework.WebPay {
                 Order order = orderModule.GetOrder(orderId);
 
                 //订单不存在
-                if (order.OrderID != orderId) {
+                if (order == null || order.OrderID != orderId) {
                     returnResult.Add("3000");
                     return returnResult;
                 }

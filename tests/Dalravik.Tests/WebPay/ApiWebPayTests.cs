@@ -29,6 +29,16 @@ namespace Dalravik.Tests.WebPay
         }
 
         [Fact]
+        public void CallbackForAnUnknownOrderAnswersThatItDoesNotExist()
+        {
+            int missing = Shop.NewOrder(64.00m) + 1000;
+            int trans = Db.Scalar<int>("SELECT COUNT(*) FROM WebPayTrans");
+
+            Assert.Equal(new[] { "3000" }, Callback("127.0.0.1", missing, "64.00"));
+            Assert.Equal(trans, Db.Scalar<int>("SELECT COUNT(*) FROM WebPayTrans"));
+        }
+
+        [Fact]
         public void CallbackFromAnotherAddressIsRefused()
         {
             int orderId = Shop.NewOrder(64.00m);
