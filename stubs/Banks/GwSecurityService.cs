@@ -1,7 +1,7 @@
 // Stand-in for Com.Cmbc.CC.Gateway.Security, China Minsheng Bank's .NET library for card
 // e-payment (called by WebPay/CMBC.cs); a payment provider's library, not rebuilt. It does no
 // cryptography: encrypt is plain Base64 of the UTF-8 text and decrypt gives back what encrypt
-// was given. The key paths are kept, not read.
+// was given. The key paths are not read.
 using System;
 using System.Text;
 
@@ -9,12 +9,9 @@ namespace Com.Cmbc.CC.Gateway.Security
 {
     public class GwSecurityService
     {
-        public string PrivateKeyPath { get; private set; }
-        public string PublicKeyPath { get; private set; }
-
         public static GwSecurityService Create(string privateKeyPath, string publicKeyPath)
         {
-            return new GwSecurityService { PrivateKeyPath = privateKeyPath, PublicKeyPath = publicKeyPath };
+            return new GwSecurityService();
         }
 
         public string encrypt(string plain)

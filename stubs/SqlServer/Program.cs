@@ -7,7 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 
-int port = int.TryParse(Environment.GetEnvironmentVariable("DALRAVIK_SQL_PORT"), out var envPort) ? envPort : 14330;
+int port = 14330;
 var scripts = new List<string>();
 for (int i = 0; i < args.Length; i++)
 {

@@ -500,8 +500,7 @@ sealed partial class Engine
                 rs.Cols[i] = rs.Cols[i] with
                 {
                     Type = vals.Count == 0 ? SqlType.Int : vals.All(x => x is long l && l is >= int.MinValue and <= int.MaxValue) ? SqlType.Int
-                         : vals.All(x => x is long) ? SqlType.BigInt : vals.All(x => x is long or double) ? SqlType.Dec
-                         : vals.All(x => x is byte[]) ? new SqlType("varbinary", -1) : SqlType.NVarChar
+                         : vals.All(x => x is long) ? SqlType.BigInt : vals.All(x => x is long or double) ? SqlType.Dec : SqlType.NVarChar
                 };
             }
         return rs;

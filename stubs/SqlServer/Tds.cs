@@ -6,7 +6,7 @@ using System.Numerics;
 using System.Text;
 
 /// <summary>A SQL Server data type: Kind is one of int bigint smallint tinyint bit decimal float datetime date time
-/// nvarchar uniqueidentifier varbinary; Len is the declared length (-1 = max).</summary>
+/// nvarchar; Len is the declared length (-1 = max).</summary>
 sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
 {
     public static readonly SqlType Int = new("int"), BigInt = new("bigint"), Bit = new("bit"), DateTime = new("datetime"),
@@ -28,11 +28,9 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
             case "money": return new("decimal", 0, 19, 4);
             case "smallmoney": return new("decimal", 0, 10, 4);
             case "float": case "real": case "double": return Float;
-            case "datetime": case "smalldatetime": case "datetime2": return DateTime;
+            case "datetime": case "smalldatetime": return DateTime;
             case "date": return new("date");
             case "time": return new("time");
-            case "uniqueidentifier": return new("uniqueidentifier");
-            case "varbinary": case "binary": case "image": case "timestamp": case "rowversion": return new("varbinary", -1);
             case "char": case "varchar": case "nchar": case "nvarchar": case "text": case "ntext": case "sysname": case "xml":
                 return new("nvarchar", hasArgs ? a : (name.EndsWith("text") || name == "xml" ? -1 : name == "sysname" ? 128 : 1));
             default: return null;
@@ -66,9 +64,7 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
             case "time":
                 var s3 = Convert.ToString(v, inv);
                 return s3.Contains('-') ? System.DateTime.Parse(s3, inv).TimeOfDay : TimeSpan.Parse(s3, inv);
-            case "uniqueidentifier": return v is byte[] g ? new Guid(g) : Guid.Parse(Convert.ToString(v, inv));
-            case "varbinary": return v as byte[] ?? Encoding.UTF8.GetBytes(Convert.ToString(v, inv));
-            default: return v is double d3 ? d3.ToString("R", inv) : v is byte[] bs ? Encoding.UTF8.GetString(bs) : Convert.ToString(v, inv);
+            default: return v is double d3 ? d3.ToString("R", inv) : Convert.ToString(v, inv);
         }
     }
 
@@ -82,7 +78,6 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
         float or double => Convert.ToDouble(v),
         DateTime dt => t?.Kind == "date" ? dt.ToString("yyyy-MM-dd") : dt.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture),
         TimeSpan ts => ts.ToString(@"hh\:mm\:ss\.fffffff"),
-        Guid g => g.ToString().ToUpperInvariant(),
         _ => v
     };
 
@@ -103,8 +98,6 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
             case "datetime": w.Write((byte)0x6F); w.Write((byte)8); break;
             case "date": w.Write((byte)0x28); break;
             case "time": w.Write((byte)0x29); w.Write((byte)7); break;
-            case "uniqueidentifier": w.Write((byte)0x24); w.Write((byte)16); break;
-            case "varbinary": w.Write((byte)0xA5); w.Write((ushort)0xFFFF); break;
             default: w.Write((byte)0xE7); w.Write((ushort)0xFFFF); w.Write(Collation); break; // nvarchar(max), PLP
         }
     }
@@ -113,7 +106,7 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
     {
         if (v == null)
         {
-            if (Kind is "nvarchar" or "varbinary") w.Write(ulong.MaxValue); else w.Write((byte)0);
+            if (Kind == "nvarchar") w.Write(ulong.MaxValue); else w.Write((byte)0);
             return;
         }
         switch (Kind)
@@ -139,9 +132,8 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
             case "time":
                 long ticks = ((TimeSpan)v).Ticks;
                 w.Write((byte)5); for (int i = 0; i < 5; i++) w.Write((byte)(ticks >> (8 * i))); break;
-            case "uniqueidentifier": w.Write((byte)16); w.Write(((Guid)v).ToByteArray()); break;
             default:
-                var bytes = v as byte[] ?? Encoding.Unicode.GetBytes((string)v);
+                var bytes = Encoding.Unicode.GetBytes((string)v);
                 w.Write((ulong)bytes.Length);
                 if (bytes.Length > 0) { w.Write(bytes.Length); w.Write(bytes); }
                 w.Write(0); break;
@@ -154,13 +146,13 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
         byte tt = r.ReadByte();
         switch (tt)
         {
-            case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
+            case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F:
             {
                 r.ReadByte(); int n = r.ReadByte();
                 var t = tt switch
                 {
                     0x26 => n == 8 ? BigInt : n == 2 ? new("smallint") : n == 1 ? new("tinyint") : Int,
-                    0x68 => Bit, 0x6D => Float, 0x6E => new SqlType("decimal", 0, 19, 4), 0x6F => DateTime, _ => new SqlType("uniqueidentifier")
+                    0x68 => Bit, 0x6D => Float, 0x6E => new SqlType("decimal", 0, 19, 4), _ => DateTime
                 };
                 if (n == 0) return (t, null);
                 var b = r.ReadBytes(n);
@@ -170,9 +162,8 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
                     0x68 => b[0] != 0,
                     0x6D => n == 8 ? BitConverter.ToDouble(b) : BitConverter.ToSingle(b),
                     0x6E => n == 8 ? ((long)BitConverter.ToInt32(b) << 32 | BitConverter.ToUInt32(b, 4)) / 10000m : BitConverter.ToInt32(b) / 10000m,
-                    0x6F => n == 8 ? D1900.AddDays(BitConverter.ToInt32(b)).AddTicks((long)(BitConverter.ToUInt32(b, 4) * (TimeSpan.TicksPerSecond / 300.0)))
-                                   : D1900.AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2)),
-                    _ => new Guid(b)
+                    _ => n == 8 ? D1900.AddDays(BitConverter.ToInt32(b)).AddTicks((long)(BitConverter.ToUInt32(b, 4) * (TimeSpan.TicksPerSecond / 300.0)))
+                                   : D1900.AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b, 2))
                 };
                 return (t, v);
             }
@@ -187,24 +178,20 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
                 return (t, pos ? val : -val);
             }
             case 0x28: { int n = r.ReadByte(); if (n == 0) return (new("date"), null); var b = r.ReadBytes(3); return (new("date"), System.DateTime.MinValue.AddDays(b[0] | b[1] << 8 | b[2] << 16)); }
-            case 0x29: case 0x2A: case 0x2B:
+            case 0x29:
             {
                 byte scale = r.ReadByte(); int n = r.ReadByte();
-                var t = tt == 0x29 ? new SqlType("time") : DateTime;
+                var t = new SqlType("time");
                 if (n == 0) return (t, null);
-                var b = r.ReadBytes(n); int tl = tt == 0x29 ? n : n - (tt == 0x2A ? 3 : 5);
-                long units = 0; for (int i = tl - 1; i >= 0; i--) units = units << 8 | b[i];
-                var time = new TimeSpan(units * (long)Math.Pow(10, 7 - scale));
-                if (tt == 0x29) return (t, time);
-                var date = System.DateTime.MinValue.AddDays(b[tl] | b[tl + 1] << 8 | b[tl + 2] << 16) + time;
-                if (tt == 0x2B) date = date.AddMinutes(BitConverter.ToInt16(b, tl + 3)).ToLocalTime();
-                return (t, date);
+                var b = r.ReadBytes(n);
+                long units = 0; for (int i = n - 1; i >= 0; i--) units = units << 8 | b[i];
+                return (t, new TimeSpan(units * (long)Math.Pow(10, 7 - scale)));
             }
-            case 0xE7: case 0xA7: case 0xEF: case 0xAF: case 0xA5: case 0xAD:
+            case 0xE7: case 0xA7: case 0xEF: case 0xAF:
             {
-                int max = r.ReadUInt16(); bool chars = tt != 0xA5 && tt != 0xAD;
-                if (chars) r.ReadBytes(5);
-                var t = chars ? new SqlType("nvarchar", max == 0xFFFF ? -1 : (tt is 0xE7 or 0xEF ? max / 2 : max)) : new SqlType("varbinary", -1);
+                int max = r.ReadUInt16();
+                r.ReadBytes(5);
+                var t = new SqlType("nvarchar", max == 0xFFFF ? -1 : (tt is 0xE7 or 0xEF ? max / 2 : max));
                 byte[] data;
                 if (max == 0xFFFF)
                 {
@@ -213,15 +200,15 @@ sealed record SqlType(string Kind, int Len = 0, byte Prec = 0, byte Scale = 0)
                     data = ms.ToArray();
                 }
                 else { int n = r.ReadUInt16(); if (n == 0xFFFF) return (t, null); data = r.ReadBytes(n); }
-                return (t, !chars ? data : tt is 0xE7 or 0xEF ? Encoding.Unicode.GetString(data) : Gbk.GetString(data));
+                return (t, tt is 0xE7 or 0xEF ? Encoding.Unicode.GetString(data) : Gbk.GetString(data));
             }
-            case 0x63: case 0x23: case 0x22:
+            case 0x63: case 0x23:
             {
-                r.ReadInt32(); if (tt != 0x22) r.ReadBytes(5);
-                int n = r.ReadInt32(); var t = tt == 0x22 ? new SqlType("varbinary", -1) : NVarChar;
-                if (n == -1) return (t, null);
+                r.ReadInt32(); r.ReadBytes(5);
+                int n = r.ReadInt32();
+                if (n == -1) return (NVarChar, null);
                 var b = r.ReadBytes(n);
-                return (t, tt == 0x63 ? Encoding.Unicode.GetString(b) : tt == 0x23 ? Gbk.GetString(b) : b);
+                return (NVarChar, tt == 0x63 ? Encoding.Unicode.GetString(b) : Gbk.GetString(b));
             }
             default: throw new SqlError($"The stand-in does not support parameter type 0x{tt:X2}.", 8016);
         }

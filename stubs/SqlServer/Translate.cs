@@ -297,7 +297,7 @@ sealed partial class Engine
         switch (Lower(t[a]))
         {
             case "count": case "datediff": case "len": case "charindex": return SqlType.Int;
-            case "rank": case "dense_rank": case "row_number": return SqlType.BigInt;
+            case "rank": case "row_number": return SqlType.BigInt;
             case "sum": case "avg":
             {
                 var x = Arg(0);
@@ -315,7 +315,6 @@ sealed partial class Engine
                 int j = a + 2; for (int d = 0; j < close; j++) { if (t[j].Op("(")) d++; else if (t[j].Op(")")) d--; else if (d == 0 && t[j].Is("as")) break; }
                 j++; return ParseType(t, ref j);
             }
-            case "newid": return new SqlType("uniqueidentifier");
             case "scope_identity": return new SqlType("decimal", 0, 38, 0);
             case "rand": return SqlType.Float;
             case "substring": case "left": case "right": case "replace": case "ltrim": case "rtrim": case "upper": case "lower": return SqlType.NVarChar;
@@ -347,7 +346,7 @@ sealed partial class Engine
         return t[i++].Text;
     }
 
-    static string Affinity(SqlType t) => t.IsInteger || t.Kind == "bit" ? "INT" : t.Kind is "decimal" or "float" ? "REAL" : t.Kind == "varbinary" ? "BLOB" : "TEXT";
+    static string Affinity(SqlType t) => t.IsInteger || t.Kind == "bit" ? "INT" : t.Kind is "decimal" or "float" ? "REAL" : "TEXT";
 
     void CreateTable(List<Tok> t, Ctx c)
     {
@@ -474,7 +473,6 @@ sealed partial class Engine
     {
         void Fn(string n, Func<object[], object> f) => db.CreateFunction(n, (object[] a) => f(a), false);
         Fn("getdate", _ => Now());
-        Fn("newid", _ => Guid.NewGuid().ToString().ToUpperInvariant());
         Fn("rand", _ => Random.Shared.NextDouble());
         Fn("dateadd", a =>
         {
@@ -517,7 +515,7 @@ sealed partial class Engine
             if (style >= 0 && v is string vs && vs.Length >= 8 && !double.TryParse(vs, NumberStyles.Any, CultureInfo.InvariantCulture, out _)
                 && DateTime.TryParse(vs, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d))
                 s = d.ToString(style is 20 or 120 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
-            else s = v is double dv ? dv.ToString("R", CultureInfo.InvariantCulture) : v is byte[] bs ? Encoding.UTF8.GetString(bs) : Convert.ToString(v, CultureInfo.InvariantCulture);
+            else s = v is double dv ? dv.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(v, CultureInfo.InvariantCulture);
             return type.Len > 0 && s.Length > type.Len ? s[..type.Len] : s;
         });
     }

@@ -199,17 +199,9 @@ namespace Dalravik.DB.Entity
     public enum OrderStatusCode : byte
     {
         /// <summary>
-        /// 待确认
-        /// </summary>
-        WaitConfirm = 1,
-        /// <summary>
         /// 完成
         /// </summary>
-        Finish = 5,
-        /// <summary>
-        /// 取消
-        /// </summary>
-        Cancel = 10
+        Finish = 5
     }
 
     /// <summary>

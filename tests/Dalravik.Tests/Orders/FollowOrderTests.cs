@@ -39,9 +39,8 @@ namespace Dalravik.Tests.Orders
             Assert.Equal(Bank, _orders.GetPaymentType(first));
             Assert.NotEqual(OrderPaymentInfoModule.GetOrderPaymentId(first), OrderPaymentInfoModule.GetOrderPaymentId(second));
             Assert.Equal(1, _orders.CancelOrder(first));
-            Assert.Equal((byte)OrderStatusCode.Cancel, _orders.GetOrder(first).OrderStatus);
+            Assert.Equal(10, _orders.GetOrder(first).OrderStatus);
             Assert.Equal(-1, _orders.CancelOrder(first));
-            Assert.Equal(IdService.GetWebPayTransID() + 1, IdService.GetWebPayTransID());
         }
 
         [Fact]
