@@ -15,27 +15,27 @@ namespace Dalravik.Tests.Content
         {
             // Articles of category 208: (id, IndexShow, OrderID).
             foreach (var a in new[] { new[] { 80001, 1, 2 }, new[] { 80002, 1, 1 }, new[] { 80003, 0, 0 }, new[] { 80004, 1, 1 }, new[] { 80005, 1, 3 } })
-                Db.Exec("insert into Article (ArticleID, ArticleTitle, CategoryID, IndexShow, PublishDate, OrderID) values (@p0, @p1, 208, @p2, GETDATE(), @p3)", a[0], "P8 article " + a[0], a[1] == 1, a[2]);
+                Db.Exec("insert into Article (ArticleID, ArticleTitle, CategoryID, IndexShow, PublishDate, OrderID) values (@p0, @p1, @p2, @p3, GETDATE(), @p4)", a[0], "P8 article " + a[0], 208, a[1] == 1, a[2]);
             foreach (var i in new[] { new[] { 80001, 1, 2 }, new[] { 80002, 0, 1 }, new[] { 80003, 1, 3 } })
-                Db.Exec("insert into Information (InID, InTitle, OrderID, ShowType, CategoryID) values (@p0, @p1, @p2, @p3, 208)", i[0], "P8 info " + i[0], i[2], i[1]);
-            Db.Exec("insert into FriendLink (LinkID, LinkName, LinkURL, OrderID) values (80001, N'P8 link', 'http://p8/', -32000)");
-            Db.Exec("insert into Product (ProductID, ProductName, CategoryID, SalePrice, AllowSale) values (80101, N'P8 promoted', 0, 20, 1)");
+                Db.Exec("insert into Information (InID, InTitle, OrderID, ShowType, CategoryID) values (@p0, @p1, @p2, @p3, @p4)", i[0], "P8 info " + i[0], i[2], i[1], 208);
+            Db.Exec("insert into FriendLink (LinkID, LinkName, LinkURL, OrderID) values (@p0, @p1, @p2, @p3)", 80001, "P8 link", "http://p8/", -32000);
+            Db.Exec("insert into Product (ProductID, ProductName, CategoryID, SalePrice, AllowSale) values (@p0, @p1, @p2, @p3, @p4)", 80101, "P8 promoted", 0, 20m, true);
             DateTime now = DateTime.Now;
             const string page = "insert into PromotionPage (PromotionPageID, PromotionPageTitle, Disable, StartTime, EndTime) values (@p0, @p1, @p2, @p3, @p4)";
             Db.Exec(page, 80001, "live", true, now.AddDays(-1), now.AddDays(1));
             Db.Exec(page, 80002, "ended", true, now.AddDays(-2), now.AddDays(-1));
             Db.Exec(page, 80003, "not started", true, now.AddDays(1), now.AddDays(2));
             Db.Exec(page, 80004, "switched off", false, now.AddDays(-1), now.AddDays(1));
-            Db.Exec("insert into PromotionPageGroup (PromotionPageGroupID, PromotionPageID, PromotionPageGroupTitle, PromotionPageGroupOrder) values (80001, 80001, N'P8 group', 7)");
-            Db.Exec("insert into PromotionPageProduct (PromotionPageGroupID, ProductID, ProductOrderID) values (80001, 80101, 1)");
+            Db.Exec("insert into PromotionPageGroup (PromotionPageGroupID, PromotionPageID, PromotionPageGroupTitle, PromotionPageGroupOrder) values (@p0, @p1, @p2, @p3)", 80001, 80001, "P8 group", 7);
+            Db.Exec("insert into PromotionPageProduct (PromotionPageGroupID, ProductID, ProductOrderID) values (@p0, @p1, @p2)", 80001, 80101, 1);
             // A flash sale of type 2 that starts before any other, and a panic-buy campaign of type 208.
-            const string sale = "insert into SalePromotion (SalePromotionID, ProductID, SalePromotionPrice, AllowQuantity, BuyNumType, StartTime, EndTime, PromotionStatus, TotalQuantity) values (@p0, 80101, 9.9, 2, @p1, @p2, @p3, 1, 50)";
-            Db.Exec(sale, 80101, 2, new DateTime(2000, 1, 1), now.AddDays(1));
-            Db.Exec("insert into SalePromotionExtend (SalePromotionID, AllowTotalNum, PanicbuyGroup, sort) values (80101, 100, 1, 1)");
-            Db.Exec(sale, 80102, 0, now.AddHours(-1), now.AddDays(1));
-            Db.Exec("insert into SalePanicBuy (PanicbuyID, PanicbuyTitle, PanicbuyType, StartDate, EndDate, State) values (80001, N'P8 half price', 208, @p0, @p1, 1)", now.AddHours(-1), now.AddDays(1));
-            Db.Exec("insert into SalePanicBuyGroup (GroupID, PanicbuyID, GroupTitle, Sort) values (80001, 80001, N'P8 half group', 1)");
-            Db.Exec("insert into SalePanicBuyDetail (PanicbuyID, SalePromotionID, GroupID, Sort) values (80001, 80102, 80001, 1)");
+            const string sale = "insert into SalePromotion (SalePromotionID, ProductID, SalePromotionPrice, AllowQuantity, BuyNumType, StartTime, EndTime, PromotionStatus, TotalQuantity) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)";
+            Db.Exec(sale, 80101, 80101, 9.9m, 2, 2, new DateTime(2000, 1, 1), now.AddDays(1), 1, 50);
+            Db.Exec("insert into SalePromotionExtend (SalePromotionID, AllowTotalNum, PanicbuyGroup, sort) values (@p0, @p1, @p2, @p3)", 80101, 100, 1, 1);
+            Db.Exec(sale, 80102, 80101, 9.9m, 2, 0, now.AddHours(-1), now.AddDays(1), 1, 50);
+            Db.Exec("insert into SalePanicBuy (PanicbuyID, PanicbuyTitle, PanicbuyType, StartDate, EndDate, State) values (@p0, @p1, @p2, @p3, @p4, @p5)", 80001, "P8 half price", 208, now.AddHours(-1), now.AddDays(1), 1);
+            Db.Exec("insert into SalePanicBuyGroup (GroupID, PanicbuyID, GroupTitle, Sort) values (@p0, @p1, @p2, @p3)", 80001, 80001, "P8 half group", 1);
+            Db.Exec("insert into SalePanicBuyDetail (PanicbuyID, SalePromotionID, GroupID, Sort) values (@p0, @p1, @p2, @p3)", 80001, 80102, 80001, 1);
             return true;
         });
 

@@ -19,14 +19,15 @@ namespace Dalravik.Tests.Customers
         public AddressFavoriteCommentTests()
         {
             // Areas 7001 (province) > 7002 (city, warehouse 7); products 7001–7003 on sale.
-            Db.Exec(@"if not exists(select * from Areas where AreaID=7001)
-begin
-insert into Areas(AreaID,AreaName,AreaLevel,ParentID,AreaDetail,WareHouseID) values(7001,'C7Province',1,0,'C7Province',7)
-insert into Areas(AreaID,AreaName,AreaLevel,ParentID,AreaDetail,WareHouseID) values(7002,'C7Harbour',2,7001,'C7Province C7Harbour',7)
-insert into Product(ProductID,ProductName,CategoryID,AllowSale,SalePrice,MarketPrice) values(7001,'C7 tea',7001,1,10,12)
-insert into Product(ProductID,ProductName,CategoryID,AllowSale,SalePrice,MarketPrice) values(7002,'C7 rice',7001,1,20,22)
-insert into Product(ProductID,ProductName,CategoryID,AllowSale,SalePrice,MarketPrice) values(7003,'C7 salt',7001,1,30,32)
-end");
+            if (Db.Scalar<int>("select count(*) from Areas where AreaID=@p0", 7001) > 0)
+                return;
+            const string area = "insert into Areas(AreaID,AreaName,AreaLevel,ParentID,AreaDetail,WareHouseID) values(@p0,@p1,@p2,@p3,@p4,@p5)";
+            Db.Exec(area, 7001, "C7Province", 1, 0, "C7Province", 7);
+            Db.Exec(area, 7002, "C7Harbour", 2, 7001, "C7Province C7Harbour", 7);
+            const string product = "insert into Product(ProductID,ProductName,CategoryID,AllowSale,SalePrice,MarketPrice) values(@p0,@p1,@p2,@p3,@p4,@p5)";
+            Db.Exec(product, 7001, "C7 tea", 7001, true, 10m, 12m);
+            Db.Exec(product, 7002, "C7 rice", 7001, true, 20m, 22m);
+            Db.Exec(product, 7003, "C7 salt", 7001, true, 30m, 32m);
         }
 
         private static UserAddress Address(int userID, string address, bool isDefault)
@@ -128,30 +129,22 @@ end");
             int product = 7001;
             Assert.Equal(1, comments.AddProductComment(new ProductComment { ProductID = product, RankRate = 5, CommentTitle = "t", CommentContent = "c", UserID = user, UserName = name }));
             int comment = Db.Scalar<int>("select max(commentID) from ProductComment where UserID=@p0", user);
-            comments.AddProductComment(new ProductComment { ProductID = product, RankRate = 5, CommentTitle = "re", CommentContent = "r", UserID = user, UserName = name, ReplyID = comment });
+            // A reply id above 255, which a one-byte parameter could not carry.
+            comments.AddProductComment(new ProductComment { ProductID = product, RankRate = 5, CommentTitle = "re", CommentContent = "r", UserID = user, UserName = name, ReplyID = 7001 });
             Assert.DoesNotContain(comments.GetProductComment(product, 0, 1), c => c.UserID == user);
 
-            Db.Exec("update ProductComment set CommentState=2 where UserID=@p0", user);
+            Db.Exec("update ProductComment set CommentState=@p1 where UserID=@p0", user, 2);
             Assert.Equal(new[] { comment }, comments.GetProductComment(product, 0, 0).Where(c => c.UserID == user).Select(c => c.commentID));
-            Assert.Equal(2, comments.GetProductComment(product, 0, 1).Count(c => c.UserID == user));
+            Assert.Equal(new[] { 0, 7001 }, comments.GetProductComment(product, 0, 1).Where(c => c.UserID == user).Select(c => c.ReplyID).OrderBy(r => r));
 
-            Db.Exec("insert into PCommentShow(CommentID,InCategoryID,ShowPage,OrderID) values(@p0,7001,@p1,1)", comment, user);
+            Db.Exec("insert into PCommentShow(CommentID,InCategoryID,ShowPage,OrderID) values(@p0,@p1,@p2,@p3)", comment, 7001, user, 1);
             DataRow shown = comments.GetProductComment(7001, user).Rows[0];
             Assert.Equal("C7 tea", shown["ProductName"]);
 
             Assert.Equal(1, comments.AddProductFeedBack(product, user, name + "@t.example", name, "fresh?"));
             Assert.Empty(comments.GetProductFeedBack(product).Select("UserID=" + user));
-            Db.Exec("update FeedBack set FeedBackStatus=2 where UserID=@p0", user);
+            Db.Exec("update FeedBack set FeedBackStatus=@p1 where UserID=@p0", user, 2);
             Assert.Equal(name, comments.GetProductFeedBack(product).Select("UserID=" + user)[0]["UserName"]);
-        }
-
-        [Fact]
-        public void AReplyToACommentAbove255IsStored()
-        {
-            string name;
-            int user = NewUser(out name);
-            comments.AddProductComment(new ProductComment { ProductID = 7001, RankRate = 5, CommentTitle = "re", CommentContent = "r", UserID = user, UserName = name, ReplyID = 7001 });
-            Assert.Equal(7001, Db.Scalar<int>("select ReplyID from ProductComment where UserID=@p0", user));
         }
     }
 }

@@ -56,22 +56,23 @@ namespace Dalravik.Tests.Customers
         public VoteCpsAdvertTests()
         {
             // Contestants 7001 (5 old votes), 7002, hidden 7003; partners 7001 (5%, 30 days) and disabled 7002.
-            Db.Exec(@"if not exists(select * from BeautyContestUser where BeautyID=7001)
-begin
-insert into BeautyContestUser(BeautyID,UserName,OrderID,isShow) values(7001,'C7 Ann',2,1)
-insert into BeautyContestUser(BeautyID,UserName,OrderID,isShow) values(7002,'C7 Bea',1,1)
-insert into BeautyContestUser(BeautyID,UserName,OrderID,isShow) values(7003,'C7 Cid',3,0)
-insert into BeautyContestVote(BeautyID,UserID,VoteIP,VoteCount,votetime) values(7001,0,'10.7.9.9',5,dateadd(day,-2,getdate()))
-insert into CPSPartner(PartnerID,PartnerName,IsEnabled,SaveCookieDate,ComRate) values(7001,'C7 partner',1,30,0.05)
-insert into CPSPartner(PartnerID,PartnerName,IsEnabled,SaveCookieDate,ComRate) values(7002,'C7 closed',0,30,0.05)
-end");
+            if (Db.Scalar<int>("select count(*) from BeautyContestUser where BeautyID=@p0", 7001) > 0)
+                return;
+            const string girl = "insert into BeautyContestUser(BeautyID,UserName,OrderID,isShow) values(@p0,@p1,@p2,@p3)";
+            Db.Exec(girl, 7001, "C7 Ann", 2, true);
+            Db.Exec(girl, 7002, "C7 Bea", 1, true);
+            Db.Exec(girl, 7003, "C7 Cid", 3, false);
+            Db.Exec("insert into BeautyContestVote(BeautyID,UserID,VoteIP,VoteCount,votetime) values(@p0,@p1,@p2,@p3,dateadd(day,-2,getdate()))", 7001, 0, "10.7.9.9", 5);
+            const string partner = "insert into CPSPartner(PartnerID,PartnerName,IsEnabled,SaveCookieDate,ComRate) values(@p0,@p1,@p2,@p3,@p4)";
+            Db.Exec(partner, 7001, "C7 partner", true, 30, 0.05m);
+            Db.Exec(partner, 7002, "C7 closed", false, 30, 0.05m);
         }
 
         private static int ActiveUser()
         {
             string name;
             int id = NewUser(out name);
-            Db.Exec("update UserInfor set IsActivation=1 where UserID=@p0", id);
+            Db.Exec("update UserInfor set IsActivation=@p1 where UserID=@p0", id, true);
             return id;
         }
 
@@ -123,7 +124,7 @@ end");
             Assert.Equal("您今天的已经投了3票!请您明天继续关注和支持本活动!", Vote(7002, user, "10.7.0.2"));
 
             for (int i = 0; i < 30; i++)
-                Db.Exec("insert into BeautyContestVote(BeautyID,UserID,VoteIP) values(7003,0,'10.7.0.30')");
+                Db.Exec("insert into BeautyContestVote(BeautyID,UserID,VoteIP) values(@p0,@p1,@p2)", 7003, 0, "10.7.0.30");
             Assert.Equal("您所在的IP地址今天已经超过30票!请您明天继续关注和支持本活动!", Vote(7002, ActiveUser(), "10.7.0.30"));
         }
 
@@ -135,9 +136,9 @@ end");
             Assert.DoesNotContain("evil", WebHost.Send<CpsLandingPage>("/cps.aspx?p=7001&s=u9&t=0&url=http://evil.example/").Header("Location"));
 
             int user = ActiveUser();
-            int order = Db.Scalar<int>("insert into Orders(OrderUser,PaymentType,UserAddress,DeliverID) values(@p0,1,0,1) select cast(scope_identity() as int)", user);
-            Db.Exec("insert into OrderDetail(OrderID,ProductID,UnitPrice,Quantity,Amount) values(@p0,7001,50,2,100)", order);
-            string member = WebHost.Send<LoginPage>("/login.aspx?id=" + user).Cookie(".DALRAVIK");
+            int order = Db.Scalar<int>("insert into Orders(OrderUser,PaymentType,UserAddress,DeliverID) values(@p0,@p1,@p2,@p3) select cast(scope_identity() as int)", user, 1, 0, 1);
+            Db.Exec("insert into OrderDetail(OrderID,ProductID,UnitPrice,Quantity,Amount) values(@p0,@p1,@p2,@p3,@p4)", order, 7001, 50m, 2, 100m);
+            string member = WebHost.Send<Web.MemberTicketTests.Login>("/login.aspx", "id=" + user + "&name=m").Cookie(".DALRAVIK");
             WebHost.Send<CpsOrderPage>("/done.aspx?o=" + order + "&src=partner7001", null, "CPSinfo=" + landing.Cookie("CPSinfo") + "; .DALRAVIK=" + member);
 
             Assert.Equal("u9", Db.Scalar<string>("select SourceUserID from CPSOrders where OrderID=@p0 and PartnerID=7001", order));
@@ -176,7 +177,7 @@ end");
             new ErrorService().AddError("/missing/" + label);
             Assert.Equal(1, Db.Scalar<int>("select count(*) from error where ErrorPage=@p0", "/missing/" + label));
 
-            Db.Exec("insert into SystemConfig(ConfigClass,ConfigName,ConfigValue) values(@p0,'RechargeStatus','1')", label);
+            Db.Exec("insert into SystemConfig(ConfigClass,ConfigName,ConfigValue) values(@p0,@p1,@p2)", label, "RechargeStatus", "1");
             ConfigStatus.ConfigClass = label;
             ConfigStatus.ConfigName = "RechargeStatus";
             Assert.Equal("1", ConfigStatus.GetValue());

@@ -25,7 +25,8 @@ namespace Dalravik.Tests.Orders
         [Fact]
         public void OrderWithLinesPromotionInvoiceAndCodeReadsBackWithItsLines()
         {
-            Db.Exec("insert into PromotionCode (PromotionCode, PromotionTitle, StartTime, EndTime, PromotionCodeStatus, PromotionAmount) values ('O6PLACE', N'Ord6 ten off', '2020-01-01', '2099-01-01', 2, 10)");
+            Db.Exec("insert into PromotionCode (PromotionCode, PromotionTitle, StartTime, EndTime, PromotionCodeStatus, PromotionAmount) values (@p0, @p1, @p2, @p3, @p4, @p5)",
+                "O6PLACE", "Ord6 ten off", new DateTime(2020, 1, 1), new DateTime(2099, 1, 1), 2, 10m);
             int id = _orders.CreateOrder(NewOrder(60101), new List<OrderDetail> { Line(Kettle, 50m, 2), Line(Teapot, 30m, 1) },
                 new List<OrderPromotion> { new OrderPromotion { PromotionType = 0, PromotionAmount = 5m, PromotionID = TeaSet, PromotionQuantity = 1 } },
                 new Invoice { InvoiceType = Vat, InvoiceTitle = "Ord6 Ltd", InvoiceTotal = 130m }, "O6PLACE");
@@ -72,8 +73,9 @@ namespace Dalravik.Tests.Orders
         [Fact]
         public void GroupPurchaseOrderUsesTheVoucherAndKeepsLinesAndTitle()
         {
-            Db.Exec(@"insert into GroupPurchases (GroupPurchaseID, GpasTitle, StartTime, EndTime, Usable) values (6001, N'Ord6 group tea', '2020-01-01', '2099-01-01', 1)
-                insert into GroupPurchaseCode (GroupPurchaseID, VoucherCode) values (6001, 'ORD6-V1')");
+            Db.Exec("insert into GroupPurchases (GroupPurchaseID, GpasTitle, StartTime, EndTime, Usable) values (@p0, @p1, @p2, @p3, @p4)",
+                6001, "Ord6 group tea", new DateTime(2020, 1, 1), new DateTime(2099, 1, 1), true);
+            Db.Exec("insert into GroupPurchaseCode (GroupPurchaseID, VoucherCode) values (@p0, @p1)", 6001, "ORD6-V1");
 
             int id = _orders.CreateGpasOrder(6001, NewOrder(60104), new List<OrderDetail> { Line(Teapot, 25m, 2) }, "ORD6-V1");
 

@@ -40,8 +40,9 @@ namespace Dalravik.Tests.Orders
         [Fact]
         public void UnknownAndClosedCodesAreNotFoundAndAnUnknownCodeIsNotRecorded()
         {
-            Db.Exec(@"insert into PromotionCode (PromotionCode, PromotionTitle, StartTime, EndTime, PromotionCodeStatus) values ('O6OPEN', N'Ord6 open', '2020-01-01', '2099-01-01', 3)
-                insert into PromotionCode (PromotionCode, PromotionTitle, StartTime, EndTime, PromotionCodeStatus) values ('O6OLD', N'Ord6 old', '2020-01-01', '2020-02-01', 4)");
+            const string code = "insert into PromotionCode (PromotionCode, PromotionTitle, StartTime, EndTime, PromotionCodeStatus) values (@p0, @p1, @p2, @p3, @p4)";
+            Db.Exec(code, "O6OPEN", "Ord6 open", new DateTime(2020, 1, 1), new DateTime(2099, 1, 1), 3);
+            Db.Exec(code, "O6OLD", "Ord6 old", new DateTime(2020, 1, 1), new DateTime(2020, 2, 1), 4);
 
             Assert.Equal("O6OPEN", _orders.GetPromotionCode("o6open").CodeValue);
             Assert.Null(_orders.GetPromotionCode("O6OLD"));
@@ -53,11 +54,11 @@ namespace Dalravik.Tests.Orders
         [Fact]
         public void ActivePromotionActionsFlashSaleOrdersAndIcbcCodes()
         {
-            Db.Exec(@"insert into PromotionAction (PromotionActionID, PromotionActionTitle, StartTime, EndTime, GiftProductID, GiftProductQuantity, Disabled) values (6001, N'Ord6 on', @p0, @p1, @p2, 1, 1)
-                insert into PromotionAction (PromotionActionID, PromotionActionTitle, StartTime, EndTime, GiftProductID, GiftProductQuantity, Disabled) values (6002, N'Ord6 off', @p0, @p1, @p2, 1, 0)
-                insert into ICBCPromotion (PromotionCode, MobilePhoneNo) values ('O6ICBC', '13800006204')
-                insert into ccbSalePrice (id, ProductID, SalePrice) values (6001, @p3, 45)",
-                DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), Cup, Kettle);
+            const string action = "insert into PromotionAction (PromotionActionID, PromotionActionTitle, StartTime, EndTime, GiftProductID, GiftProductQuantity, Disabled) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6)";
+            Db.Exec(action, 6001, "Ord6 on", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), Cup, 1, true);
+            Db.Exec(action, 6002, "Ord6 off", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), Cup, 1, false);
+            Db.Exec("insert into ICBCPromotion (PromotionCode, MobilePhoneNo) values (@p0, @p1)", "O6ICBC", "13800006204");
+            Db.Exec("insert into ccbSalePrice (id, ProductID, SalePrice) values (@p0, @p1, @p2)", 6001, Kettle, 45m);
             int flashSale = Place(60204, null, new OrderPromotion { PromotionType = 2, PromotionAmount = 5m, PromotionID = 6001, PromotionQuantity = 1 });
             int plain = Place(60204, null);
 

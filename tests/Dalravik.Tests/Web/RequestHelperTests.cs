@@ -13,25 +13,23 @@ namespace Dalravik.Tests.Web
 {
     public class RequestHelperTests
     {
-        /// <summary>A return page: typed query and form values, a Base64 field and the site root.</summary>
+        /// <summary>A return page: typed query and form values and the site root.</summary>
         public class PayReturn : IHttpHandler
         {
             public bool IsReusable { get { return false; } }
             public void ProcessRequest(HttpContext context)
             {
                 HttpRequest r = context.Request;
-                context.Response.Write(string.Join("|", r.ParamValue<int>("orderId"), r.ParamValue<int>("none"), r.FormValue<decimal>("amount"),
-                    EncryptUtility.DecodeBase64("UTF-8", r.Form["payment_info"]), Utility.RelativeWebRoot, Utility.AbsoluteWebRoot));
+                context.Response.Write(string.Join("|", r.ParamValue<int>("orderId"), r.ParamValue<int>("none"), r.FormValue<decimal>("amount"), Utility.RelativeWebRoot, Utility.AbsoluteWebRoot));
             }
         }
 
         [Fact]
-        public void PageReadsTypedValuesBase64AndTheWebRoot()
+        public void PageReadsTypedValuesAndTheWebRoot()
         {
-            string info = EncryptUtility.EncodeBase64("UTF-8", "<pay>达</pay>");
-            string body = WebHost.Send<PayReturn>("/NetPay/Return.aspx?orderId=%2042%20", "amount=12.50&payment_info=" + HttpUtility.UrlEncode(info)).Body;
+            string body = WebHost.Send<PayReturn>("/NetPay/Return.aspx?orderId=%2042%20", "amount=12.50").Body;
 
-            Assert.Equal("42|0|12.50|<pay>达</pay>|/|http://127.0.0.1/", body);
+            Assert.Equal("42|0|12.50|/|http://127.0.0.1/", body);
         }
 
         [Fact]

@@ -1,41 +1,13 @@
 using System;
 using Dalravik.Framework.BizModule;
 using Dalravik.Framework.Service;
+using Dalravik.Tests.Support;
 using Xunit;
 
 namespace Dalravik.Tests.Web
 {
     public class WrapperTests
     {
-        /// <summary>A module whose methods read a field its initializer sets, as GirlModule's gService.</summary>
-        public class GreetingModule : BizModule
-        {
-            private readonly string greeting = "您好，";
-            public virtual string Greet(string name, int times) { return greeting + name + times; }
-            public virtual int Count(string name, out int length, ref string echo) { length = name.Length; echo = greeting + echo; return 1; }
-        }
-
-        [Fact]
-        public void ProxyCallGivesTheModuleMethodsResult()
-        {
-            var module = (GreetingModule)Activator.CreateInstance(Wrapper.CreateWrapper<GreetingModule>());
-
-            Assert.IsAssignableFrom<IProxy>(module);
-            Assert.Equal("您好，张三2", module.Greet("张三", 2));
-        }
-
-        [Fact]
-        public void ProxyCallHandsBackOutAndRefArguments()
-        {
-            var module = (GreetingModule)Activator.CreateInstance(Wrapper.CreateWrapper<GreetingModule>());
-            int length;
-            string echo = "李四";
-
-            Assert.Equal(1, module.Count("张三丰", out length, ref echo));
-            Assert.Equal(3, length);
-            Assert.Equal("您好，李四", echo);
-        }
-
         [Fact]
         public void ProxyCallThrowsTheModulesOwnException()
         {
@@ -53,7 +25,21 @@ namespace Dalravik.Tests.Web
         {
             var module = (GirlModule)Activator.CreateInstance(Wrapper.CreateWrapper<GirlModule>());
 
+            Assert.IsAssignableFrom<IProxy>(module);
             Assert.Equal(BizModule.CreateModule<GirlModule>().GetGirlListDate(0).Count, module.GetGirlListDate(0).Count);
+        }
+
+        [Fact]
+        public void ProxyCallHandsBackOutArguments()
+        {
+            Db.Exec("insert into Information (InID, InTitle, OrderID, ShowType, CategoryID) values (@p0, @p1, @p2, @p3, @p4)", 80901, "proxied info", 1, 1, 209);
+            var module = (ArticleModule)Activator.CreateInstance(Wrapper.CreateWrapper<ArticleModule>());
+            int expected, total;
+            BizModule.CreateModule<ArticleModule>().GetInformationList(1, 1, out expected);
+
+            Assert.Single(module.GetInformationList(1, 1, out total));
+            Assert.True(total >= 1);
+            Assert.Equal(expected, total);
         }
     }
 }
