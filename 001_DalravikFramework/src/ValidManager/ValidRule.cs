@@ -60,18 +60,28 @@ namespace Dalravik.Framework.ValidManager
         {
             // An empty value fails only a required rule; the other rules apply to what was entered.
             if (string.IsNullOrEmpty(value))
+            {
                 return new ValidResult(!RequiredValue, RequiredValue ? Alert : string.Empty);
+            }
             double number;
             if (TextLengthRule != null
                 && (!string.IsNullOrEmpty(TextLengthRule.MinLength) && value.Length < int.Parse(TextLengthRule.MinLength)
                     || !string.IsNullOrEmpty(TextLengthRule.MaxLength) && value.Length > int.Parse(TextLengthRule.MaxLength)))
+            {
                 return new ValidResult(false, TextLengthRule.Error);
+            }
             if (NumericRule != null && !(double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) && NumericRule.Valid(number)))
+            {
                 return new ValidResult(false, NumericRule.Error);
+            }
             if (RegularRule != null && !RegularRule.Regular.IsMatch(value))
+            {
                 return new ValidResult(false, RegularRule.Error);
+            }
             if (RangeRule != null && Array.IndexOf(RangeRule.Items, value) < 0)
+            {
                 return new ValidResult(false, RangeRule.Error);
+            }
             return new ValidResult(true, string.Empty);
         }
 
