@@ -22,21 +22,21 @@ namespace Dalravik.Tests.Content
             Db.Exec(cat, 80004, 80001, "P8 hidden", 2, 3, false);
             Db.Exec(cat, 80005, 80001, "P8 milk", 2, 1, true);
             Db.Exec(cat, 80006, 80004, "P8 under hidden", 3, 1, true);
-            Db.Exec("insert into RecommendPage (PageID, PageName) values (80001, N'P8 page')");
-            const string navig = "insert into CategoryNavig (NavigID, NavigContent, CategoryID, OrderID, ShowPage, NavigType, ChannelID) values (@p0, @p1, @p2, @p3, 80001, @p4, 80001)";
-            Db.Exec(navig, 80001, "fruit link", 80002, 2, 1);
-            Db.Exec(navig, 80002, "apple link", 80003, 1, 2);
-            const string img = "insert into RecommendImages (ImgID, ImgTitle, ImgURL, RankRate, Type, CategoryID, ImgPage) values (@p0, @p1, 'a.jpg', @p2, @p3, 80001, 208)";
-            Db.Exec(img, 80001, "third", 3, 1);
-            Db.Exec(img, 80002, "first", 1, 1);
-            Db.Exec(img, 80003, "second", 2, 1);
-            Db.Exec(img, 80004, "other type", 0, 2);
+            Db.Insert("RecommendPage (PageID, PageName)", new object[] { 80001, "P8 page" });
+            const string navig = "insert into CategoryNavig (NavigID, NavigContent, CategoryID, OrderID, ShowPage, NavigType, ChannelID) values (@p0, @p1, @p2, @p3, @p4, @p5, @p4)";
+            Db.Exec(navig, 80001, "fruit link", 80002, 2, 80001, 1);
+            Db.Exec(navig, 80002, "apple link", 80003, 1, 80001, 2);
+            const string img = "insert into RecommendImages (ImgID, ImgTitle, ImgURL, RankRate, Type, CategoryID, ImgPage) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6)";
+            Db.Exec(img, 80001, "third", "a.jpg", 3, 1, 80001, 208);
+            Db.Exec(img, 80002, "first", "a.jpg", 1, 1, 80001, 208);
+            Db.Exec(img, 80003, "second", "a.jpg", 2, 1, 80001, 208);
+            Db.Exec(img, 80004, "other type", "a.jpg", 0, 2, 80001, 208);
             const string brand = "insert into Brand (BrandID, BrandName, BrandENName, OrderID) values (@p0, @p1, @p1, @p2)";
-            const string rb = "insert into ReCommendBrand (CategoryID, BrandID, OrderID) values (80001, @p0, @p1)";
+            const string rb = "insert into ReCommendBrand (CategoryID, BrandID, OrderID) values (@p0, @p1, @p2)";
             for (int i = 1; i <= 3; i++)
             {
                 Db.Exec(brand, 80000 + i, "P8 brand " + i, i);
-                Db.Exec(rb, 80000 + i, new[] { 2, 1, 3 }[i - 1]);
+                Db.Exec(rb, 80001, 80000 + i, new[] { 2, 1, 3 }[i - 1]);
             }
             return true;
         });

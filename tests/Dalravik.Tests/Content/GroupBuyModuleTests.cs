@@ -13,13 +13,13 @@ namespace Dalravik.Tests.Content
         private static readonly Lazy<bool> Seeded = new Lazy<bool>(() =>
         {
             for (int p = 80201; p <= 80204; p++)
-                Db.Exec("insert into Product (ProductID, ProductName, CategoryID, SalePrice, MarketPrice) values (@p0, @p1, 0, 30, 40)", p, "P8 tuan " + p);
-            const string gb = "insert into GroupBuy (GroupID, ProductID, GroupTitle, SalePrice, StartDate, EndDate, BuyNum, GroupState, WareHouse, Sort) values (@p0, @p1, @p2, 20, @p3, @p4, @p5, @p6, @p7, -1000)";
+                Db.Insert("Product (ProductID, ProductName, CategoryID, SalePrice, MarketPrice)", new object[] { p, "P8 tuan " + p, 0, 30m, 40m });
+            const string gb = "insert into GroupBuy (GroupID, ProductID, GroupTitle, SalePrice, StartDate, EndDate, BuyNum, GroupState, WareHouse, Sort) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9)";
             DateTime now = DateTime.Now;
-            Db.Exec(gb, 80001, 80201, "running", now.AddDays(-1), now.AddDays(1), 10, 2, 0);
-            Db.Exec(gb, 80002, 80202, "ended", now.AddDays(-2), now.AddDays(-1), 5, 2, 0);
-            Db.Exec(gb, 80003, 80203, "not approved", now.AddDays(-1), now.AddDays(1), 0, 1, 0);
-            Db.Exec(gb, 80004, 80204, "warehouse 81", now.AddDays(-1), now.AddDays(1), 0, 2, 81);
+            Db.Exec(gb, 80001, 80201, "running", 20m, now.AddDays(-1), now.AddDays(1), 10, 2, 0, -1000);
+            Db.Exec(gb, 80002, 80202, "ended", 20m, now.AddDays(-2), now.AddDays(-1), 5, 2, 0, -1000);
+            Db.Exec(gb, 80003, 80203, "not approved", 20m, now.AddDays(-1), now.AddDays(1), 0, 1, 0, -1000);
+            Db.Exec(gb, 80004, 80204, "warehouse 81", 20m, now.AddDays(-1), now.AddDays(1), 0, 2, 81, -1000);
             return true;
         });
 

@@ -17,10 +17,10 @@ namespace Dalravik.Tests.Content
             foreach (var p in new[] { new object[] { 80401, 5, "P8S1", 80001, 3, "P8S2", 80002, 2 }, new object[] { 80402, 1, "P8S3", 80003, 1 },
                                       new object[] { 80403, 1, "P8S4", 80004, 1 }, new object[] { 80404, 10, "P8S5", 80005, 10 } })
             {
-                Db.Exec("insert into Product (ProductID, ProductName, ProductSpec, CategoryID, SalePrice) values (@p0, @p1, '50 yuan', 0, 50)", p[0], "P8 card " + p[0]);
-                Db.Exec("insert into Inventory (ProductID, WareHouse, Inventory) values (@p0, 80, @p1)", p[0], p[1]);
+                Db.Insert("Product (ProductID, ProductName, ProductSpec, CategoryID, SalePrice)", new[] { p[0], "P8 card " + p[0], "50 yuan", 0, 50m });
+                Db.Insert("Inventory (ProductID, WareHouse, Inventory)", new[] { p[0], 80, p[1] });
                 for (int i = 2; i < p.Length; i += 3)
-                    Db.Exec("insert into ShelfDetail (ShelfID, LPNID, WareHouse, ProductID, Quantity, ReceivingPrice) values (@p0, @p1, 80, @p2, @p3, 9.5)", p[i], p[i + 1], p[0], p[i + 2]);
+                    Db.Insert("ShelfDetail (ShelfID, LPNID, WareHouse, ProductID, Quantity, ReceivingPrice)", new[] { p[i], p[i + 1], 80, p[0], p[i + 2], 9.5m });
             }
             return true;
         });
@@ -35,7 +35,7 @@ namespace Dalravik.Tests.Content
         private static int RechargeOrder(int productID, int quantity)
         {
             int order = Db.Order(80401, 1, 3, productID, quantity);
-            Db.Exec("insert into RechargeOrder (OrderID, RechargeNumber, RechargeStatus) values (@p0, '13800000000', 1)", order);
+            Db.Insert("RechargeOrder (OrderID, RechargeNumber, RechargeStatus)", new object[] { order, "13800000000", 1 });
             return order;
         }
 

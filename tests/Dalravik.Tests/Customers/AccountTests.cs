@@ -39,7 +39,7 @@ namespace Dalravik.Tests.Customers
             Assert.True(users.GetUserInfo(id).IsActivation);
 
             Assert.True(users.CheckLogin(name));
-            Db.Exec("update UserInfor set UserLabel='b' where UserID=@p0", id);
+            Db.Exec("update UserInfor set UserLabel=@p1 where UserID=@p0", id, "b");
             Assert.False(users.CheckLogin(name));
         }
 
@@ -53,7 +53,7 @@ namespace Dalravik.Tests.Customers
             users.RetrievePassword(name + "@t.example", guid);
             Assert.Equal(name, users.RetrievePassword(guid, 3).Rows[0]["UserName"]);
 
-            Db.Exec("update RetrievePassword set ApplicationDate=dateadd(day,-3,getdate()) where GUID=@p0", guid);
+            Db.Exec("update RetrievePassword set ApplicationDate=dateadd(day,@p1,getdate()) where GUID=@p0", guid, -3);
             Assert.Equal(0, users.RetrievePassword(guid, 3).Rows.Count);
             Assert.Equal(1, users.RetrievePassword(guid, 4).Rows.Count);
 
@@ -68,9 +68,10 @@ namespace Dalravik.Tests.Customers
             string name;
             int id = NewUser(out name);
             string card = Unique("C7");
-            Db.Exec("insert into CashCard(CashCardID,CardAmount) values(@p0,50)", card);
-            Db.Exec(@"if not exists(select * from UserScoreType where TypeID=1) insert into UserScoreType(TypeID,TypeName) values(1,'order')
-if not exists(select * from UserScoreType where TypeID=2) insert into UserScoreType(TypeID,TypeName) values(2,'exchange')");
+            Db.Insert("CashCard(CashCardID,CardAmount)", new object[] { card, 50m });
+            const string scoreType = "if not exists(select * from UserScoreType where TypeID=@p0) insert into UserScoreType(TypeID,TypeName) values(@p0,@p1)";
+            Db.Exec(scoreType, 1, "order");
+            Db.Exec(scoreType, 2, "exchange");
 
             users.AddUserScoreRecord(id, 300, 1);
             users.AddUserScoreRecord(id, 50, 1, "N");

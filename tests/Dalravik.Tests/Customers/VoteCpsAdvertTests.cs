@@ -62,7 +62,7 @@ namespace Dalravik.Tests.Customers
             Db.Exec(girl, 7001, "C7 Ann", 2, true);
             Db.Exec(girl, 7002, "C7 Bea", 1, true);
             Db.Exec(girl, 7003, "C7 Cid", 3, false);
-            Db.Exec("insert into BeautyContestVote(BeautyID,UserID,VoteIP,VoteCount,votetime) values(@p0,@p1,@p2,@p3,dateadd(day,-2,getdate()))", 7001, 0, "10.7.9.9", 5);
+            Db.Exec("insert into BeautyContestVote(BeautyID,UserID,VoteIP,VoteCount,votetime) values(@p0,@p1,@p2,@p3,dateadd(day,@p4,getdate()))", 7001, 0, "10.7.9.9", 5, -2);
             const string partner = "insert into CPSPartner(PartnerID,PartnerName,IsEnabled,SaveCookieDate,ComRate) values(@p0,@p1,@p2,@p3,@p4)";
             Db.Exec(partner, 7001, "C7 partner", true, 30, 0.05m);
             Db.Exec(partner, 7002, "C7 closed", false, 30, 0.05m);

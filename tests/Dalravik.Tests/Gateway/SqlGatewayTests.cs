@@ -13,11 +13,12 @@ namespace Dalravik.Tests.Gateway
     [Collection("Database")]
     public class SqlGatewayTests
     {
-        private const string InsertArea = "insert into Areas (AreaID, AreaName, AreaLevel, ParentID, AreaDetail) values (@ID, @Name, 1, 0, @Detail)";
+        private const string InsertArea = "insert into Areas (AreaID, AreaName, AreaLevel, ParentID, AreaDetail) values (@ID, @Name, @Level, @Parent, @Detail)";
 
         private static SqlParameter[] Area(int id, string name, string detail)
         {
-            return new[] { new SqlParameter("@ID", id), new SqlParameter("@Name", name), new SqlParameter("@Detail", (object)detail) };
+            return new[] { new SqlParameter("@ID", id), new SqlParameter("@Name", name), new SqlParameter("@Level", (object)1), new SqlParameter("@Parent", (object)0),
+                new SqlParameter("@Detail", (object)detail) };
         }
 
         [Fact]

@@ -35,29 +35,24 @@ namespace Dalravik.Tests.Orders
 
         private static int Insert()
         {
-            Db.Exec(@"insert into Product (ProductID, ProductName, CategoryID, SalePrice, AllowSale) values (@p0, N'Ord6 Kettle', 0, 50, 1)
-                insert into Product (ProductID, ProductName, CategoryID, SalePrice, AllowSale) values (@p1, N'Ord6 Teapot', 0, 30, 1)
-                insert into Product (ProductID, ProductName, CategoryID, SalePrice, AllowSale) values (@p2, N'Ord6 Cup', 0, 5, 1)",
-                Kettle, Teapot, Cup);
-            Db.Exec(@"insert into Areas (AreaID, AreaName, AreaLevel, ParentID) values (6001, N'Ord6Province', 1, 0)
-                insert into Areas (AreaID, AreaName, AreaLevel, ParentID) values (6002, N'Ord6City', 2, 6001)
-                insert into Areas (AreaID, AreaName, AreaLevel, ParentID) values (6003, N'Ord6Town', 2, 6001)
-                insert into Deliver (DeliverID, DeliverName) values (@p0, N'Ord6 Express')
-                insert into Deliver (DeliverID, DeliverName) values (@p1, N'Ord6 Post')", Express, Post);
+            Db.Insert("Product (ProductID, ProductName, CategoryID, SalePrice, AllowSale)", new object[] { Kettle, "Ord6 Kettle", 0, 50m, true },
+                new object[] { Teapot, "Ord6 Teapot", 0, 30m, true }, new object[] { Cup, "Ord6 Cup", 0, 5m, true });
+            Db.Insert("Areas (AreaID, AreaName, AreaLevel, ParentID)", new object[] { 6001, "Ord6Province", 1, 0 },
+                new object[] { 6002, "Ord6City", 2, 6001 }, new object[] { 6003, "Ord6Town", 2, 6001 });
+            Db.Insert("Deliver (DeliverID, DeliverName)", new object[] { Express, "Ord6 Express" }, new object[] { Post, "Ord6 Post" });
             // Express: province 6001 pays 10 up to 1 kg and 8 a kg over it, nothing from 200 on;
             // town 6003 has its own rule. Post (207) is switched off (AllowUse 0).
-            Db.Exec(@"insert into AreaDelivery (AreaDeliveryID, AreaID, DeliverID, MinAmount, MaxAmount, AllowWeight, BasePrice, ExceedUnitPrice, AllowUse)
-                select 6001, 6001, @p0, 0, 200, 1, 10, 8, 1 union all
-                select 6002, 6001, @p0, 200, 100000, 1, 0, 8, 1 union all
-                select 6003, 6003, @p0, 0, 200, 2, 6, 3, 1 union all
-                select 6004, 6001, @p1, 0, 100000, 5, 15, 2, 0", Express, Post);
-            Db.Exec(@"insert into InvoiceType (InvoiceTypeID, InvoiceTypeName) values (@p0, N'Ord6 VAT')
-                insert into OrderPaymentType (OrderPaymentTypeID, OrderPaymentTypeName, Bankcode, ListOrderID, IsShow) values (@p1, N'Ord6 Bank', 'ORD6', 206, 1)
-                insert into OrderPaymentType (OrderPaymentTypeID, OrderPaymentTypeName, Bankcode, ListOrderID, IsShow) values (@p2, N'Ord6 Hidden', 'ORD6H', 207, 0)
-                insert into ProductGroup (ProductGroupID, GroupName, GroupPrice, StartDate, EndDate) values (@p3, N'Ord6 Tea set', 75, '2020-01-01', '2099-01-01')",
-                Vat, Bank, HiddenBank, TeaSet);
-            Db.Exec("insert into UserAddress (UserID, RealName, AreaID, Address, IsDefault) values (60000, N'Ord6', 6002, N'1 Tea Street', 1)");
-            return Db.Scalar<int>("select max(UserAddressID) from UserAddress where UserID = 60000");
+            Db.Insert("AreaDelivery (AreaDeliveryID, AreaID, DeliverID, MinAmount, MaxAmount, AllowWeight, BasePrice, ExceedUnitPrice, AllowUse)",
+                new object[] { 6001, 6001, Express, 0m, 200m, 1m, 10m, 8m, true },
+                new object[] { 6002, 6001, Express, 200m, 100000m, 1m, 0m, 8m, true },
+                new object[] { 6003, 6003, Express, 0m, 200m, 2m, 6m, 3m, true },
+                new object[] { 6004, 6001, Post, 0m, 100000m, 5m, 15m, 2m, false });
+            Db.Insert("InvoiceType (InvoiceTypeID, InvoiceTypeName)", new object[] { Vat, "Ord6 VAT" });
+            Db.Insert("OrderPaymentType (OrderPaymentTypeID, OrderPaymentTypeName, Bankcode, ListOrderID, IsShow)",
+                new object[] { Bank, "Ord6 Bank", "ORD6", 206, true }, new object[] { HiddenBank, "Ord6 Hidden", "ORD6H", 207, false });
+            Db.Insert("ProductGroup (ProductGroupID, GroupName, GroupPrice, StartDate, EndDate)", new object[] { TeaSet, "Ord6 Tea set", 75m, new DateTime(2020, 1, 1), new DateTime(2099, 1, 1) });
+            Db.Insert("UserAddress (UserID, RealName, AreaID, Address, IsDefault)", new object[] { 60000, "Ord6", 6002, "1 Tea Street", true });
+            return Db.Scalar<int>("select max(UserAddressID) from UserAddress where UserID = @p0", 60000);
         }
 
         /// <summary>An order of 130 (paid online through <see cref="Bank"/>) for the member.</summary>

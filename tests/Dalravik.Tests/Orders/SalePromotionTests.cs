@@ -24,7 +24,8 @@ namespace Dalravik.Tests.Orders
         [Fact]
         public void TierStockLeavesOutCancelledOrdersAndOrderPromotionShowsTheProduct()
         {
-            Db.Exec("insert into SalePromotion (SalePromotionID, ProductID, SalePromotionPrice, StartTime, EndTime, PromotionStatus, TotalQuantity) values (6002, @p0, 20, '2020-01-01', '2099-01-01', 1, 10)", Teapot);
+            Db.Insert("SalePromotion (SalePromotionID, ProductID, SalePromotionPrice, StartTime, EndTime, PromotionStatus, TotalQuantity)",
+                new object[] { 6002, Teapot, 20m, new DateTime(2020, 1, 1), new DateTime(2099, 1, 1), 1, 10 });
             int live = Place(60401, 3);
             _orders.CancelOrder(Place(60402, 4));
             var module = BizModule.CreateModule<SalePromotionModule>();
@@ -38,9 +39,9 @@ namespace Dalravik.Tests.Orders
         [Fact]
         public void FlashSaleRunsInItsDailyWindowAndCountsOrdersPerMember()
         {
-            Db.Exec(@"insert into SecKill (SecKillId, ProductId, SecKillPrice, StartDate, EndDate, StartTime, EndTime, Status) values (6001, @p0, 9, @p1, @p2, '00:00:00', '23:59:59', 'A')
-                insert into SecKill (SecKillId, ProductId, SecKillPrice, StartDate, EndDate, StartTime, EndTime, Status) values (6002, @p0, 9, @p1, @p1, '00:00:00', '23:59:59', 'A')",
-                Cup, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1));
+            DateTime yesterday = DateTime.Today.AddDays(-1), tomorrow = DateTime.Today.AddDays(1);
+            Db.Insert("SecKill (SecKillId, ProductId, SecKillPrice, StartDate, EndDate, StartTime, EndTime, Status)",
+                new object[] { 6001, Cup, 9m, yesterday, tomorrow, "00:00:00", "23:59:59", "A" }, new object[] { 6002, Cup, 9m, yesterday, yesterday, "00:00:00", "23:59:59", "A" });
             int id = _orders.CreateOrder(NewOrder(60403), new List<OrderDetail> { Line(Cup, 9m, 1) }, null, null, null);
 
             Assert.Equal(1, SecKillService.GetSecKillByProductId(Cup, 6001).Rows.Count);

@@ -24,44 +24,47 @@ namespace Dalravik.Tests.Product
         private static readonly Lazy<bool> Seeded = new Lazy<bool>(() =>
         {
             DateTime from = DateTime.Now.AddDays(-1), to = DateTime.Now.AddDays(10);
-            Db.Exec("insert into Category (CategoryID, ParentID, CategoryName, CategoryLevel) values (50001, 0, 'P5 top', 1), (50002, 50001, 'P5 sub', 2), (50003, 0, 'P5 gifts', 1)");
-            Db.Exec("insert into Brand (BrandID, BrandName) values (50001, 'P5 brand A'), (50002, 'P5 brand B')");
-            Db.Exec("insert into ProviderType (ProviderTypeID, ProviderTypeName, StableInventory, StableNumber) values (231, 'P5 fixed', 1, 999), (232, 'P5 live', 0, 0)");
-            const string product = "insert into Product (ProductID, ProductName, CategoryID, BrandID, SaleType, SalePrice, ListOrderID, UnitWeight, AllowSale) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)";
-            Db.Exec(product, 50001, "P5 zorvik kettle steel", 50001, 50001, 232, 100m, 1, 1.5m, true);
-            Db.Exec(product, 50002, "P5 zorvik kettle glass", 50002, 50002, 231, 60m, 2, 0.5m, true);
-            Db.Exec(product, 50003, "P5 zorvik teapot", 50001, 50001, 232, 40m, 3, 1m, true);
-            Db.Exec(product, 50004, "P5 gift cup", 50003, 50001, 232, 5m, 1, 0.2m, true);
-            Db.Exec(product, 50005, "P5 gift card", 50003, 50001, 3, 1m, 2, 0m, false);
-            Db.Exec(product, 50006, "P5 zorvik hidden", 50001, 50001, 232, 10m, 4, 0m, false);
-            Db.Exec("insert into ProductPicture (PicID, ProductID, OrderID, Size80) values (50002, 50001, 2, 0), (50001, 50001, 1, 1)");
-            Db.Exec("insert into Inventory (ProductID, WareHouse, Inventory) values (50001, 50001, 7), (50001, 50002, 3), (50004, 50001, 3)");
-            const string promotion = "insert into SalePromotion (SalePromotionID, ProductID, SalePromotionPrice, AllowQuantity, BuyNumType, StartTime, EndTime, PromotionStatus) values (@p0, @p1, @p2, 2, 1, @p3, @p4, 1)";
-            Db.Exec(promotion, 50001, 50001, 80m, from, to);
-            Db.Exec(promotion, 50003, 50003, 30m, from, to);
-            Db.Exec("insert into SalePromotionExtend (SalePromotionID, AllowTotalNum, PanicbuyGroup) values (50001, 10, 3)");
-            Db.Exec("insert into GroupBuy (GroupID, ProductID, GroupTitle, SalePrice, StartDate, EndDate, GroupState) values (50001, 50001, 'P5', 70, @p0, @p1, 2), (50002, 50002, 'P5', 55, @p0, @p1, 2), (50003, 50003, 'P5', 35, @p0, @p1, 2)", from, to);
-            Db.Exec("insert into GroupBuyTier (GroupID, BuyPrice, AllowQuantity) values (50001, 70, 5), (50002, 55, 4), (50003, 35, 3), (50003, 33, 6)");
-            Db.Exec("insert into ProductGroup (ProductGroupID, GroupName, GroupPrice, GroupState, StartDate, EndDate) values (50001, 'P5 set', 150, 2, @p0, @p1)", from, to);
-            Db.Exec("insert into ProductGroupDetail (ProductGroupID, ProductID, ProductQuantity) values (50001, 50001, 1), (50001, 50002, 2)");
+            Db.Insert("Category (CategoryID, ParentID, CategoryName, CategoryLevel)",
+                new object[] { 50001, 0, "P5 top", 1 }, new object[] { 50002, 50001, "P5 sub", 2 }, new object[] { 50003, 0, "P5 gifts", 1 });
+            Db.Insert("Brand (BrandID, BrandName)", new object[] { 50001, "P5 brand A" }, new object[] { 50002, "P5 brand B" });
+            Db.Insert("ProviderType (ProviderTypeID, ProviderTypeName, StableInventory, StableNumber)", new object[] { 231, "P5 fixed", true, 999 }, new object[] { 232, "P5 live", false, 0 });
+            const string product = "Product (ProductID, ProductName, CategoryID, BrandID, SaleType, SalePrice, ListOrderID, UnitWeight, AllowSale)";
+            Db.Insert(product, new object[] { 50001, "P5 zorvik kettle steel", 50001, 50001, 232, 100m, 1, 1.5m, true },
+                new object[] { 50002, "P5 zorvik kettle glass", 50002, 50002, 231, 60m, 2, 0.5m, true },
+                new object[] { 50003, "P5 zorvik teapot", 50001, 50001, 232, 40m, 3, 1m, true },
+                new object[] { 50004, "P5 gift cup", 50003, 50001, 232, 5m, 1, 0.2m, true },
+                new object[] { 50005, "P5 gift card", 50003, 50001, 3, 1m, 2, 0m, false },
+                new object[] { 50006, "P5 zorvik hidden", 50001, 50001, 232, 10m, 4, 0m, false });
+            Db.Insert("ProductPicture (PicID, ProductID, OrderID, Size80)", new object[] { 50002, 50001, 2, false }, new object[] { 50001, 50001, 1, true });
+            Db.Insert("Inventory (ProductID, WareHouse, Inventory)", new object[] { 50001, 50001, 7 }, new object[] { 50001, 50002, 3 }, new object[] { 50004, 50001, 3 });
+            const string promotion = "SalePromotion (SalePromotionID, ProductID, SalePromotionPrice, AllowQuantity, BuyNumType, StartTime, EndTime, PromotionStatus)";
+            Db.Insert(promotion, new object[] { 50001, 50001, 80m, 2, 1, from, to, 1 }, new object[] { 50003, 50003, 30m, 2, 1, from, to, 1 });
+            Db.Insert("SalePromotionExtend (SalePromotionID, AllowTotalNum, PanicbuyGroup)", new object[] { 50001, 10, 3 });
+            Db.Insert("GroupBuy (GroupID, ProductID, GroupTitle, SalePrice, StartDate, EndDate, GroupState)",
+                new object[] { 50001, 50001, "P5", 70m, from, to, 2 }, new object[] { 50002, 50002, "P5", 55m, from, to, 2 }, new object[] { 50003, 50003, "P5", 35m, from, to, 2 });
+            Db.Insert("GroupBuyTier (GroupID, BuyPrice, AllowQuantity)",
+                new object[] { 50001, 70m, 5 }, new object[] { 50002, 55m, 4 }, new object[] { 50003, 35m, 3 }, new object[] { 50003, 33m, 6 });
+            Db.Insert("ProductGroup (ProductGroupID, GroupName, GroupPrice, GroupState, StartDate, EndDate)", new object[] { 50001, "P5 set", 150m, 2, from, to });
+            Db.Insert("ProductGroupDetail (ProductGroupID, ProductID, ProductQuantity)", new object[] { 50001, 50001, 1 }, new object[] { 50001, 50002, 2 });
             // 50001: cumulative gift card, 50002: gift cup once per purchase, 50003: spend 500.
-            const string gift = "insert into ProductGifts (GiftID, ProductID, GiftProduct, BuyPrice, BuyQuantity, GiftQuantity, StartDate, EndDate, TotalQuantity, GiftState, IsCumulation) values (@p0, 50003, @p1, @p2, @p3, 2, @p4, @p5, @p6, 2, @p7)";
-            Db.Exec(gift, 50001, 50005, 0m, 3, from, to, 5, true);
-            Db.Exec(gift, 50002, 50004, 0m, 3, from, to, 100, false);
-            Db.Exec(gift, 50003, 50004, 500m, 1, from, to, 100, false);
-            Db.Exec("insert into PromotionAction (PromotionActionID, PromotionActionTitle, StartTime, EndTime, GiftProductID, GiftProductQuantity, Disabled) values (50001, 'P5 action', @p0, @p1, 50004, 2, 1)", from, to);
-            orderID = Db.Scalar<int>("insert into Orders (OrderUser, OrderStatus, OrderType, PaymentType, UserAddress, DeliverID, DeliverTime) values (50001, 5, 1, 1, 0, 1, @p0) select @@IDENTITY", from);
-            Db.Exec("insert into OrderDetail (OrderID, ProductID, UnitPrice, Quantity, Amount) values (@p0, 50001, 80, 2, 160), (@p0, 50002, 60, 5, 300)", orderID);
-            Db.Exec("insert into OrderPromotion (OrderID, PromotionType, PromotionID, PromotionQuantity) values (@p0, 2, 50001, 2)", orderID);
-            Db.Exec("insert into Areas (AreaID, AreaName, AreaLevel, ParentID) values (50001, 'P5 province', 1, 0)");
-            Db.Exec("insert into ProductFreeShipping (ProductID, AreaID, DeliverFee) values (50001, 50001, 0)");
-            Db.Exec("insert into ccbSalePrice (id, ProductID, SalePrice) values (50001, 50001, 88)");
-            Db.Exec("insert into PromotionPage (PromotionPageID, PromotionPageTitle, Disable, StartTime, EndTime) values (50001, 'P5 page', 1, @p0, @p1)", from, to);
-            Db.Exec("insert into PromotionPageGroup (PromotionPageGroupID, PromotionPageID, PromotionPageGroupTitle) values (50001, 50001, 'P5 group')");
-            Db.Exec("insert into PromotionPageProduct (PromotionPageGroupID, ProductID, ExtendPrice) values (50001, 50001, 75), (50001, 50002, null)");
-            Db.Exec("insert into CategoryNavig (NavigID, NavigContent, CategoryID, ShowPage, ChannelID) values (50001, 'P5', 50002, 50001, 50001)");
-            Db.Exec("insert into CategoryCommend (CategoryID, ShowPage, CommendType, ProductID, OrderID) values (50001, 1, 1, 50003, 1), (50001, 1, 1, 50001, 2), (50002, 1, 2, 50002, 1)");
-            Db.Exec("insert into ScoreProduct (ProductID, Score, OrderID) values (50001, 800, 1), (50002, 500, 2), (50003, 300, 3)");
+            const string gift = "ProductGifts (GiftID, ProductID, GiftProduct, BuyPrice, BuyQuantity, GiftQuantity, StartDate, EndDate, TotalQuantity, GiftState, IsCumulation)";
+            Db.Insert(gift, new object[] { 50001, 50003, 50005, 0m, 3, 2, from, to, 5, 2, true },
+                new object[] { 50002, 50003, 50004, 0m, 3, 2, from, to, 100, 2, false },
+                new object[] { 50003, 50003, 50004, 500m, 1, 2, from, to, 100, 2, false });
+            Db.Insert("PromotionAction (PromotionActionID, PromotionActionTitle, StartTime, EndTime, GiftProductID, GiftProductQuantity, Disabled)", new object[] { 50001, "P5 action", from, to, 50004, 2, true });
+            orderID = Db.Scalar<int>("insert into Orders (OrderUser, OrderStatus, OrderType, PaymentType, UserAddress, DeliverID, DeliverTime) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6) select @@IDENTITY", 50001, 5, 1, 1, 0, 1, from);
+            Db.Insert("OrderDetail (OrderID, ProductID, UnitPrice, Quantity, Amount)", new object[] { orderID, 50001, 80m, 2, 160m }, new object[] { orderID, 50002, 60m, 5, 300m });
+            Db.Insert("OrderPromotion (OrderID, PromotionType, PromotionID, PromotionQuantity)", new object[] { orderID, 2, 50001, 2 });
+            Db.Insert("Areas (AreaID, AreaName, AreaLevel, ParentID)", new object[] { 50001, "P5 province", 1, 0 });
+            Db.Insert("ProductFreeShipping (ProductID, AreaID, DeliverFee)", new object[] { 50001, 50001, 0m });
+            Db.Insert("ccbSalePrice (id, ProductID, SalePrice)", new object[] { 50001, 50001, 88m });
+            Db.Insert("PromotionPage (PromotionPageID, PromotionPageTitle, Disable, StartTime, EndTime)", new object[] { 50001, "P5 page", true, from, to });
+            Db.Insert("PromotionPageGroup (PromotionPageGroupID, PromotionPageID, PromotionPageGroupTitle)", new object[] { 50001, 50001, "P5 group" });
+            Db.Insert("PromotionPageProduct (PromotionPageGroupID, ProductID, ExtendPrice)", new object[] { 50001, 50001, 75m }, new object[] { 50001, 50002, null });
+            Db.Insert("CategoryNavig (NavigID, NavigContent, CategoryID, ShowPage, ChannelID)", new object[] { 50001, "P5", 50002, 50001, 50001 });
+            Db.Insert("CategoryCommend (CategoryID, ShowPage, CommendType, ProductID, OrderID)",
+                new object[] { 50001, 1, 1, 50003, 1 }, new object[] { 50001, 1, 1, 50001, 2 }, new object[] { 50002, 1, 2, 50002, 1 });
+            Db.Insert("ScoreProduct (ProductID, Score, OrderID)", new object[] { 50001, 800, 1 }, new object[] { 50002, 500, 2 }, new object[] { 50003, 300, 3 });
             return true;
         });
 

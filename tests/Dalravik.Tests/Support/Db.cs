@@ -19,6 +19,13 @@ namespace Dalravik.Tests.Support
             return SqlGateway.CreateInstance().ExecuteScalar<T>(sql, CommandType.Text, Params(values));
         }
 
+        /// <summary>One row for each values array, into "Table (Column, ...)"; the values go as @p0, @p1, ...</summary>
+        public static void Insert(string tableAndColumns, params object[][] rows)
+        {
+            foreach (object[] row in rows)
+                Exec("insert into " + tableAndColumns + " values (" + string.Join(", ", row.Select((v, i) => "@p" + i)) + ")", row);
+        }
+
         /// <summary>The rows as "a:b c:d", columns joined by ':' and rows by ' '.</summary>
         public static string Rows(string sql, params object[] values)
         {
@@ -29,9 +36,9 @@ namespace Dalravik.Tests.Support
         /// <summary>A new order of the user; productQuantities are product id, quantity pairs for its lines.</summary>
         public static int Order(int user, int orderStatus, int paymentStatus, params int[] productQuantities)
         {
-            int id = Scalar<int>("insert into Orders (OrderUser, OrderStatus, PaymentType, PaymentStatus, UserAddress, DeliverID) values (@p0, @p1, 1, @p2, 0, 1); select cast(scope_identity() as int)", user, orderStatus, paymentStatus);
+            int id = Scalar<int>("insert into Orders (OrderUser, OrderStatus, PaymentType, PaymentStatus, UserAddress, DeliverID) values (@p0, @p1, @p2, @p3, @p4, @p5); select cast(scope_identity() as int)", user, orderStatus, 1, paymentStatus, 0, 1);
             for (int i = 0; i < productQuantities.Length; i += 2)
-                Exec("insert into OrderDetail (OrderID, ProductID, UnitPrice, Quantity, Amount) values (@p0, @p1, 1, @p2, @p2)", id, productQuantities[i], productQuantities[i + 1]);
+                Insert("OrderDetail (OrderID, ProductID, UnitPrice, Quantity, Amount)", new object[] { id, productQuantities[i], 1m, productQuantities[i + 1], (decimal)productQuantities[i + 1] });
             return id;
         }
 

@@ -12,8 +12,8 @@ namespace Dalravik.Tests.WebPay
         /// <summary>The partner's server-to-server callback: Base64 of the UTF-8 payment XML.</summary>
         private static string[] Callback(string partnerIp, int orderId, string totalFee)
         {
-            Db.Exec("DELETE FROM SystemConfig WHERE ConfigClass = 'Partner' AND ConfigName = 'FetionClientIp'");
-            Db.Exec("INSERT INTO SystemConfig (ConfigClass, ConfigName, ConfigValue) VALUES ('Partner', 'FetionClientIp', @p0)", partnerIp);
+            Db.Exec("DELETE FROM SystemConfig WHERE ConfigClass = @p0 AND ConfigName = @p1", "Partner", "FetionClientIp");
+            Db.Insert("SystemConfig (ConfigClass, ConfigName, ConfigValue)", new object[] { "Partner", "FetionClientIp", partnerIp });
             string xml = "<payment><out_trade_no>" + orderId + "</out_trade_no><total_fee>" + totalFee + "</total_fee></payment>";
             return Shop.Reply("ApiWebPay", "/api/payment.aspx", "payment_info=" + Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(xml))));
         }

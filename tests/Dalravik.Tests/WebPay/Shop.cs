@@ -39,11 +39,11 @@ namespace Dalravik.Tests.WebPay
         /// </summary>
         public static int NewOrder(decimal payAmount, bool withTrans = false)
         {
-            int id = Db.Scalar<int>(@"INSERT INTO Orders (OrderUser, PaymentType, TotalAmount, PayAmount, UserAddress, DeliverID) VALUES (9009, 1, @p0, @p0, 0, 1)
-SELECT CAST(SCOPE_IDENTITY() AS int)", payAmount);
-            Db.Exec("INSERT INTO OrderPaymentInfo (PaymentId, OrderID, PaymentTypeID, PayAmount, UserId) VALUES (@p0, @p1, 1, @p2, 9009)", "WP" + id, id, payAmount);
+            int id = Db.Scalar<int>(@"INSERT INTO Orders (OrderUser, PaymentType, TotalAmount, PayAmount, UserAddress, DeliverID) VALUES (@p0, @p1, @p2, @p2, @p3, @p1)
+SELECT CAST(SCOPE_IDENTITY() AS int)", 9009, 1, payAmount, 0);
+            Db.Insert("OrderPaymentInfo (PaymentId, OrderID, PaymentTypeID, PayAmount, UserId)", new object[] { "WP" + id, id, 1, payAmount, 9009 });
             if (withTrans)
-                Db.Exec("INSERT INTO WebPayTrans (PayTransId, OrderId, PaymentId, PaymentTypeId, RequestAmount) VALUES (@p0, @p1, @p2, 1, @p3)", 900000 + id, id, "WP" + id, payAmount);
+                Db.Insert("WebPayTrans (PayTransId, OrderId, PaymentId, PaymentTypeId, RequestAmount)", new object[] { 900000 + id, id, "WP" + id, 1, payAmount });
             return id;
         }
 
