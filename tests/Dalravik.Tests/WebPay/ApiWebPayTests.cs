@@ -31,7 +31,7 @@ namespace Dalravik.Tests.WebPay
         [Fact]
         public void CallbackForAnUnknownOrderAnswersThatItDoesNotExist()
         {
-            int missing = Shop.NewOrder(64.00m) + 1000;
+            int missing = Db.Scalar<int>("SELECT ISNULL(MAX(OrderID), 0) + 1 FROM Orders");
             int trans = Db.Scalar<int>("SELECT COUNT(*) FROM WebPayTrans");
 
             Assert.Equal(new[] { "3000" }, Callback("127.0.0.1", missing, "64.00"));
