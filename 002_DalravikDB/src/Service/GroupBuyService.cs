@@ -45,11 +45,13 @@ namespace Dalravik.DB.Service
         public virtual void InsertGroupBuyOrder(int orderID)
         {
             StringBuilder strSql = new StringBuilder();
+            // The order's earlier rows are removed first, so a modified order is counted once.
+            strSql.Append("delete from GroupBuyOrder where OrderID=@OrderID ");
             strSql.Append("insert into GroupBuyOrder ");
             strSql.Append("select gb.GroupID,od.OrderID,od.Quantity ");
             strSql.Append("from OrderDetail od inner join ");
             // Only order lines whose product has an approved offer running at call time are
-            // copied; calling twice for the same order inserts its rows twice.
+            // copied.
             strSql.Append("     GroupBuy gb on od.ProductID=gb.ProductID and od.OrderID=@OrderID ");
             strSql.Append("where gb.StartDate<GETDATE() and gb.EndDate>GETDATE() and gb.GroupState=2 ");
             // Any database failure is swallowed, so order creation goes on even if the count was

@@ -44,8 +44,8 @@ namespace Dalravik.DB.Service
 
         /// <summary>
         /// Marks the code as used and stamps it with the order and the current server time. It
-        /// matches on the code alone and does not check IsUsed, so every row with that code is
-        /// updated. Returns true if at least one row changed.
+        /// matches on the code alone, and only rows not used yet, so every unused row with that
+        /// code is updated. Returns true if at least one row changed.
         /// </summary>
         public static bool UpdateICBCPromotion(int orderId, string promotionCode)
         {
@@ -57,7 +57,7 @@ namespace Dalravik.DB.Service
             parmArr[0].Value = orderId;
             parmArr[1].Value = promotionCode;
 
-            return (SqlGateway.SqlGateway.CreateInstance().ExecuteNonQuery("UPDATE dbo.ICBCPromotion SET OrderId=@OrderId,OrderTime=GETDATE(),IsUsed=1 WHERE PromotionCode=@PromotionCode",
+            return (SqlGateway.SqlGateway.CreateInstance().ExecuteNonQuery("UPDATE dbo.ICBCPromotion SET OrderId=@OrderId,OrderTime=GETDATE(),IsUsed=1 WHERE PromotionCode=@PromotionCode AND IsUsed=0",
                 CommandType.Text, parmArr) > 0);
         }
     }

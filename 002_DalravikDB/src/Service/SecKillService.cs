@@ -27,10 +27,9 @@ namespace Dalravik.DB.Service
                 new SqlParameter("@ProductId",SqlDbType.Int),
                 new SqlParameter("@SecKillId",SqlDbType.Int)
             };
-            // The date and the time are sent as strings formatted in the current culture, and the
-            // server converts them to date and time.
-            params1[0].Value = DateTime.Now.ToShortDateString();
-            params1[1].Value = DateTime.Now.ToShortTimeString();
+            // The date and the time of day are sent as a date and a time, whatever the culture.
+            params1[0].Value = DateTime.Now.Date;
+            params1[1].Value = DateTime.Now.TimeOfDay;
             params1[2].Value = productId;
             params1[3].Value = secKillId;
             return SqlGateway.SqlGateway.CreateInstance().SelectDataSet(strSql, CommandType.Text, params1).Tables[0];

@@ -186,7 +186,7 @@ namespace Dalravik.DB.Service
             StringBuilder strSql = new StringBuilder();
             // AreaLevel, ParentID and AreaDetail come back as empty strings; only AreaID and
             // AreaName hold real values.
-            strSql.Append("select AreaID,AreaName,'' as AreaLevel,'' as ParentID,'' as AreaDetail from dbo.f_GetUserAddressParentArea(@uaID) order by Arealevel");
+            strSql.Append("select AreaID,AreaName,'' as AreaLevel,'' as ParentID,'' as AreaDetail from dbo.f_GetUserAddressParentArea(@uaID) pa order by pa.AreaLevel");
             return SqlGateway.SqlGateway.CreateInstance().Select<Areas>(strSql.ToString(), CommandType.Text, new SqlParameter("@uaID", userAddressID));
         }
 

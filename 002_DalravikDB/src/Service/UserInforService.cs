@@ -403,16 +403,7 @@ namespace Dalravik.DB.Service
             parms[1].Value = userScore;
             parms[2].Value = type;
 
-            try
-            {
-                // Exceptions are swallowed, so the caller cannot tell whether the points were
-                // recorded.
-                SqlGateway.SqlGateway.CreateInstance().ExecuteNonQuery("SP_Customer_ManagerCurrSocer", CommandType.StoredProcedure, parms);
-
-            }
-            catch (Exception)
-            {
-            }
+            SqlGateway.SqlGateway.CreateInstance().ExecuteNonQuery("SP_Customer_ManagerCurrSocer", CommandType.StoredProcedure, parms);
         }
 
         /// <summary>
@@ -432,14 +423,7 @@ namespace Dalravik.DB.Service
             parms[2].Value = type;
             parms[3].Value = IsChecked;
 
-            try
-            {
-                SqlGateway.SqlGateway.CreateInstance().ExecuteNonQuery("SP_Customer_ManagerCurrSocer", CommandType.StoredProcedure, parms);
-
-            }
-            catch (Exception)
-            {
-            }
+            SqlGateway.SqlGateway.CreateInstance().ExecuteNonQuery("SP_Customer_ManagerCurrSocer", CommandType.StoredProcedure, parms);
         }
 
         /// <summary>

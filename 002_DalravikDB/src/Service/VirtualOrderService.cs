@@ -28,16 +28,16 @@ namespace Dalravik.DB.Service
                 new SqlParameter("eDay",SqlDbType.DateTime),
             };
             sqlParams[0].Value = RechargeStatus;
-            sqlParams[1].Value = startDay;
-            sqlParams[2].Value = endDay;
+            // Without a date range the bounds go as NULL, so out-of-range dates are never sent.
+            sqlParams[1].Value = endDay != DateTime.MaxValue ? (object)startDay : DBNull.Value;
+            sqlParams[2].Value = endDay != DateTime.MaxValue ? (object)endDay : DBNull.Value;
 
             StringBuilder sql = new StringBuilder();
             sql.Append("select odv.OrderID,odv.OrderTime,odv.PaymentStatus,odv.OrderStatusName ,pv.ProductSpec,odv.OrderStatus ,odv.PaymentStatusName ,odv.PayAmount ,");
             sql.Append("odv.TotalAmount,odv.OrderStatusName,ro.RechargeNumber,ro.RechargeStatus,odt.ProductID,isnull(odt.Quantity,0) as Quantity,pv.CategoryName from OrdersView as odv ");
             sql.Append("inner join RechargeOrder as ro on odv.OrderID = ro.OrderID inner join OrderDetail as odt on odt.OrderID = odv.OrderID ");
             sql.Append("inner join productView as pv on pv.productID = odt.ProductID  where ro. RechargeID>0 and odv.OrderStatus < 9 and odv .PaymentStatus >2 ");
-            // DateTime.MaxValue as the end day means no date range; the start day is then ignored,
-            // though both parameters are still sent.
+            // DateTime.MaxValue as the end day means no date range; the start day is then ignored.
             if (endDay != DateTime.MaxValue)
             {
                 // Both bounds are exclusive, so an order placed exactly at startDay or endDay is
@@ -179,9 +179,8 @@ namespace Dalravik.DB.Service
         public virtual int GetOrderInventory(int orderID)
         {
             StringBuilder sql = new StringBuilder();
-            // ExecuteScalar reads only the first column of the first row, which is the Inventory
-            // of one detail line; Quantity and any other lines are not used in the result.
-            sql.Append("select inv.Inventory,odt.Quantity  from OrderDetail as odt inner join InventoryView as inv on odt.ProductID = inv.ProductID where odt.OrderID = @OrderID");
+            // The smallest Inventory among the order's detail lines.
+            sql.Append("select min(inv.Inventory) from OrderDetail as odt inner join InventoryView as inv on odt.ProductID = inv.ProductID where odt.OrderID = @OrderID");
             SqlParameter[] sqlParams = new SqlParameter[] { 
                 new SqlParameter("@OrderID",SqlDbType.Int),
             };

@@ -188,19 +188,8 @@ namespace Dalravik.DB.SqlGateway
             object val = SqlHelper.ExecuteScalar(ConnectionString, commandType, commandString, sqlParams);
             if (val == DBNull.Value || val == null)
                 return result;
-            try
-            {
-                // An InvalidCastException is swallowed and default(T) returned; every other
-                // exception is rethrown.
-                result = (T)Convert.ChangeType(val, typeof(T));
-            }
-            catch (InvalidCastException )
-            {
-            }
-            catch
-            {
-                throw;
-            }
+            // A nullable T takes the value as its underlying type; a failed conversion throws.
+            result = (T)Convert.ChangeType(val, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
 
             return result;
         }
@@ -235,12 +224,7 @@ namespace Dalravik.DB.SqlGateway
             if (val == DBNull.Value || val == null)
                 return result;
 
-            try
-            {
-                result = (T)Convert.ChangeType(val, typeof(T));
-            }
-            catch (InvalidCastException) {}
-            catch { throw; }
+            result = (T)Convert.ChangeType(val, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
             
             return result;
         }

@@ -43,6 +43,11 @@ namespace Dalravik.Tests.Content
             module.InsertGroupBuyOrder(order);
             Assert.Equal(12, module.GetTotalBuyNum(80001));
             Assert.Equal(5, module.GetTotalBuyNum(80002));
+
+            // The order is modified: counted again with its new quantity, not added twice.
+            Db.Exec("update OrderDetail set Quantity = 3 where OrderID = @p0 and ProductID = 80201", order);
+            module.InsertGroupBuyOrder(order);
+            Assert.Equal(13, module.GetTotalBuyNum(80001));
         }
 
         [Theory]

@@ -61,7 +61,7 @@ namespace Dalravik.Tests.Gateway
         }
 
         [Fact]
-        public void MissingTableThrowsAndNullOrMissingValuesGiveTheTypesDefault()
+        public void MissingTableAndABadConversionThrowAndNullOrMissingValuesGiveTheTypesDefault()
         {
             SqlGateway db = SqlGateway.CreateInstance();
             Assert.Throws<SqlException>(() => db.ExecuteNonQuery("update NoSuchTable set X = 1", CommandType.Text));
@@ -70,6 +70,8 @@ namespace Dalravik.Tests.Gateway
             Assert.Null(db.SelectSingle<Areas>("select * from Areas where AreaID = 33021", CommandType.Text).AreaDetail);
             Assert.Equal(0, db.ExecuteScalar<int>("select AreaID from Areas where AreaID = 0", CommandType.Text));
             Assert.Equal(0m, db.ExecuteScalar<decimal>("select null", CommandType.Text));
+            Assert.Equal(5, db.ExecuteScalar<int?>("select 5", CommandType.Text));
+            Assert.Throws<InvalidCastException>(() => db.ExecuteScalar<DateTime>("select 5", CommandType.Text));
             Assert.Throws<IndexOutOfRangeException>(() => db.Select<Areas>("select AreaID, AreaName from Areas", CommandType.Text));
         }
 

@@ -69,6 +69,8 @@ namespace Dalravik.Tests.Orders
             Assert.Equal(0, ICBCService.GetICBCPromotion("13800009999", "O6ICBC").Rows.Count);
             Assert.Equal(1, ICBCService.GetICBCPromotion("13800006204", "O6ICBC").Rows.Count);
             Assert.True(ICBCService.UpdateICBCPromotion(flashSale, "O6ICBC"));
+            Assert.False(ICBCService.UpdateICBCPromotion(plain, "O6ICBC"));
+            Assert.Equal(flashSale, Db.Scalar<int>("select OrderId from ICBCPromotion where PromotionCode = @p0", "O6ICBC"));
             Assert.Equal(0, ICBCService.GetICBCPromotion("13800006204", "O6ICBC").Rows.Count);
         }
     }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using System.Linq;
 using Dalravik.DB.Entity;
 using Dalravik.DB.Service;
@@ -46,6 +48,16 @@ namespace Dalravik.Tests.Orders
 
             Assert.Equal(1, SecKillService.GetSecKillByProductId(Cup, 6001).Rows.Count);
             Assert.Equal(0, SecKillService.GetSecKillByProductId(Cup, 6002).Rows.Count);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US"); // times such as "2:05 PM"
+            try
+            {
+                Assert.Equal(1, SecKillService.GetSecKillByProductId(Cup, 6001).Rows.Count);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             OrderSecKill.InsertNewRecord(6001, id, 60403);
             Assert.True(OrderSecKill.CoutUserSecKill(6001, 60403));
             Assert.False(OrderSecKill.CoutUserSecKill(6001, 60404));
