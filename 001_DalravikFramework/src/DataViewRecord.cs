@@ -29,21 +29,16 @@ namespace Dalravik.Framework
         {
             Type entityType = typeof(T);
             PropertyInfo[] propertyCache = null;
-            // Double-checked cache fill; reads outside the lock rely on the dictionary not being
-            // changed while another thread adds to it.
-            if (EntityPropertyInfo.ContainsKey(entityType) == false)
+            // The shared cache is read and filled under the lock only.
+            lock (_syncLock)
             {
-                lock (_syncLock)
+                if (EntityPropertyInfo.ContainsKey(entityType) == false)
                 {
-                    if (EntityPropertyInfo.ContainsKey(entityType) == false)
-                    {
-                        propertyCache = entityType.GetProperties();
-                        EntityPropertyInfo.Add(entityType, propertyCache);
-                    }
+                    propertyCache = entityType.GetProperties();
+                    EntityPropertyInfo.Add(entityType, propertyCache);
                 }
+                propertyCache = EntityPropertyInfo[entityType];
             }
-
-            propertyCache = EntityPropertyInfo[entityType];
             for (int i = 0; i < propertyCache.Length; i++)
             {
                 string fieldName = propertyCache[i].Name;

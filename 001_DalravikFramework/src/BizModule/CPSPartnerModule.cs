@@ -43,6 +43,7 @@ namespace Dalravik.Framework.BizModule
                 }
                 catch (Exception)
                 {
+                    return;
                 }
             }
 
@@ -119,9 +120,9 @@ namespace Dalravik.Framework.BizModule
                 HttpCookie cookiesCPS = HttpContext.Current.Request.Cookies["CPSinfo"];
 
                 HttpContext.Current.Response.Cookies.Add(cookiesCPS);
-                if (userID != 10000 && !string.IsNullOrEmpty(cookiesCPS.Values["PartnerID"]))
+                int PartnerID;
+                if (userID != 10000 && int.TryParse(cookiesCPS.Values["PartnerID"], out PartnerID))
                 {
-                    int PartnerID = int.Parse(cookiesCPS.Values["PartnerID"]);
                     string SourceUserID = cookiesCPS.Values["SourceUserID"];
                     string Subordinate = cookiesCPS.Values["Subordinate"];
                     string Activity = cookiesCPS.Values["Activity"];

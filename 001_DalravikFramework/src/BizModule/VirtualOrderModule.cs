@@ -63,6 +63,8 @@ namespace Dalravik.Framework.BizModule
                         DataSet ds = ods.GetOrderAndShelfDetail(orderID, wareHouse);                       
                         ods.InsertVirtualWaveOrder(orderID, waveid);
                         i++;
+                        // Quantity of the order's lines that the shelf rows could not cover.
+                        int shortage = 0;
                         {
                             for (int m = 0; m < ds.Tables[0].Rows.Count; m++)
                             {
@@ -77,7 +79,7 @@ namespace Dalravik.Framework.BizModule
                                                               select dr;
                                 var drs = detail.GetEnumerator();
                                 // Stops once the line is fully covered or the shelf rows run out;
-                                // a short line is left partly allocated.
+                                // a short line is left partly allocated and its order is marked short.
                                 while (quantity > 0 && flag && drs.MoveNext())
                                 {
                                     var dr = drs.Current;
@@ -119,6 +121,7 @@ namespace Dalravik.Framework.BizModule
                                 {
                                     ods.InsertWaveDetail(item);
                                 }
+                                shortage += quantity;
                             }
                         }
                         {
@@ -131,22 +134,26 @@ namespace Dalravik.Framework.BizModule
                                 ods.UpdateInventory(int.Parse(dr["ProductID"].ToString()), int.Parse(dr["Quantity"].ToString()), int.Parse(dr["LPNID"].ToString()), dr["ShelfID"].ToString(), wareHouse);
                             }
                             ods.DeleteShelfDetail();
-                            ods.UpdateVirtualOrderStatus(orderID,"dianqu",5,2,5);
+                            ods.UpdateVirtualOrderStatus(orderID,"dianqu",shortage > 0 ? 2 : 5,2,shortage > 0 ? 2 : 5);
                         }
                     }
                 }
                 catch (Exception)
-                {                   
+                {
+                    throw;
                 }
             }
             else
             {
-                // Only reached when the inventory check fails; orderID is then the last ID in the
-                // list, or 0 if the list is empty.
-                if (orderID > 0)
+                // Only reached when the inventory check fails: every order of the list is marked.
+                foreach (string id in orderIDs)
                 {
-                    ods.UpdateVirtualOrderStatus(orderID,"dianqu",2,2,2);
-                }                
+                    orderID = int.Parse(id);
+                    if (orderID > 0)
+                    {
+                        ods.UpdateVirtualOrderStatus(orderID,"dianqu",2,2,2);
+                    }
+                }
             }
         }
     }

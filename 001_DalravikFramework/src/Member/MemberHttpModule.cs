@@ -27,7 +27,7 @@ namespace Dalravik.Framework.Member {
             if (attrCookie != null) {
                 FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(attrCookie.Value);
 
-                if (!string.IsNullOrEmpty(ticket.UserData)) {
+                if (ticket != null && !ticket.Expired && !string.IsNullOrEmpty(ticket.UserData)) {
                     MemberTicket.DeserializeToHttpContext(ticket.UserData);
                 }
             }

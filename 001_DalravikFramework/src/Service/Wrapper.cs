@@ -26,17 +26,15 @@ namespace Dalravik.Framework.Service {
             Type baseType = typeof(T);
 
             if (baseType.GetInterface(typeof(IProxy).Name) != null) return baseType;
-            if (!Wrapper._WrapperTypeTable.ContainsKey(baseType)) {
-
-                lock (_syncLock) {
-                    if (!Wrapper._WrapperTypeTable.ContainsKey(baseType)) {
-                        Wrapper wrapper = new Wrapper(baseType);
-                        Type type = wrapper.CreateType();
-                        return type;//演示用途!
-                    }
+            lock (_syncLock) {
+                if (!Wrapper._WrapperTypeTable.ContainsKey(baseType)) {
+                    Wrapper wrapper = new Wrapper(baseType);
+                    Type type = wrapper.CreateType();
+                    Wrapper._WrapperTypeTable.Add(baseType, type);
+                    return type;
                 }
+                return Wrapper._WrapperTypeTable[baseType];
             }
-            return Wrapper._WrapperTypeTable[baseType];
         }
         #endregion
         #region protected
@@ -135,7 +133,7 @@ namespace Dalravik.Framework.Service {
             //调用原方法的实现（方法找不到更高的派生方法，因为代理类型是被代理类型的派生子类，虽然构建了同名的更高靠后的虚方法）
             gen.Emit(OpCodes.Ldarg_0);//把当前的自己放入栈顶（也就是当前类型子类实例）
             for (int i = 0; i < methodArgs.Length; i++) {
-                gen.Emit(OpCodes.Ldarg, i + 1);//把参数放入栈顶
+                gen.Emit(OpCodes.Ldarg, (short)(i + 1));//把参数放入栈顶
             }
             gen.Emit(OpCodes.Call, method);//调用虚方法
             gen.Emit(OpCodes.Ret);
@@ -192,7 +190,7 @@ namespace Dalravik.Framework.Service {
 
             for (int h = 0; h < methodArgs.Length; h++) {
                 gen.Emit(OpCodes.Ldc_I4, h);//把 arg_h索引值放入栈顶
-                gen.Emit(OpCodes.Ldarg, h + 1);//将参数arg_h放入栈顶
+                gen.Emit(OpCodes.Ldarg, (short)(h + 1));//将参数arg_h放入栈顶
                 if (methodArgs[h].IsByRef) gen.Emit(OpCodes.Ldobj, methodArgs[h].GetElementType());//ref/out 参数取其值
                 gen.Emit(OpCodes.Box, methodArgs[h].IsByRef ? methodArgs[h].GetElementType() : methodArgs[h]);//将arg_h装箱放入栈顶
                 gen.Emit(OpCodes.Stelem_Ref);//将arg_n元素存入localParms的数组中的arg_h位置的元素中
@@ -204,7 +202,7 @@ namespace Dalravik.Framework.Service {
 
             for (int h = 0; h < methodArgs.Length; h++) {//ref/out 参数：将 localParms 中的新值写回
                 if (!methodArgs[h].IsByRef) continue;
-                gen.Emit(OpCodes.Ldarg, h + 1);
+                gen.Emit(OpCodes.Ldarg, (short)(h + 1));
                 gen.Emit(OpCodes.Ldloc, localParms);
                 gen.Emit(OpCodes.Ldc_I4, h);
                 gen.Emit(OpCodes.Ldelem_Ref);

@@ -67,6 +67,7 @@ namespace Dalravik.Framework.Web
             Random random = new Random();
 
             g.Clear(Color.White);
+            Pen pen = new Pen(Color.Silver);
 
             for (int i = 0; i < 25; i++)
             {
@@ -78,7 +79,7 @@ namespace Dalravik.Framework.Web
 
                 int y2 = random.Next(image.Height);
                 
-                g.DrawLine(new Pen(Color.Silver), x1, y1, x2, y2);
+                g.DrawLine(pen, x1, y1, x2, y2);
 
             }
 
@@ -100,9 +101,13 @@ namespace Dalravik.Framework.Web
                 image.SetPixel(x, y, Color.FromArgb(random.Next()));
             }
 
-            g.DrawRectangle(new Pen(Color.Silver), 0, 0, image.Width - 1, image.Height - 1);
+            g.DrawRectangle(pen, 0, 0, image.Width - 1, image.Height - 1);
 
-            // Only the Graphics is disposed. The returned Bitmap belongs to the caller.
+            // The Graphics, pen, font and brush are disposed. The returned Bitmap belongs to the
+            // caller.
+            pen.Dispose();
+            font.Dispose();
+            brush.Dispose();
             g.Dispose();
 
             //图片数据返回
@@ -141,6 +146,7 @@ namespace Dalravik.Framework.Web
 
                 //背景色
                 g.Clear(Color.White);
+                Pen pen = new Pen(Color.Silver);
 
                 //画图片的背景噪音线
                 for (int i = 0; i < 25; i++)
@@ -153,7 +159,7 @@ namespace Dalravik.Framework.Web
 
                     int y2 = random.Next(image.Height);
 
-                    g.DrawLine(new Pen(Color.Silver), x1, y1, x2, y2);
+                    g.DrawLine(pen, x1, y1, x2, y2);
 
                 }
 
@@ -175,7 +181,10 @@ namespace Dalravik.Framework.Web
                 }
 
                 //图片边线
-                g.DrawRectangle(new Pen(Color.Silver), 0, 0, image.Width - 1, image.Height - 1);
+                g.DrawRectangle(pen, 0, 0, image.Width - 1, image.Height - 1);
+                pen.Dispose();
+                font.Dispose();
+                brush.Dispose();
 
                 // The image is always written as GIF, whatever extension validateCodeFilePath has.
                 image.Save(validateCodeFilePath, System.Drawing.Imaging.ImageFormat.Gif);

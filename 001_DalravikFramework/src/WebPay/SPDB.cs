@@ -85,9 +85,8 @@ namespace Dalravik.Framework.WebPay
         public ArrayList DealWithReturn(HttpRequest httpRequest)
         {
             ArrayList retMessage = new ArrayList();
-            // Only stops early when both fields are empty; if just one is missing, verification
-            // still runs.
-            if (string.IsNullOrEmpty(httpRequest.Form["Plain"]) && string.IsNullOrEmpty(httpRequest.Form["Signature"]))
+            // Stops early when either field is empty.
+            if (string.IsNullOrEmpty(httpRequest.Form["Plain"]) || string.IsNullOrEmpty(httpRequest.Form["Signature"]))
             {
                 retMessage.Add("订单支付失败，请在您的订单明细中重新提交支付。");
                 return retMessage;

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using Dalravik.DB.Service;
 using Dalravik.Framework.BizModule;
 using Xunit;
 using Dalravik.Tests.Support;
@@ -15,7 +16,8 @@ namespace Dalravik.Tests.Content
         {
             // Product, warehouse-80 stock, then its shelf rows (shelf, LPN, quantity).
             foreach (var p in new[] { new object[] { 80401, 5, "P8S1", 80001, 3, "P8S2", 80002, 2 }, new object[] { 80402, 1, "P8S3", 80003, 1 },
-                                      new object[] { 80403, 1, "P8S4", 80004, 1 }, new object[] { 80404, 10, "P8S5", 80005, 10 } })
+                                      new object[] { 80403, 1, "P8S4", 80004, 1 }, new object[] { 80404, 10, "P8S5", 80005, 10 },
+                                      new object[] { 80405, 5, "P8S6", 80006, 2 } })
             {
                 Db.Insert("Product (ProductID, ProductName, ProductSpec, CategoryID, SalePrice)", new[] { p[0], "P8 card " + p[0], "50 yuan", 0, 50m });
                 Db.Insert("Inventory (ProductID, WareHouse, Inventory)", new[] { p[0], 80, p[1] });
@@ -32,9 +34,9 @@ namespace Dalravik.Tests.Content
             Assert.True(Seeded.Value);
         }
 
-        private static int RechargeOrder(int productID, int quantity)
+        private static int RechargeOrder(params int[] productQuantities)
         {
-            int order = Db.Order(80401, 1, 3, productID, quantity);
+            int order = Db.Order(80401, 1, 3, productQuantities);
             Db.Insert("RechargeOrder (OrderID, RechargeNumber, RechargeStatus)", new object[] { order, "13800000000", 1 });
             return order;
         }
@@ -44,6 +46,7 @@ namespace Dalravik.Tests.Content
         {
             int first = RechargeOrder(80401, 2), second = RechargeOrder(80401, 2);
             Assert.Contains(module.SearchVirtualOrderList(0, "", "").AsEnumerable(), r => (int)r["OrderID"] == second);
+            Assert.Contains(new VirtualOrderService().SearchVirtualOrder(0, DateTime.MinValue, DateTime.MaxValue).AsEnumerable(), r => (int)r["OrderID"] == second);
             string today = DateTime.Now.ToString("yyyy-MM-dd");
             Assert.Contains(module.SearchVirtualOrderList(1, today, today).AsEnumerable(), r => (int)r["OrderID"] == first && (string)r["RechargeNumber"] == "13800000000");
 
@@ -56,19 +59,31 @@ namespace Dalravik.Tests.Content
             Assert.Equal("5:5:2", Db.Rows("select o.OrderStatus, o.DeliverStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", second));
         }
 
-        [Theory]
-        [InlineData(2, new[] { 80402, 2 })]
-        [InlineData(3, new[] { 80403, 2, 80404, 1 })] // the first order is short, the last is not
-        public void WaveIsRefusedWhenStockDoesNotCoverIt(int quantityAll, int[] productQuantities)
+        [Fact]
+        public void OrderTheShelvesDoNotCoverIsMarkedShort()
         {
-            var orders = Enumerable.Range(0, productQuantities.Length / 2).Select(i => RechargeOrder(productQuantities[2 * i], productQuantities[2 * i + 1])).ToArray();
+            int order = RechargeOrder(80405, 3);
+
+            module.InsertVirtualWaveInfo(1, 1, "p8", "p8", 1, 3, new[] { order.ToString() }, 80);
+
+            Assert.Equal("P8S6:2", Db.Rows("select d.ShelfID, d.Quantity from WaveDetail d inner join WaveOrder o on o.WaveID = d.WaveID where o.OrderID = @p0", order));
+            Assert.Equal("2:2", Db.Rows("select o.OrderStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", order));
+        }
+
+        [Theory]
+        [InlineData(2, 2, new[] { 80402, 2 })]
+        [InlineData(3, 2, new[] { 80403, 2, 80404, 1 })] // the first order is short, the last is not
+        [InlineData(3, 4, new[] { 80404, 1, 80403, 2 })] // one order whose second line is short
+        public void WaveIsRefusedWhenStockDoesNotCoverIt(int quantityAll, int valuesPerOrder, int[] productQuantities)
+        {
+            var orders = Enumerable.Range(0, productQuantities.Length / valuesPerOrder).Select(i => RechargeOrder(productQuantities.Skip(i * valuesPerOrder).Take(valuesPerOrder).ToArray())).ToArray();
             string stock = Db.Rows("select ProductID, Inventory from Inventory where ProductID in (80402, 80403, 80404) order by ProductID");
 
             module.InsertVirtualWaveInfo(1, 1, "p8", "p8", orders.Length, quantityAll, orders.Select(o => o.ToString()).ToArray(), 80);
 
             Assert.Equal(0, Db.Scalar<int>("select count(*) from WaveOrder where OrderID in (@p0, @p1)", orders[0], orders.Last()));
             Assert.Equal(stock, Db.Rows("select ProductID, Inventory from Inventory where ProductID in (80402, 80403, 80404) order by ProductID"));
-            Assert.Equal("2:2", Db.Rows("select o.OrderStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", orders.Last()));
+            Assert.All(orders, o => Assert.Equal("2:2", Db.Rows("select o.OrderStatus, r.RechargeStatus from Orders o inner join RechargeOrder r on r.OrderID = o.OrderID where o.OrderID = @p0", o)));
         }
     }
 }

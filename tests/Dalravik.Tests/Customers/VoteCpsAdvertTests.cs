@@ -144,13 +144,19 @@ namespace Dalravik.Tests.Customers
             Assert.Equal("u9", Db.Scalar<string>("select SourceUserID from CPSOrders where OrderID=@p0 and PartnerID=7001", order));
             Assert.Equal(5m, Db.Scalar<decimal>("select ComAmount from CPSOrders where OrderID=@p0", order));
             Assert.Equal("partner7001", Db.Scalar<string>("select OrderSource from Orders where OrderID=@p0", order));
+
+            // A cookie whose partner is not a number records no CPS order and does not stop the page.
+            int other = Db.Order(user, 1, 0, 7001, 1);
+            Assert.Equal(200, WebHost.Send<CpsOrderPage>("/done.aspx?o=" + other + "&src=x", null, "CPSinfo=PartnerID=p7&SourceUserID=u9; .DALRAVIK=" + member).Status);
+            Assert.Equal(0, Db.Scalar<int>("select count(*) from CPSOrders where OrderID=@p0", other));
         }
 
         [Theory]
         [InlineData("7001", 0, 30)]
         [InlineData("7002", 0, 0)]
+        [InlineData("7099", 0, 0)] // no such partner
         [InlineData("7002", 1, 1)]
-        public void TheCpsCookieLastsThePartnersDaysAndIsNotWrittenForADisabledPartner(string partner, int type, int days)
+        public void TheCpsCookieLastsThePartnersDaysAndIsNotWrittenForADisabledOrUnknownPartner(string partner, int type, int days)
         {
             var r = WebHost.Send<CpsLandingPage>("/cps.aspx?p=" + partner + "&s=u&t=" + type + "&url=/");
             string header = r.Headers.FirstOrDefault(h => h.StartsWith("Set-Cookie: CPSinfo="));

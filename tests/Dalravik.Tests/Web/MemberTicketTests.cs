@@ -1,3 +1,4 @@
+using System;
 using System.Web;
 using System.Web.Security;
 using Dalravik.Framework.Member;
@@ -20,6 +21,17 @@ namespace Dalravik.Tests.Web
             }
         }
 
+        /// <summary>Writes the forms cookie value of a ticket that ran out an hour ago.</summary>
+        public class ExpiredLogin : IHttpHandler
+        {
+            public bool IsReusable { get { return false; } }
+            public void ProcessRequest(HttpContext context)
+            {
+                string userData = MemberTicket.SerializeToXml(new MemberTicket(123, "zs", "zs@shop.example"));
+                context.Response.Write(FormsAuthentication.Encrypt(new FormsAuthenticationTicket(3, "zs", DateTime.Now.AddHours(-9), DateTime.Now.AddHours(-1), false, userData)));
+            }
+        }
+
         public class WhoAmI : IHttpHandler
         {
             public bool IsReusable { get { return false; } }
@@ -38,10 +50,15 @@ namespace Dalravik.Tests.Web
             Assert.Equal("123|张三|zs@shop.example", WebHost.Send<WhoAmI>("/my/orders.aspx", cookies: ".DALRAVIK=" + cookie).Body);
         }
 
-        [Fact]
-        public void RequestWithoutTheCookieGivesTheAnonymousUser()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("expired")]
+        [InlineData("0123456789ABCDEF")] // a value that decrypts to no ticket
+        public void RequestWithoutAValidCookieGivesTheAnonymousUser(string cookie)
         {
-            Assert.Equal("10000|匿名用户|any@shop.example", WebHost.Send<WhoAmI>("/my/orders.aspx").Body);
+            if (cookie == "expired")
+                cookie = WebHost.Send<ExpiredLogin>("/login.aspx").Body;
+            Assert.Equal("10000|匿名用户|any@shop.example", WebHost.Send<WhoAmI>("/my/orders.aspx", cookies: cookie == null ? null : ".DALRAVIK=" + cookie).Body);
         }
     }
 }

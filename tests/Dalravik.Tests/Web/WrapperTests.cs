@@ -15,6 +15,12 @@ namespace Dalravik.Tests.Web
 
             Assert.Throws<BeanException>(() => module.InsertVote(1, 10000, "127.0.0.1"));
         }
+
+        [Fact]
+        public void OneProxyTypeServesEveryCallForAClass()
+        {
+            Assert.Same(Wrapper.CreateWrapper<GirlModule>(), Wrapper.CreateWrapper<GirlModule>());
+        }
     }
 
     [Collection("Database")]
