@@ -44,8 +44,8 @@ namespace Dalravik.DB.Service
 
         /// <summary>
         /// Marks the code as used and stamps it with the order and the current server time. It
-        /// matches on the code alone, and only rows not used yet, so every unused row with that
-        /// code is updated. Returns true if at least one row changed.
+        /// matches on the code alone, among rows not used yet, so a used code is not redeemed
+        /// again. Returns true if at least one row changed.
         /// </summary>
         public static bool UpdateICBCPromotion(int orderId, string promotionCode)
         {
