@@ -24,8 +24,7 @@ namespace Dalravik.DB.Service
             strSql.Append("  from GroupBuy gb inner join ProductBaseView p on gb.ProductID=p.ProductID ");
             strSql.Append("order by Sort , startDate desc  ");
             // Rows are sorted by Sort and then by newest start date.
-            IList<GroupBuy> list = SqlGateway.SqlGateway.CreateInstance().Select<GroupBuy>(strSql.ToString(), CommandType.Text);
-            return list;
+            return SqlGateway.SqlGateway.CreateInstance().Select<GroupBuy>(strSql.ToString(), CommandType.Text);
         }
 
         //获取当前商品是否买一赠一 ＝ 0 不是 ＝ IDD 购买团购ID
@@ -37,8 +36,7 @@ namespace Dalravik.DB.Service
             strSql.Append("select GroupID from GroupBuy where ProductID=@ProductID and GroupState=2 and StartDate<GETDATE() and EndDate>GETDATE() ");
             SqlParameter[] parms ={  new SqlParameter("@ProductID",SqlDbType.Int,4)};
             parms[0].Value = productID;
-            int a = SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(strSql.ToString(), CommandType.Text,parms);
-            return a;
+            return SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(strSql.ToString(), CommandType.Text,parms);
         }
 
         //订单生成或或修改时调用 统计购买数量
@@ -80,8 +78,7 @@ namespace Dalravik.DB.Service
             SqlParameter[] parms ={  new SqlParameter("@GroupID",SqlDbType.Int,10)};
             parms[0].Value = GroupID;
             // An unknown GroupID returns no row, which comes back as 0.
-            int num= SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(strSql.ToString(), CommandType.Text,parms);
-            return num;
+            return SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(strSql.ToString(), CommandType.Text,parms);
         }
     }
 }

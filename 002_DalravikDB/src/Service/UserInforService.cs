@@ -166,8 +166,7 @@ namespace Dalravik.DB.Service
 
             // The procedure does the card lookup, the balance change and the record insert. Its
             // result set is mapped directly to UserBalanceRecord.
-            IList<UserBalanceRecord> userBalanceRecord = SqlGateway.SqlGateway.CreateInstance().Select<UserBalanceRecord>("SP_UserInfo_BalanceRecord", CommandType.StoredProcedure, parms);
-            return userBalanceRecord;
+            return SqlGateway.SqlGateway.CreateInstance().Select<UserBalanceRecord>("SP_UserInfo_BalanceRecord", CommandType.StoredProcedure, parms);
         }
 
         /// <summary>
@@ -184,8 +183,7 @@ namespace Dalravik.DB.Service
             parms[1].Value = userName;
 
             // This is the same result shape as the card top-up, but the balance comes from points.
-            IList<UserBalanceRecord> userBalanceRecord = SqlGateway.SqlGateway.CreateInstance().Select<UserBalanceRecord>("SP_UserInfo_ScoreBalanceRecord", CommandType.StoredProcedure, parms);
-            return userBalanceRecord;
+            return SqlGateway.SqlGateway.CreateInstance().Select<UserBalanceRecord>("SP_UserInfo_ScoreBalanceRecord", CommandType.StoredProcedure, parms);
         }
 
         /// <summary>
@@ -204,8 +202,7 @@ namespace Dalravik.DB.Service
             strSql.Append("order by ID desc ");
 
             SqlParameter[] parms = new SqlParameter[] { new SqlParameter("@userName", userName) };
-            IList<UserBalanceRecord> userBalanceRecord = SqlGateway.SqlGateway.CreateInstance().Select<UserBalanceRecord>(strSql.ToString(), CommandType.Text, parms);
-            return userBalanceRecord;
+            return SqlGateway.SqlGateway.CreateInstance().Select<UserBalanceRecord>(strSql.ToString(), CommandType.Text, parms);
         }
 
         /// <summary>
@@ -223,8 +220,7 @@ namespace Dalravik.DB.Service
             strSql.Append("where usr.UserID=@userID AND IsChecked='Y'");
 
             SqlParameter[] parms = new SqlParameter[] { new SqlParameter("@userID", userID) };
-            IList<UserScoreRecord> userScoreRecord = SqlGateway.SqlGateway.CreateInstance().Select<UserScoreRecord>(strSql.ToString(), CommandType.Text, parms);
-            return userScoreRecord;
+            return SqlGateway.SqlGateway.CreateInstance().Select<UserScoreRecord>(strSql.ToString(), CommandType.Text, parms);
         }
 
         /// <summary>
@@ -274,8 +270,8 @@ namespace Dalravik.DB.Service
 
             // The scalar is the id of the first matching link, not a count. Any id above zero is
             // read as "the link exists".
-            int count = SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(strSql.ToString(), CommandType.Text, parms);
-            if (count <= 0)
+            int jointUserId = SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(strSql.ToString(), CommandType.Text, parms);
+            if (jointUserId <= 0)
                 return false;
             return true;
         }
@@ -293,8 +289,8 @@ namespace Dalravik.DB.Service
             parms[0].Value = source;
             parms[1].Value = userId;
 
-            int count = SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(strSql.ToString(), CommandType.Text, parms);
-            if (count <= 0)
+            int jointUserId = SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(strSql.ToString(), CommandType.Text, parms);
+            if (jointUserId <= 0)
                 return false;
             return true;
         }
@@ -442,8 +438,7 @@ namespace Dalravik.DB.Service
 
             // The first result set of the procedure is returned as is. If the procedure returns no
             // result set, Tables[0] throws.
-            DataTable dt = SqlGateway.SqlGateway.CreateInstance().SelectDataSet("SP_RetrievePassword_Insert", CommandType.StoredProcedure, parms).Tables[0];
-            return dt;
+            return SqlGateway.SqlGateway.CreateInstance().SelectDataSet("SP_RetrievePassword_Insert", CommandType.StoredProcedure, parms).Tables[0];
         }
 
         /// <summary>
@@ -466,8 +461,7 @@ namespace Dalravik.DB.Service
             // UpdateDate to be null rejects links that have already been used.
             strSql.Append("select rp.*,ui.UserName from RetrievePassword rp inner join userinfor ui on rp.UserID=ui.UserID where GUID=@guid and datediff(day,ApplicationDate,getdate())<@day  and UpdateDate is null ");
 
-            DataTable dt = SqlGateway.SqlGateway.CreateInstance().SelectDataSet(strSql.ToString(), CommandType.Text, parms).Tables[0];
-            return dt;
+            return SqlGateway.SqlGateway.CreateInstance().SelectDataSet(strSql.ToString(), CommandType.Text, parms).Tables[0];
         }
 
         /// <summary>
