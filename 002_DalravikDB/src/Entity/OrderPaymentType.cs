@@ -69,12 +69,12 @@ namespace Dalravik.DB.Entity
             this.OrderPaymentTypeName = SafeDBValue.GetSafeValue<string>(reader, "OrderPaymentTypeName");
             // A NULL group or list order is stored as 0, so the nullable properties are never null
             // after mapping.
-            this.OrderPaymentGroup = SafeDBValue.GetSafeValue<byte>(reader, "OrderPaymentGroup", (byte)0);
+            this.OrderPaymentGroup = SafeDBValue.GetSafeValue<byte>(reader, "OrderPaymentGroup", 0);
             // The gateway code and picture stay null when the column is NULL.
             this.Bankcode = SafeDBValue.GetSafeValue<string>(reader, "Bankcode", (string)null);
             this.Disable = SafeDBValue.GetSafeValue<bool>(reader, "Disable");
             this.OrderPaymentPic = SafeDBValue.GetSafeValue<string>(reader, "OrderPaymentPic", (string)null);
-            this.ListOrderID= SafeDBValue.GetSafeValue<byte>(reader,"ListOrderID", (byte)0);
+            this.ListOrderID= SafeDBValue.GetSafeValue<byte>(reader,"ListOrderID", 0);
         }
     }
 }

@@ -84,8 +84,8 @@ namespace Dalravik.DB.Service
             sqlParams[5].Value = quantity;
             sqlParams[6].Value = wareHouse;
             // The stored procedure creates the wave and returns its ID as the first column of the
-            // first row; the cast assumes that value is an int.
-            return (int)SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>("SP_VirtualMakeWave", CommandType.StoredProcedure, sqlParams);
+            // first row.
+            return SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>("SP_VirtualMakeWave", CommandType.StoredProcedure, sqlParams);
         }
         /// <summary>
         /// 插入波次订单
@@ -185,7 +185,7 @@ namespace Dalravik.DB.Service
                 new SqlParameter("@OrderID",SqlDbType.Int),
             };
             sqlParams[0].Value = orderID;
-            return (int)SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(sql.ToString(), CommandType.Text, sqlParams);
+            return SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(sql.ToString(), CommandType.Text, sqlParams);
         }
         /// <summary>
         /// 更改全库和货架库存
@@ -226,7 +226,7 @@ namespace Dalravik.DB.Service
             // Clears empty shelf rows in every warehouse at once, not only rows touched by the
             // last UpdateInventory.
             sql.Append("delete from dbo.ShelfDetail where Quantity = 0");
-            SqlGateway.SqlGateway.CreateInstance().ExecuteNonQuery(sql.ToString(), CommandType.Text, (SqlParameter[])null);
+            SqlGateway.SqlGateway.CreateInstance().ExecuteNonQuery(sql.ToString(), CommandType.Text, null);
         }
         /// <summary>
         /// 修改虚拟订单状态
