@@ -388,7 +388,7 @@ then baseprice else ceiling(baseprice + ( @orderWeight - Allowweight ) * ExceedU
             param[4].Precision = 12;
             param[4].Scale = 2;
             param[5].Value = detail.IsGift;
-            param[6].Value = 0;
+            param[6].Value = CommentStatusStruct.IsNotComment;
             return param;
         }
 
@@ -791,9 +791,9 @@ VALUES  ( @PayMentTypeId,@OrderId,@PayAmount,@PaymentId,@UserId,'')";
 
             // ExecuteScalar reads the first OrderPromotionID. Any existing row with a positive id
             // gives true, and no row is expected to give 0.
-            int num= SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(sql.ToString(), System.Data.CommandType.Text, new SqlParameter("@orderID", orderID));
+            int orderPromotionId = SqlGateway.SqlGateway.CreateInstance().ExecuteScalar<int>(sql.ToString(), System.Data.CommandType.Text, new SqlParameter("@orderID", orderID));
 
-            if (num <= 0)
+            if (orderPromotionId <= 0)
             {
                 return false;
             }

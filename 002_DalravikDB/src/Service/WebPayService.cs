@@ -71,8 +71,8 @@ VALUES  ( @OrderId,@PaymentId,@PayTransId,@PaymentTypeID,GETDATE(),@RequestAmoun
                 new SqlParameter("@BankTranSerialNum",SqlDbType.VarChar,50),
                 new SqlParameter("@BankMessage",SqlDbType.NVarChar,100)
             };
-            // Every row for the payment id is first set to "F", the hard-coded status.
-            param[0].Value = "F";
+            // Every row for the payment id is first set to the Fail status.
+            param[0].Value = WebPayStatus.Fail;
             param[1].Value = paymentId;
             param[2].Value = payTransId;
             param[3].Value = status;
