@@ -92,8 +92,6 @@ namespace Dalravik.DB.Entity
         /// <param name="reader">实例状态来源<see cref="SqlDataReader"/></param>
         protected override void Refactoring(SqlDataReader reader)
         {
-            // Unlike the other entities, the setters here are public, so callers may change a
-            // loaded article.
             ArticleID = reader.GetSafeValue<int>("ArticleID");
             ArticleTitle = reader.GetSafeValue<string>("ArticleTitle");
             CategoryID = reader.GetSafeValue<byte>("CategoryID");

@@ -21,8 +21,7 @@ namespace Dalravik.DB.Entity
         /// </summary>
         public override string Key
         {
-            // Builds the entity key, e.g. BeautyID 3 gives "BeautyContestUser" keyed as
-            // "BeautyID:3".
+            // With BeautyID 3 the key is "BeautyID:3".
             get { return string.Format(KeyStruct, BeautyID); }
         }
 

@@ -21,18 +21,18 @@ namespace Dalravik.DB.Service
             string strSql = "SELECT * FROM dbo.SecKill "
                             + "WHERE (StartDate<=@SecKillDate AND EndDate>=@SecKillDate) AND (StartTime<=@SecKillTime AND EndTime>=@SecKillTime) "
                             + "AND Status='A' AND ProductId=@ProductId AND SecKillId=@SecKillId";
-            SqlParameter[] params1 = new SqlParameter[]{
+            SqlParameter[] parms = new SqlParameter[]{
                 new SqlParameter("@SecKillDate",SqlDbType.Date),
                 new SqlParameter("@SecKillTime",SqlDbType.Time),
                 new SqlParameter("@ProductId",SqlDbType.Int),
                 new SqlParameter("@SecKillId",SqlDbType.Int)
             };
             // The date and the time of day are sent as a date and a time, whatever the culture.
-            params1[0].Value = DateTime.Now.Date;
-            params1[1].Value = DateTime.Now.TimeOfDay;
-            params1[2].Value = productId;
-            params1[3].Value = secKillId;
-            return SqlGateway.SqlGateway.CreateInstance().SelectDataSet(strSql, CommandType.Text, params1).Tables[0];
+            parms[0].Value = DateTime.Now.Date;
+            parms[1].Value = DateTime.Now.TimeOfDay;
+            parms[2].Value = productId;
+            parms[3].Value = secKillId;
+            return SqlGateway.SqlGateway.CreateInstance().SelectDataSet(strSql, CommandType.Text, parms).Tables[0];
         }
     }
 }

@@ -90,13 +90,13 @@ namespace Dalravik.DB.SqlGateway
                     try
                     {
                         // Only the first column of each row is used; extra columns are ignored.
-                        object obj = dr.GetValue(0);
-                        if (obj != DBNull.Value && obj != null)
+                        object value = dr.GetValue(0);
+                        if (value != DBNull.Value && value != null)
                         {
                             // Rows that cannot be cast to T are skipped, so the result may hold
                             // fewer items than the rows read; other conversion errors such as
                             // FormatException still propagate.
-                            T item = (T)Convert.ChangeType(obj, typeof(T));
+                            T item = (T)Convert.ChangeType(value, typeof(T));
                             list.Add(item);
                         }
                     }
