@@ -77,7 +77,7 @@ namespace Dalravik.Framework.WebPay {
 
                 //WebPayTrans
                 WebPayService.UpdatePayStatus(webpayTrans.PaymentId, xml.Element("out_trade_no").Value,
-                    paymentInfo, Convert.ToDecimal(xml.Element("total_fee").Value), webpayTrans.PayTransId, "S");
+                    paymentInfo, Convert.ToDecimal(xml.Element("total_fee").Value), webpayTrans.PayTransId, WebPayStatus.Success);
                 returnResult.Add("1000");
                 return returnResult;
 

@@ -45,10 +45,10 @@ namespace Dalravik.Framework.WebPay
             }
             else if ((string)fields["tranResult"] != "1")
             {
-                WebPayService.UpdatePayStatus(payTrans.PaymentId, serialNo, notifyMsg, amount, payTrans.PayTransId, "F");
+                WebPayService.UpdatePayStatus(payTrans.PaymentId, serialNo, notifyMsg, amount, payTrans.PayTransId, WebPayStatus.Fail);
                 retMessage.Add("订单支付失败，请在您的订单明细中重新提交支付。");
             }
-            else if (payTrans.Status == "S")
+            else if (payTrans.Status == WebPayStatus.Success)
             {
                 // Already paid: reported again without touching the order, as in SPDB.
                 retMessage.Add("S");
@@ -57,7 +57,7 @@ namespace Dalravik.Framework.WebPay
             }
             else if (payTrans.RequestAmount != amount)
             {
-                WebPayService.UpdatePayStatus(payTrans.PaymentId, serialNo, notifyMsg, amount, payTrans.PayTransId, "W");
+                WebPayService.UpdatePayStatus(payTrans.PaymentId, serialNo, notifyMsg, amount, payTrans.PayTransId, WebPayStatus.Wait);
                 retMessage.Add("您支付的金额和实际的货款不同，请联系我们：400-000-0000。");
             }
             else
@@ -66,7 +66,7 @@ namespace Dalravik.Framework.WebPay
                 retMessage.Add(payTrans.OrderId);
                 retMessage.Add(amount);
                 BizModule.BizModule.CreateModule<OrderModule>().UpdatePaymentStatus(payTrans.OrderId, DateTime.Now);
-                WebPayService.UpdatePayStatus(payTrans.PaymentId, serialNo, notifyMsg, amount, payTrans.PayTransId, "S");
+                WebPayService.UpdatePayStatus(payTrans.PaymentId, serialNo, notifyMsg, amount, payTrans.PayTransId, WebPayStatus.Success);
             }
             WebPayNotifyService.InsertNewLog(payTrans.PaymentId, payTrans.PayTransId, payTrans.PaymentTypeId, notifyMsg + "$" + httpRequest.Form["signMsg"] + "$" + verifyCode, verifyCode.ToString());
             return retMessage;

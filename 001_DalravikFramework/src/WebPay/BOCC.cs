@@ -13,11 +13,11 @@ namespace Dalravik.Framework.WebPay
 
         public string GetRquest(int orderId, decimal payAmount)
         {
-            int orderID = IdService.GetWebPayTransID();
-            CommWebPayModule.InserNewWebPayRecord(orderId, orderID);
+            int payTransId = IdService.GetWebPayTransID();
+            CommWebPayModule.InserNewWebPayRecord(orderId, payTransId);
             #region 数据组装.
             string interfaceVersion = "1.0.0.0";//接口版本号　
-            string orderid = orderID.ToString();//PayTransId, which DealWithReturn looks up
+            string orderid = payTransId.ToString();//PayTransId, which DealWithReturn looks up
             string orderDate, orderTime;
             orderDate = DateTime.Now.ToString("yyyyMMdd");
             orderTime = DateTime.Now.ToString("HHmmss");

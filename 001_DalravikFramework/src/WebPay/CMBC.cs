@@ -96,12 +96,12 @@ namespace Dalravik.Framework.WebPay
                 if (rdata[7] == "1")
                 {
                     ar.Add("需要等待进一步的确认，请您稍后在订单明细中查看支付状态。");
-                    DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, "W");
+                    DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, DB.Entity.WebPayStatus.Wait);
                 }
                 if (rdata[7] == "2")
                 {
                     ar.Add("订单支付失败，请在您的订单明细中重新提交支付。");
-                    DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, "F");
+                    DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, DB.Entity.WebPayStatus.Fail);
                 }
                 return ar;
             }
@@ -110,7 +110,7 @@ namespace Dalravik.Framework.WebPay
             if (ordePayTransInfo.RequestAmount != Convert.ToDecimal(rdata[1]))
             {
                 ar.Add("您支付的金额和实际的货款不同，请联系我们：400-000-0000。");
-                DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, "W");
+                DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, DB.Entity.WebPayStatus.Wait);
                 return ar;
             }
 
@@ -121,7 +121,7 @@ namespace Dalravik.Framework.WebPay
 
             BizModule.OrderModule om = BizModule.BizModule.CreateModule<BizModule.OrderModule>();
             om.UpdatePaymentStatus(ordePayTransInfo.OrderId, DateTime.Now);
-            DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, "S");
+            DB.Service.WebPayService.UpdatePayStatus(ordePayTransInfo.PaymentId, rdata[0], returnStr, Convert.ToDecimal(rdata[1]), ordePayTransInfo.PayTransId, DB.Entity.WebPayStatus.Success);
             return ar;
         }
 

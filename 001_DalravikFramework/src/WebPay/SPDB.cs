@@ -45,9 +45,9 @@ namespace Dalravik.Framework.WebPay
         private static string Verify(string plainString, string signature)
         {
             SIGNClass sign = new SIGNClass();
-            string flag = sign.VerifyEx("001", plainString, signature);
+            string verifyCode = sign.VerifyEx("001", plainString, signature);
             Marshal.ReleaseComObject(sign);
-            return flag;
+            return verifyCode;
         }
 
         /// <summary>
@@ -56,11 +56,11 @@ namespace Dalravik.Framework.WebPay
         /// </summary>
         public string GetRquest(int orderId, decimal payAmount)
         {
-            int paymentID = IdService.GetWebPayTransID();
-            CommWebPayModule.InserNewWebPayRecord(orderId, paymentID);
+            int payTransId = IdService.GetWebPayTransID();
+            CommWebPayModule.InserNewWebPayRecord(orderId, payTransId);
 
             //组合参数
-            string plainString = string.Format("TranAbbr={0}|MercDtTm={1}|TermSsn={2}|OsttDate={3}|OacqSsn={4}|MercCode={5}|TermCode={6}|TranAmt={7}|Remark1={8}|Remark2={9}|MercUrl={10}", "IPER", PaymentDate.ToString("yyyyMMddHHmmss"), paymentID, "", "", MercCode, "00000000", payAmount, "", "", ReturnUrl);
+            string plainString = string.Format("TranAbbr={0}|MercDtTm={1}|TermSsn={2}|OsttDate={3}|OacqSsn={4}|MercCode={5}|TermCode={6}|TranAmt={7}|Remark1={8}|Remark2={9}|MercUrl={10}", "IPER", PaymentDate.ToString("yyyyMMddHHmmss"), payTransId, "", "", MercCode, "00000000", payAmount, "", "", ReturnUrl);
             // The signature covers the exact plain string, so any change to field order or
             // formatting must happen before this line.
             string signature = Sign(plainString);
@@ -73,8 +73,8 @@ namespace Dalravik.Framework.WebPay
 <script type='text/javascript'>
         spdbForm.submit();
     </script>", RequestUrl, plainString, signature);
-            NLog.Logger _logger = NLog.LogManager.GetLogger("Dalravik.Framework.WebPay");
-            _logger.Info("SPDB:\n"+form);
+            NLog.Logger log = NLog.LogManager.GetLogger("Dalravik.Framework.WebPay");
+            log.Info("SPDB:\n"+form);
             return form;
         }
 
@@ -134,7 +134,7 @@ namespace Dalravik.Framework.WebPay
                 {
                     // A transaction already marked "S" is reported as success again without
                     // changing the order, so a repeated reply does not pay the order twice.
-                    if (payTrans.Status == "S")
+                    if (payTrans.Status == WebPayStatus.Success)
                     {
                         retMessage.Add("S");
                         retMessage.Add(payTrans.OrderId);
@@ -142,7 +142,7 @@ namespace Dalravik.Framework.WebPay
                     }
                     else if (payTrans.RequestAmount != tranAmt)
                     {
-                        WebPayService.UpdatePayStatus(payTrans.PaymentId, acqSsn, plainString + "$" + verifyCode, tranAmt, payTrans.PayTransId, "W");
+                        WebPayService.UpdatePayStatus(payTrans.PaymentId, acqSsn, plainString + "$" + verifyCode, tranAmt, payTrans.PayTransId, WebPayStatus.Wait);
                         retMessage.Add("您支付的金额和实际的货款不同，请联系我们：400-000-0000。");
                     }
                     else
@@ -152,14 +152,14 @@ namespace Dalravik.Framework.WebPay
                         retMessage.Add(payTrans.OrderId);
                         retMessage.Add(tranAmt);
                         // The order is marked paid before the transaction record is set to "S".
-                        var orderService = BizModule.BizModule.CreateModule<OrderModule>();
-                        orderService.UpdatePaymentStatus(payTrans.OrderId, DateTime.Now);
-                        WebPayService.UpdatePayStatus(payTrans.PaymentId, acqSsn, plainString + "$" + verifyCode, tranAmt, payTrans.PayTransId, "S");
+                        var orderModule = BizModule.BizModule.CreateModule<OrderModule>();
+                        orderModule.UpdatePaymentStatus(payTrans.OrderId, DateTime.Now);
+                        WebPayService.UpdatePayStatus(payTrans.PaymentId, acqSsn, plainString + "$" + verifyCode, tranAmt, payTrans.PayTransId, WebPayStatus.Success);
                     }
                 }
                 else
                 {
-                    WebPayService.UpdatePayStatus(payTrans.PaymentId, acqSsn, plainString + "$" + verifyCode, tranAmt, payTrans.PayTransId, "F");
+                    WebPayService.UpdatePayStatus(payTrans.PaymentId, acqSsn, plainString + "$" + verifyCode, tranAmt, payTrans.PayTransId, WebPayStatus.Fail);
                     retMessage.Add("支付验证遇到问题，请联系我们：400-000-0000。");
                     // This branch returns early, so a declined payment skips the notify log below.
                     return retMessage;

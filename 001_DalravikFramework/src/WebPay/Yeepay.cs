@@ -17,9 +17,9 @@ namespace Dalravik.Framework.WebPay
 
         public string GetRquest(int orderId, decimal payAmount)
         {
-            int orderID = IdService.GetWebPayTransID();
-            CommWebPayModule.InserNewWebPayRecord(orderId, orderID);
-            string request = CreateBuyUrl(orderID.ToString(), payAmount.ToString("0.00"), "CNY", "", "", "", notifyUrl, "");
+            int payTransId = IdService.GetWebPayTransID();
+            CommWebPayModule.InserNewWebPayRecord(orderId, payTransId);
+            string request = CreateBuyUrl(payTransId.ToString(), payAmount.ToString("0.00"), "CNY", "", "", "", notifyUrl, "");
             NLog.Logger log = NLog.LogManager.GetLogger("Dalravik.Framework.WebPay");
             log.Info("YEEPAY:\n" + request);
             return request;
@@ -73,7 +73,7 @@ namespace Dalravik.Framework.WebPay
                 {
                     if (pay.RequestAmount != Convert.ToDecimal(r3_Amt))
                     {
-                        WebPayService.UpdatePayStatus(pay.PaymentId, r2_TrxId, httpRequest.RawUrl, Convert.ToDecimal(r3_Amt), pay.PayTransId, "W");
+                        WebPayService.UpdatePayStatus(pay.PaymentId, r2_TrxId, httpRequest.RawUrl, Convert.ToDecimal(r3_Amt), pay.PayTransId, WebPayStatus.Wait);
                         list.Add("您支付的金额和实际的货款不同，请联系我们：400-123-4567。");
                         desc = "支付金额与提交金额不符";
                     }
@@ -84,7 +84,7 @@ namespace Dalravik.Framework.WebPay
                         list.Add(Convert.ToDecimal(r3_Amt));
                         BizModule.OrderModule orderModule = BizModule.BizModule.CreateModule<BizModule.OrderModule>();
                         orderModule.UpdatePaymentStatus(pay.OrderId, DateTime.Now);
-                        WebPayService.UpdatePayStatus(pay.PaymentId, r2_TrxId, httpRequest.RawUrl, Convert.ToDecimal(r3_Amt), pay.PayTransId, "S");
+                        WebPayService.UpdatePayStatus(pay.PaymentId, r2_TrxId, httpRequest.RawUrl, Convert.ToDecimal(r3_Amt), pay.PayTransId, WebPayStatus.Success);
                         desc = "支付成功";
                     }
                 }
@@ -143,11 +143,11 @@ namespace Dalravik.Framework.WebPay
 
             for (int kp = keyb.Length; kp < 64; kp++)
             {
-                k_ipad[kp] = (byte)0x36;
+                k_ipad[kp] = 0x36;
             }
             for (int kp = keyb.Length; kp < 64; kp++)
             {
-                k_opad[kp] = (byte)0x5c;
+                k_opad[kp] = 0x5c;
             }
             for (int i = 0; i < keyb.Length; i++)
             {
