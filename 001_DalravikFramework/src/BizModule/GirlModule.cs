@@ -134,8 +134,8 @@ namespace Dalravik.Framework.BizModule
             }
             // Return codes: 0 success, 1 IP daily limit, 2 user daily limit, 3 account not
             // activated, anything else failure.
-            int istrue = gService.InsertVote(beautyID, userID, voteIP);
-            if (istrue == 0)
+            int voteResult = gService.InsertVote(beautyID, userID, voteIP);
+            if (voteResult == 0)
             {
                 // Expiry is 23:59:59 today, so the count resets each day; the cookie is updated
                 // only after a successful vote.
@@ -143,15 +143,15 @@ namespace Dalravik.Framework.BizModule
                 cookies.Values.Add(userID.ToString(), beautyID.ToString());
                 HttpContext.Current.Response.SetCookie(cookies);
             }
-            else if (istrue == 3)
+            else if (voteResult == 3)
             {
                 throw new BeanException("您的用户还没有激活,激活后才能对您支持的美女投票!");
             }
-            else if (istrue == 1)
+            else if (voteResult == 1)
             {
                 throw new BeanException("您所在的IP地址今天已经超过30票!请您明天继续关注和支持本活动!");
             }
-            else if (istrue == 2)
+            else if (voteResult == 2)
             {
                 throw new BeanException("您今天的已经投了3票!请您明天继续关注和支持本活动!");
             }

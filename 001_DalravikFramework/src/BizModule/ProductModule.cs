@@ -229,7 +229,7 @@ namespace Dalravik.Framework.BizModule
 
                 // Whole number of times the buy threshold is met, rounded down: buying 7 with a
                 // BuyQuantity of 3 gives 2.
-                int times = (int)Math.Floor((double)quantity / (double)productGift.BuyQuantity);
+                int times = (int)Math.Floor((double)quantity / productGift.BuyQuantity);
                 // A cumulative gift scales with times: 2 times at GiftQuantity 2 gives 4. Otherwise
                 // it gives GiftQuantity once, whatever the count bought.
                 int giftQuantity = productGift.IsCumulation == true ? productGift.GiftQuantity * times : productGift.GiftQuantity;

@@ -43,7 +43,7 @@ namespace Dalravik.Framework.BizModule
         {    
             int i = 1;
             int orderID = 0;
-            bool flag = true;
+            bool allocating = true;
             int quantity = 0;
             int inventory = 0;
             // The smallest stock among the orders is the value compared with quantityAll.
@@ -68,7 +68,7 @@ namespace Dalravik.Framework.BizModule
                         {
                             for (int m = 0; m < ds.Tables[0].Rows.Count; m++)
                             {
-                                flag = true;
+                                allocating = true;
                                 int productId = int.Parse(ds.Tables[0].Rows[m]["ProductID"].ToString());
                                 quantity = int.Parse(ds.Tables[0].Rows[m]["Quantity"].ToString());
                                 List<WaveDetail> detailAdd = new List<WaveDetail>();
@@ -80,7 +80,7 @@ namespace Dalravik.Framework.BizModule
                                 var drs = detail.GetEnumerator();
                                 // Stops once the line is fully covered or the shelf rows run out;
                                 // a short line is left partly allocated and its order is marked short.
-                                while (quantity > 0 && flag && drs.MoveNext())
+                                while (quantity > 0 && allocating && drs.MoveNext())
                                 {
                                     var dr = drs.Current;
                                     // Example: need 5, shelf holds 8 gives a detail of 5 and ends
@@ -134,7 +134,7 @@ namespace Dalravik.Framework.BizModule
                                 ods.UpdateInventory(int.Parse(dr["ProductID"].ToString()), int.Parse(dr["Quantity"].ToString()), int.Parse(dr["LPNID"].ToString()), dr["ShelfID"].ToString(), wareHouse);
                             }
                             ods.DeleteShelfDetail();
-                            ods.UpdateVirtualOrderStatus(orderID,"dianqu",shortage > 0 ? 2 : 5,2,shortage > 0 ? 2 : 5);
+                            ods.UpdateVirtualOrderStatus(orderID,"dianqu",shortage > 0 ? 2 : (int)OrderStatusCode.Finish,2,shortage > 0 ? 2 : 5);
                         }
                     }
                 }
