@@ -14,8 +14,7 @@ namespace Dalravik.Framework.BizModule
         CPSPartnerService cpsService = ServiceFactory.CreateService<CPSPartnerService>();
         public virtual DataRow GetPartnerInfo(int partnerID)
         {
-            DataRow cpsPartner = this.cpsService.GetPartnerInfo(partnerID);
-            return cpsPartner;
+            return this.cpsService.GetPartnerInfo(partnerID);
         }
 
         //写CPSCookies
@@ -111,7 +110,7 @@ namespace Dalravik.Framework.BizModule
         {
             if (!string.IsNullOrEmpty(source))
             {
-                OrderService.UpdateOrderSource(orderID, source); ;
+                OrderService.UpdateOrderSource(orderID, source);
             }
 
             if (HttpContext.Current.Request.Cookies["CPSinfo"] != null)

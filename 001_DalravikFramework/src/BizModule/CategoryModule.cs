@@ -28,11 +28,10 @@ namespace Dalravik.Framework.BizModule {
         /// <returns></returns>
         public virtual IList<Category> GetCategorys(int parentID) {
             GlobalService globalService = ServiceFactory.CreateService<GlobalService>();
-            IList<Category> cates = (from c in globalService.GetCategorys()
-                                     where c.ParentID == parentID
-                                     orderby c.OrderID
-                                     select c).ToList();
-            return cates;
+            return (from c in globalService.GetCategorys()
+                    where c.ParentID == parentID
+                    orderby c.OrderID
+                    select c).ToList();
         }
         /// <summary>
         /// 获取类目导航
@@ -40,8 +39,7 @@ namespace Dalravik.Framework.BizModule {
         /// <returns></returns>
         public virtual IList<Category> GetCategoryNavigation(int categoryID) {
             GlobalService globalService = ServiceFactory.CreateService<GlobalService>();
-            var cates = globalService.GetCategorys();
-            return cates;
+            return globalService.GetCategorys();
         }
 
         /// <summary>
@@ -64,11 +62,10 @@ namespace Dalravik.Framework.BizModule {
         /// <returns></returns>
         public virtual IList<Category>GetCategoryChild(int parentID) {
             GlobalService globalService = ServiceFactory.CreateService<GlobalService>();
-            var cates = (from c in globalService.GetCategorys()
-                                              where c.CategoryID == parentID || c.ParentID == parentID
-                                              orderby c.CategoryID, c.CategoryLevel
-                                              select c).ToList();
-            return cates;
+            return (from c in globalService.GetCategorys()
+                    where c.CategoryID == parentID || c.ParentID == parentID
+                    orderby c.CategoryID, c.CategoryLevel
+                    select c).ToList();
         }
 
         public virtual IList<Category>GetCategoryParent(int categoryID) {

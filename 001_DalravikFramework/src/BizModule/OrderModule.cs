@@ -83,8 +83,7 @@ namespace Dalravik.Framework.BizModule
             IList<PromotionCode> list = service.GetPromotionCodeList();
             // The coupon code matches case-insensitively. The first match wins, and null means no
             // such code.
-            var model = list.FirstOrDefault(pc => pc.CodeValue.Equals(code, StringComparison.OrdinalIgnoreCase));
-            return model;
+            return list.FirstOrDefault(pc => pc.CodeValue.Equals(code, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
@@ -293,7 +292,7 @@ namespace Dalravik.Framework.BizModule
         {
             OrderService OService = ServiceFactory.CreateService<OrderService>();
             // The detail is limited to the signed-in member, so this needs a current MemberTicket.
-            return OService.GetOrderDetail(orderID, MemberTicket.Current.UserID); ; 
+            return OService.GetOrderDetail(orderID, MemberTicket.Current.UserID);
         }
 
         /// <summary>

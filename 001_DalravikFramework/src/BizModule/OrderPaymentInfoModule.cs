@@ -4,8 +4,7 @@ namespace Dalravik.Framework.BizModule
     {
         public static string GetOrderPaymentId(int orderId)
         {
-            var info = DB.Service.OrderPaymentInfoService.GetOrderPaymentId(orderId);
-            return info;
+            return DB.Service.OrderPaymentInfoService.GetOrderPaymentId(orderId);
         }
     }
 }

@@ -66,9 +66,8 @@ namespace Dalravik.Framework.Member
         public virtual FormsAuthenticationTicket CreateFormsAuthenticationTicket(bool isPersistent)
         {
             string userData = SerializeToXml(this);
-            FormsAuthenticationTicket ticket = new FormsAuthenticationTicket(
+            return new FormsAuthenticationTicket(
             3, this.UserName, DateTime.Now, DateTime.Now.AddMinutes(480), isPersistent, userData, FormsAuthentication.FormsCookiePath);
-            return ticket;
         }
 
         /// <summary>
@@ -96,8 +95,7 @@ namespace Dalravik.Framework.Member
         {
             System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(MemberTicket));
             System.IO.StringReader reader = new System.IO.StringReader(xml);
-            MemberTicket ticket = (MemberTicket)serializer.Deserialize(reader);
-            return ticket;
+            return (MemberTicket)serializer.Deserialize(reader);
         }
 
         /// <summary>
