@@ -28,12 +28,12 @@ namespace Dalravik.Framework.HttpExtensions
         /// </summary>
         /// <typeparam name="T">参数类型</typeparam>
         /// <param name="request">asp.net http request</param>
-        /// <param name="queryStringName">参数名</param>
+        /// <param name="formName">参数名</param>
         /// <returns>参数值</returns>
-        public static T FormValue<T>(this HttpRequest request, string queryStringName)
+        public static T FormValue<T>(this HttpRequest request, string formName)
             where T : struct
         {
-            string value = request.Form[queryStringName];
+            string value = request.Form[formName];
             if (string.IsNullOrEmpty(value))
             {
                 return default(T);

@@ -46,15 +46,15 @@ namespace Dalravik.Framework.Service {
 
             if (type != null) {
                 if (type.GetInterface(typeof(IInterceptor).Name) != null) {
-                    object obj = Activator.CreateInstance(type);
+                    object interceptor = Activator.CreateInstance(type);
 
                     if (interceptorStack.Count > 0) {
                         InterceptorBase top = (InterceptorBase)interceptorStack.Peek();
-                        ((InterceptorBase)obj).CallMethod = new CallMethodHandler(((IInterceptor)top).Call);
+                        ((InterceptorBase)interceptor).CallMethod = new CallMethodHandler(((IInterceptor)top).Call);
                     } else {
-                        ((InterceptorBase)obj).CallMethod = new CallMethodHandler(rootIntc.FinalMethodCall);
+                        ((InterceptorBase)interceptor).CallMethod = new CallMethodHandler(rootIntc.FinalMethodCall);
                     }
-                    interceptorStack.Push(obj);
+                    interceptorStack.Push(interceptor);
                 }
             }
         }

@@ -19,10 +19,10 @@ namespace Dalravik.Framework.ValidManager
         public readonly bool Result;
         public readonly string Error;
 
-        public ValidResult(bool _r, string _e) 
+        public ValidResult(bool result, string error) 
         {
-            this.Result = _r;
-            this.Error = _e;
+            this.Result = result;
+            this.Error = error;
         }
     }
 
