@@ -24,7 +24,7 @@ namespace Dalravik.Example
             var start = new ProcessStartInfo("dotnet", string.Format("\"{0}\" --port {1} --script \"{2}\"",
                 Path.Combine(root, "stubs/SqlServer/bin/Release/net10.0/SqlServerStandIn.dll"),
                 dataSource.Substring(dataSource.IndexOf(',') + 1),
-                Path.Combine(root, "002_DalravikDB/sql/Dalravik.sql")))
+                Path.Combine(root, "Dalravik.DB/sql/Dalravik.sql")))
             { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
             using (Process server = Process.Start(start))
             {

@@ -1,7 +1,7 @@
 /*
   Dalravik database schema (SQL Server 2008 or later, all objects in dbo).
   Tables, views, table-valued functions and stored procedures used by
-  002_DalravikDB/src/Service and 001_DalravikFramework/src/BizModule.
+  Dalravik.DB/src/Service and Dalravik.Framework/src/BizModule.
   Run in an empty database whose collation is case-insensitive (the code mixes the case of
   names; parameter names need a case-insensitive server collation too).
   Keys are IDENTITY where the code inserts rows without giving the key.
